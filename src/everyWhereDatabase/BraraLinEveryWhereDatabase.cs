@@ -3,7 +3,7 @@ using System.Data.SqlClient;
 
 namespace everyWhereDatabase
 {
-    public partial class BraraLinEveryWhereDatabase
+    public partial class TVToolsEveryWhereDatabase
     {
 
         public void updateDatabaseDefinitionCE(ref System.Data.SqlServerCe.SqlCeConnection myConnection,ref string errorT)

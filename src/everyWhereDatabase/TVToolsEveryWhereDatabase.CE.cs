@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data.SqlServerCe;
 using System.Data;
-using TVToolsTools;
 using QuaviZo.sources;
 
 namespace everyWhereDatabase

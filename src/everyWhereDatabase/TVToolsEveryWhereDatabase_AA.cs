@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Windows.Forms;
-using TVTScheduler;
 using System.Collections.Generic;
 
 namespace everyWhereDatabase
@@ -10,7 +9,7 @@ namespace everyWhereDatabase
   public partial class TVToolsEveryWhereDatabase
   {
 
-    public List<sources.TVToolsResponseSubMediasIEVW> chercheBesatLogsSQL(int idME, int idSEI, ref string errorT)
+    public List<QuaviZo.sources.TVToolsResponseSubMediasIEVW> chercheBesatLogsSQL(int idME, int idSEI, ref string errorT)
     {
       SqlConnection myConnection = null;
       // The methods that need ok==1 do nothing until chargeOptionsSQL has found an options row,
@@ -18,7 +17,7 @@ namespace everyWhereDatabase
       // case.
       if (ok != 1) return null;
 
-      List<sources.TVToolsResponseSubMediasIEVW> lstLogs = new List<sources.TVToolsResponseSubMediasIEVW>();
+      List<QuaviZo.sources.TVToolsResponseSubMediasIEVW> lstLogs = new List<QuaviZo.sources.TVToolsResponseSubMediasIEVW>();
 
       try
       {
@@ -46,7 +45,7 @@ namespace everyWhereDatabase
           SqlDataReader myReader = myCommand.ExecuteReader();
           while (myReader.Read())
           {
-            sources.TVToolsResponseSubMediasIEVW resTVTV = new sources.TVToolsResponseSubMediasIEVW();
+            QuaviZo.sources.TVToolsResponseSubMediasIEVW resTVTV = new QuaviZo.sources.TVToolsResponseSubMediasIEVW();
             // Columns are read by position, so this code depends on the BesatLogs column order:
             // compteur, idMEI, idSEI, dateDiff, mode. The values land in fields named idMediasI,
             // idComputer, startD and maxCount.
@@ -259,11 +258,11 @@ namespace everyWhereDatabase
     /// screen lacks. Fields that fail to parse keep the value besatResult starts with, and the row
     /// is still added.
     /// </summary>
-    public List<sources.besatResult> chercheBesatInfosFullSQL(int idSEI, List<int> ids, ref string errorT)
+    public List<QuaviZo.sources.besatResult> chercheBesatInfosFullSQL(int idSEI, List<int> ids, ref string errorT)
     {
       SqlConnection myConnection = null;
       if (ok != 1) return null;
-      List<sources.besatResult> lstResult = new List<sources.besatResult>();
+      List<QuaviZo.sources.besatResult> lstResult = new List<QuaviZo.sources.besatResult>();
       try
       {
         myConnection = new SqlConnection(myConnectionString);
@@ -277,7 +276,7 @@ namespace everyWhereDatabase
 		  SqlDataReader myReader = myCommand.ExecuteReader();
           while (myReader.Read())
           {
-            sources.besatResult eventLoc = new sources.besatResult();
+            QuaviZo.sources.besatResult eventLoc = new QuaviZo.sources.besatResult();
             string str = myReader["nbreP"].ToString();
             try
             {
@@ -334,7 +333,7 @@ namespace everyWhereDatabase
           myReader = myCommand.ExecuteReader();
           while (myReader.Read())
           {
-            sources.besatResult eventLoc = new sources.besatResult();
+            QuaviZo.sources.besatResult eventLoc = new QuaviZo.sources.besatResult();
             string str = myReader["nbreP"].ToString();
             try
             {
@@ -472,9 +471,9 @@ namespace everyWhereDatabase
     /// On success this sets ok to 1, which enables the Besat and schedule methods. When the company
     /// has no row, the options keep their defaults and ok keeps its value.
     /// </summary>
-    public sources.TVTOptionsEVW chargeOptionsSQL(int company_ID, ref string errorT)
+    public QuaviZo.sources.TVTOptionsEVW chargeOptionsSQL(int company_ID, ref string errorT)
     {
-      sources.TVTOptionsEVW tvto = new sources.TVTOptionsEVW();
+      QuaviZo.sources.TVTOptionsEVW tvto = new QuaviZo.sources.TVTOptionsEVW();
 
       errorT = null;
       SqlConnection myConnection = null;
@@ -548,7 +547,7 @@ namespace everyWhereDatabase
     /// Writes only to an existing row; if the company has no mainOptions row, the UPDATE changes
     /// nothing and reports no error.
     /// </summary>
-    public void sauveOptionsSQL(sources.TVTOptionsEVW tvto, int company_ID, ref string errorT)
+    public void sauveOptionsSQL(QuaviZo.sources.TVTOptionsEVW tvto, int company_ID, ref string errorT)
     {
       errorT = null;
       SqlConnection myConnection = null;

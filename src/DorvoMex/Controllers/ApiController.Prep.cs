@@ -433,7 +433,7 @@ namespace DorvoMex.Controllers
                     if (File.Exists(proxyFile))
                     {
                         AjouteDebug("proxy file exist");
-                        proxyTVTools ptt = new proxyTVTools();
+                        proxyBraraLin ptt = new proxyBraraLin();
                         ptt = ptt.load(proxyFile);
                         if (ptt != null)
                         {

@@ -11,7 +11,7 @@ using System.IO;
 
 using System.Globalization;
 
-using TELREVEXScheduler.sources;
+using QuaviZo.sources;
 
 using DorvoMex.Models;
 
@@ -20,7 +20,6 @@ namespace DorvoMex.Controllers
 {
   
 
-    [Route("api/PreparationApi/{action}", Name = "PreparationApi")]
 
     public partial class PreparationApiController : ApiController
 
@@ -550,7 +549,7 @@ namespace DorvoMex.Controllers
 
                                                                             // must add this media to TELREVEXMedias_Data
 
-                                                                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.createTELREVEXMediasDatabasesSQL(idMedia, mediaTVTID, true);
+                                                                            v.myTELREVEXHelper.TVT.tvtEVW.createTELREVEXMediasDatabasesSQL(idMedia, mediaTVTID, true);
 
                                                                         }
 
@@ -652,7 +651,7 @@ namespace DorvoMex.Controllers
 
                                                 // must add this media to TELREVEXMedias_Data
 
-                                                v.myTELREVEXHelper.TELREVEX.telrevexEVW.createTELREVEXMediasDatabasesSQL(idi, mediaTVTID, false);
+                                                v.myTELREVEXHelper.TVT.tvtEVW.createTELREVEXMediasDatabasesSQL(idi, mediaTVTID, false);
 
                                             }
 
@@ -1067,8 +1066,8 @@ namespace DorvoMex.Controllers
                                                             Byte[] bitmapData = Convert.FromBase64String(addMediaObject);
 
                                                             addMediaObject = Encoding.UTF8.GetString(bitmapData);
-                                                            TELREVEXAwesomiumParams xmlStr = new TELREVEXAwesomiumParams();
-                                                            TELREVEXAwesomiumParams xmlStr1 = xmlStr.loadFromString(addMediaObject);
+                                                            TVTAwesomiumParams xmlStr = new TVTAwesomiumParams();
+                                                            TVTAwesomiumParams xmlStr1 = xmlStr.loadFromString(addMediaObject);
                                                             if (xmlStr1 == null || xmlStr.error != "") 
                                                             {
                                                                 AjouteDebug("updateDatasFromTable3 id=-100 error1=" + xmlStr.error); 
@@ -1361,7 +1360,7 @@ namespace DorvoMex.Controllers
 
                                                                                 // must add this media to TELREVEXMedias_Data
 
-                                                                                v.myTELREVEXHelper.TELREVEX.telrevexEVW.createTELREVEXMediasDatabasesSQL(idMedia, mediaTVTID,true);
+                                                                                v.myTELREVEXHelper.TVT.tvtEVW.createTELREVEXMediasDatabasesSQL(idMedia, mediaTVTID,true);
 
                                                                             }
 
@@ -1437,7 +1436,7 @@ namespace DorvoMex.Controllers
                                                 if (mediaTVTID != 0)
                                                 {
                                                     // must add this media to TELREVEXMedias_Data
-                                                    v.myTELREVEXHelper.TELREVEX.telrevexEVW.createTELREVEXMediasDatabasesSQL(idi, mediaTVTID, false);
+                                                    v.myTELREVEXHelper.TVT.tvtEVW.createTELREVEXMediasDatabasesSQL(idi, mediaTVTID, false);
                                                 }
                                             }
                                         }
@@ -1698,7 +1697,7 @@ namespace DorvoMex.Controllers
                 if (!isMasterDB && el.mustUpdateModel && el != null && el.employees != null && el.employees.Count == 1 && databaseID != 0)
                 {
                     AjouteDebug("!!!!! updateDatasFromTable must update all sub database! databaseID=" + databaseID);
-                    MediaItems mdbItem = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, databaseID);
+                    MediaItems mdbItem = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, databaseID);
                     if (mdbItem == null)
                     {
                         AjouteDebug("!!!!! updateDatasFromTable cannot get MediasItem");
@@ -1817,7 +1816,7 @@ namespace DorvoMex.Controllers
 
                 AjouteDebug("updateDatasFromTable put log=" + tosave.Param1);
 
-                v.myTELREVEXHelper.TELREVEX.telrevexEVW.sauveLogs(tosave, userId);
+                v.myTELREVEXHelper.TVT.tvtEVW.sauveLogs(tosave, userId);
 
             }
 

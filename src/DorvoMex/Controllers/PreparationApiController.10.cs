@@ -9,12 +9,10 @@ using System.Web;
 using System.Web.Http;
 using System.Xml.Serialization;
 using QuaviZo.sources;
-using DorvoMex.Helpers;
 using DorvoMex.Models;
 
 namespace DorvoMex.Controllers
 {
-    [Route("api/PreparationApi/{action}", Name = "PreparationApi")]
     public partial class PreparationApiController : ApiController
     {
         /// <summary>
@@ -853,7 +851,7 @@ namespace DorvoMex.Controllers
                                     int licenceCount = 0;
                                     int devCount = 0;
                                     int devCountVert = 0;
-                                    List<TVTLicenceItem> tlil = v.myTVTHelper.TVT.tvtEVW.getTVTLicenceItemList(sl.compteur);
+                                    List<TVTLicenceItem> tlil = v.myTVTHelper.TVT.tvtEVW.getTVTLicenceItemListSQL(sl.compteur);
                                     if (tlil != null && tlil.Count > 0)
                                     {
                                         for (int tz = 0; tz < tlil.Count; tz++)

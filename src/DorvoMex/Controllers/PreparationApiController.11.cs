@@ -7,8 +7,6 @@ using System.IO;
 using System.Net.Http;
 using System.Web.Http;
 using DorvoMex.Models;
-using DorvoMex.Shared;
-using DorvoMex.Tools;
 using QuaviZo.sources;
 using System.Xml.Serialization;
 using System.Linq;
@@ -21,17 +19,12 @@ using System.Drawing.Imaging;
 using DevExpress.XtraPrinting.Native;
 using DevExpress.Office.History;
 using DevExpress.XtraRichEdit.API.Native;
-using DorvoMex.Container;
 using DevExpress.XtraRichEdit.Model;
-using SolleZo;
 using DevExpress.XtraRichEdit.Fields;
 using DevExpress.XtraRichEdit.Layout;
-using ChilkatTest;
 using DevExpress.XtraPrinting.Drawing;
 using DevExpress.XtraRichEdit.Import.OpenXml;
 using DevExpress.Spreadsheet;
-using TVToolsWCF;
-using DorvoMex.Egereport;
 using System.Web.UI;
 
 namespace DorvoMex.Controllers{
@@ -247,12 +240,12 @@ namespace DorvoMex.Controllers{
                     {
                         // Only the first returned licence is checked. A mismatched owner is logged
                         // and treated as not found.
-                        if (r2[0].ClientTVToolsId == ClientTVToolsId)
+                        if (r2[0].ClientBraraLinId == ClientTVToolsId)
                         {
                             r2[0].Code = r2[0].Code.Trim();
                             return r2[0];
                         }
-                        AjouteDebug("getLLicence1 licence found but bad ClientTVToolsId="+r2[0].ClientTVToolsId+ " search="+ ClientTVToolsId);
+                        AjouteDebug("getLLicence1 licence found but bad ClientTVToolsId="+r2[0].ClientBraraLinId+ " search="+ ClientTVToolsId);
                     }
                     else
                     {

@@ -14,7 +14,7 @@ using System.Data.SqlClient;
 using DorvoMex.Models;
 using LinqToTwitter;
 using System.Dynamic;
-using TELREVEXScheduler.sources;
+using QuaviZo.sources;
 using Newtonsoft.Json;
 using System.Data;
 using ImageProcessor;
@@ -31,7 +31,7 @@ namespace DorvoMex.Controllers
     {
         [Authorize]
         [HttpPost]
-        public IEnumerable<LCommande> getLCommandes(TELREVEXAwesomiumParams telrevexParams)
+        public IEnumerable<LCommande> getLCommandes(TVTAwesomiumParams telrevexParams)
         {
             try
             {
@@ -55,7 +55,7 @@ namespace DorvoMex.Controllers
                 }
                 if (telrevexParams.com < 20)
                 {
-                    TELREVEXScheduler.sources.configuration config = System.Web.HttpContext.Current.Application["Configuration"] as TELREVEXScheduler.sources.configuration;
+                    QuaviZo.sources.configuration config = System.Web.HttpContext.Current.Application["Configuration"] as QuaviZo.sources.configuration;
                     String appUrl = config.mediasURL.ToLower();
                     if (appUrl.Contains("n6.hosting.example") || appUrl.Contains("screens.partner.example"))
                     {
@@ -74,7 +74,7 @@ namespace DorvoMex.Controllers
                 }
                 else if (telrevexParams.com < 40)
                 {
-                    TELREVEXScheduler.sources.configuration config = System.Web.HttpContext.Current.Application["Configuration"] as TELREVEXScheduler.sources.configuration;
+                    QuaviZo.sources.configuration config = System.Web.HttpContext.Current.Application["Configuration"] as QuaviZo.sources.configuration;
                     String appUrl = config.mediasURL.ToLower();
                     if (appUrl.Contains("n6.hosting.example") && myViewBag.telrevexUser.email=="admin1@cloud.example")
                     {
@@ -192,9 +192,9 @@ namespace DorvoMex.Controllers
                         responseString = responseString.Replace("RetourLCommandes1", "RetourLCommandes2");
 
                         MemoryStream ms = new MemoryStream(StringToUTF8ByteArray(responseString));
-                        XmlSerializer serializer = new XmlSerializer(typeof(TELREVEXScheduler.sources.RetourLCommandes2));
-                        TELREVEXScheduler.sources.RetourLCommandes2 retour = (TELREVEXScheduler.sources.RetourLCommandes2)serializer.Deserialize(ms);
-                        List<TELREVEXScheduler.sources.Commande1> commandes = retour.liste_commandes;
+                        XmlSerializer serializer = new XmlSerializer(typeof(QuaviZo.sources.RetourLCommandes2));
+                        QuaviZo.sources.RetourLCommandes2 retour = (QuaviZo.sources.RetourLCommandes2)serializer.Deserialize(ms);
+                        List<QuaviZo.sources.Commande1> commandes = retour.liste_commandes;
                         if (commandes != null && commandes.Count > 0)
                         {
                             List<LCommande> retour2 = new List<LCommande>();
@@ -208,8 +208,8 @@ namespace DorvoMex.Controllers
                                     values.Add("idcommande", "" + commandes[i].CommandeId);
                                     response = webClient2.UploadValues(@"http://ns1.hosting.example/licensebase/Commandes/LitLicences", values);
                                     ms = new MemoryStream(response);
-                                    serializer = new XmlSerializer(typeof(List<TELREVEXScheduler.sources.Licence1>));
-                                    List<TELREVEXScheduler.sources.Licence1> data = (List<TELREVEXScheduler.sources.Licence1>)serializer.Deserialize(ms);
+                                    serializer = new XmlSerializer(typeof(List<QuaviZo.sources.Licence1>));
+                                    List<QuaviZo.sources.Licence1> data = (List<QuaviZo.sources.Licence1>)serializer.Deserialize(ms);
                                     if (data != null && data.Count > 0)
                                     {
                                         for (int j = 0; j < data.Count; j++)
@@ -275,9 +275,9 @@ namespace DorvoMex.Controllers
                         responseString = responseString.Replace("RetourLCommandes1", "RetourLCommandes2");
 
                         MemoryStream ms = new MemoryStream(StringToUTF8ByteArray(responseString));
-                        XmlSerializer serializer = new XmlSerializer(typeof(TELREVEXScheduler.sources.RetourLCommandes2));
-                        TELREVEXScheduler.sources.RetourLCommandes2 retour = (TELREVEXScheduler.sources.RetourLCommandes2)serializer.Deserialize(ms);
-                        List<TELREVEXScheduler.sources.Commande1> commandes = retour.liste_commandes;
+                        XmlSerializer serializer = new XmlSerializer(typeof(QuaviZo.sources.RetourLCommandes2));
+                        QuaviZo.sources.RetourLCommandes2 retour = (QuaviZo.sources.RetourLCommandes2)serializer.Deserialize(ms);
+                        List<QuaviZo.sources.Commande1> commandes = retour.liste_commandes;
                         if (commandes != null && commandes.Count > 0)
                         {
                             List<LCommande> retour2 = new List<LCommande>();
@@ -291,8 +291,8 @@ namespace DorvoMex.Controllers
                                     values.Add("idcommande", "" + commandes[i].CommandeId);
                                     response = webClient2.UploadValues(@"http://ns1.hosting.example/licensebase/Commandes/LitLicences", values);
                                     ms = new MemoryStream(response);
-                                    serializer = new XmlSerializer(typeof(List<TELREVEXScheduler.sources.Licence1>));
-                                    List<TELREVEXScheduler.sources.Licence1> data = (List<TELREVEXScheduler.sources.Licence1>)serializer.Deserialize(ms);
+                                    serializer = new XmlSerializer(typeof(List<QuaviZo.sources.Licence1>));
+                                    List<QuaviZo.sources.Licence1> data = (List<QuaviZo.sources.Licence1>)serializer.Deserialize(ms);
                                     if (data != null && data.Count > 0)
                                     {
                                         for (int j = 0; j < data.Count; j++)
@@ -357,7 +357,7 @@ namespace DorvoMex.Controllers
                         if (typeLic != 0)
                         {
                             AjouteDebug("getLCommandes PP1");
-                            List<TELREVEXScheduler.sources.Commande1> commande = null;
+                            List<QuaviZo.sources.Commande1> commande = null;
                             byte[] response = null;
                             using (var webClient = new System.Net.WebClient())
                             {
@@ -366,8 +366,8 @@ namespace DorvoMex.Controllers
                                 values.Add("idcommande", "" + telrevexParams.var1);
                                 response = webClient.UploadValues(@"http://ns1.hosting.example/licensebase/Commandes/LitCommande", values);
                                 MemoryStream ms = new MemoryStream(response);
-                                XmlSerializer serializer = new XmlSerializer(typeof(List<TELREVEXScheduler.sources.Commande1>));
-                                commande = (List<TELREVEXScheduler.sources.Commande1>)serializer.Deserialize(ms);
+                                XmlSerializer serializer = new XmlSerializer(typeof(List<QuaviZo.sources.Commande1>));
+                                commande = (List<QuaviZo.sources.Commande1>)serializer.Deserialize(ms);
                             }
                             if (commande != null && commande.Count == 1)
                             {
@@ -396,7 +396,7 @@ namespace DorvoMex.Controllers
                                 {
                                     using (var webClient = new System.Net.WebClient())
                                     {
-                                        TELREVEXScheduler.sources.Licence1 licence = new TELREVEXScheduler.sources.Licence1();
+                                        QuaviZo.sources.Licence1 licence = new QuaviZo.sources.Licence1();
                                         licence.LicenceId = 0;
                                         licence.Code = "";
                                         licence.CommandeId = telrevexParams.var1;
@@ -418,7 +418,7 @@ namespace DorvoMex.Controllers
                                         values.Add("objlicence", objlicence);
                                         response = webClient.UploadValues(@"http://ns1.hosting.example/licensebase/ClientFinals/EnregLicence", values);
                                         string str_data = Encoding.UTF8.GetString(response);
-                                        TELREVEXScheduler.sources.ResultatJJ3 retour = new TELREVEXScheduler.sources.ResultatJJ3();
+                                        QuaviZo.sources.ResultatJJ3 retour = new QuaviZo.sources.ResultatJJ3();
                                         retour = retour.loadFromString(str_data);
                                         if (retour == null)
                                         {
@@ -460,8 +460,8 @@ namespace DorvoMex.Controllers
                         var response = webClient.UploadValues(@"http://ns1.hosting.example/licensebase/ClientFinals/LitLicence", values);
                         var responseString = Encoding.UTF8.GetString(response);
                         MemoryStream ms = new MemoryStream(response);
-                        XmlSerializer serializer = new XmlSerializer(typeof(List<TELREVEXScheduler.sources.Licence1>));
-                        List<TELREVEXScheduler.sources.Licence1> data = (List<TELREVEXScheduler.sources.Licence1>)serializer.Deserialize(ms);
+                        XmlSerializer serializer = new XmlSerializer(typeof(List<QuaviZo.sources.Licence1>));
+                        List<QuaviZo.sources.Licence1> data = (List<QuaviZo.sources.Licence1>)serializer.Deserialize(ms);
                         if (data != null && data.Count > 0)
                         {
                             AjouteDebug("getLCommandes licence found ClientBraraLinId=" + data[0].ClientBraraLinId);
@@ -482,9 +482,9 @@ namespace DorvoMex.Controllers
                                         AjouteDebug("ScheduleLevelId=" + id);
                                         if (id != 0)
                                         {
-                                            List<TelrevexLicence> listLic = new List<TelrevexLicence>();
+                                            List<TvtLicence> listLic = new List<TvtLicence>();
 
-                                            List<TELREVEXLicenceItem> telrevexL = myViewBag.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXLicenceItemList(id);
+                                            List<TVTLicenceItem> telrevexL = myViewBag.myTELREVEXHelper.TVT.tvtEVW.getTVTLicenceItemListSQL(id);
                                             if (telrevexL != null && telrevexL.Count > 0)
                                             {
                                                 AjouteDebug("TELREVEXLicenceItem not null code=" + data[0].Code);
@@ -495,7 +495,7 @@ namespace DorvoMex.Controllers
                                                     if (telrevexL[i].name == data[0].Code || telrevexL[i].name==newC)
                                                     {
                                                         AjouteDebug("trouvé à supprimer licence");
-                                                        myViewBag.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXLicenceItemDeleteSQL(telrevexL[i].compteur);
+                                                        myViewBag.myTELREVEXHelper.TVT.tvtEVW.TVTLicenceItemDeleteSQL(telrevexL[i].compteur);
                                                         break;
                                                     }
                                                 }
@@ -546,7 +546,7 @@ namespace DorvoMex.Controllers
 
                     string scheduleLevelName = myViewBag.myTELREVEXHelper.getFullScheduleLevelName(myViewBag.telrevexUser, scheduleLevelId);
                     AjouteDebug("getLCommandes28 scheduleLevelId=" + scheduleLevelId + " scheduleLevelName=" + scheduleLevelName);
-                    TELREVEXScheduler.sources.Licence1 lic1 = getLLicence1(telrevexParams.var1, 4558);
+                    QuaviZo.sources.Licence1 lic1 = getLLicence1(telrevexParams.var1, 4558);
                     if (lic1 == null)
                     {
                         AjouteDebug("getLCommandes28 lic=" + idLic + " not found");
@@ -582,30 +582,30 @@ namespace DorvoMex.Controllers
                         var responseString = Encoding.UTF8.GetString(response);
                         AjouteDebug("licence for " + idLic + " res=" + responseString);
                         MemoryStream ms = new MemoryStream(response);
-                        XmlSerializer serializer = new XmlSerializer(typeof(List<TELREVEXScheduler.sources.Licence1>));
-                        List<TELREVEXScheduler.sources.Licence1> data = (List<TELREVEXScheduler.sources.Licence1>)serializer.Deserialize(ms);
+                        XmlSerializer serializer = new XmlSerializer(typeof(List<QuaviZo.sources.Licence1>));
+                        List<QuaviZo.sources.Licence1> data = (List<QuaviZo.sources.Licence1>)serializer.Deserialize(ms);
                         if (data != null && data.Count > 0)
                         {
                             string licCode = data[0].Code.Trim();
                             AjouteDebug("getLCommandes28 licence rerceived current=" + data[0].CommandeId + " code=" + licCode);
 
-                            List<TELREVEXScheduler.sources.TELREVEXLicenceItem> listti = myViewBag.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXLicenceItemListSQL(0, 1, licCode);
+                            List<QuaviZo.sources.TVTLicenceItem> listti = myViewBag.myTELREVEXHelper.TVT.tvtEVW.getTVTLicenceItemListSQL(0, 1, licCode);
                             if (listti != null && listti.Count > 0)
                             {
                                 for (int i = 0; i < listti.Count; i++)
                                 {
                                     AjouteDebug("getLCommandes28 delete BraraLin licence licence " + listti[i].compteur);
-                                    myViewBag.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXLicenceItemDeleteSQL(listti[i].compteur);
+                                    myViewBag.myTELREVEXHelper.TVT.tvtEVW.TVTLicenceItemDeleteSQL(listti[i].compteur);
                                 }
                             }
                             string licCode2 = convertToLicenceWithMinus(licCode);
-                            listti = myViewBag.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXLicenceItemListSQL(0, 1, licCode2);
+                            listti = myViewBag.myTELREVEXHelper.TVT.tvtEVW.getTVTLicenceItemListSQL(0, 1, licCode2);
                             if (listti != null && listti.Count > 0)
                             {
                                 for (int i = 0; i < listti.Count; i++)
                                 {
                                     AjouteDebug("getLCommandes28 delete BraraLin licence licence " + listti[i].compteur);
-                                    myViewBag.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXLicenceItemDeleteSQL(listti[i].compteur);
+                                    myViewBag.myTELREVEXHelper.TVT.tvtEVW.TVTLicenceItemDeleteSQL(listti[i].compteur);
                                 }
                             }
 
@@ -634,7 +634,7 @@ namespace DorvoMex.Controllers
                                 response = webClient2.UploadValues(@"http://ns1.hosting.example/licensebase/ClientFinals/EnregLicence", values);
                                 responseString = Encoding.UTF8.GetString(response);
                                 AjouteDebug("getLCommandes answer=" + responseString);
-                                TELREVEXScheduler.sources.TELREVEXLicenceItem item = new TELREVEXScheduler.sources.TELREVEXLicenceItem();
+                                QuaviZo.sources.TVTLicenceItem item = new QuaviZo.sources.TVTLicenceItem();
                                 item.name = convertToLicenceWithMinus(data[0].Code);
                                 item.dtStart = creationDate;
                                 item.dtEnd = expDate;
@@ -650,11 +650,11 @@ namespace DorvoMex.Controllers
                                 item.licId = data[0].LicenceId;
                                 item.level = scheduleLevelId;
                                 item.faitArgument();
-                                TELREVEXScheduler.sources.TELREVEXLicence telrevexLic = new TELREVEXScheduler.sources.TELREVEXLicence();
+                                QuaviZo.sources.TVTLicence telrevexLic = new QuaviZo.sources.TVTLicence();
                                 telrevexLic.level = scheduleLevelId;
-                                telrevexLic.ldi = new List<TELREVEXScheduler.sources.TELREVEXLicenceItem>();
+                                telrevexLic.ldi = new List<QuaviZo.sources.TVTLicenceItem>();
                                 telrevexLic.ldi.Add(item);
-                                myViewBag.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXLicenceItemsUpdateAll(telrevexLic);
+                                myViewBag.myTELREVEXHelper.TVT.tvtEVW.TVTLicenceItemsUpdateAllSQL(telrevexLic);
 
                             }
                         }
@@ -663,7 +663,7 @@ namespace DorvoMex.Controllers
                 else if (telrevexParams.com == 29) //ajouter l'abonnement MPTV pour l'AD
                 {
                     AjouteDebug("getLCommandes29 user=" + telrevexParams.var1);
-                    TELREVEXScheduler.sources.TELREVEXUser user = myViewBag.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserFromIdSQL(telrevexParams.var1);
+                    QuaviZo.sources.TVTUser user = myViewBag.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(telrevexParams.var1);
                     if (user == null)
                     {
                         AjouteDebug("getLCommandes no User");
@@ -680,13 +680,13 @@ namespace DorvoMex.Controllers
                         AjouteDebug("getLCommandes user no accessible");
                         return null;
                     }
-                    TELREVEXScheduler.sources.TELREVEXUser adminUser = myViewBag.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserFromIdSQL(user.Admin);
+                    QuaviZo.sources.TVTUser adminUser = myViewBag.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(user.Admin);
                     if (adminUser == null)
                     {
                         AjouteDebug("getLCommandes cannot admin user");
                         return null;
                     }
-                    TELREVEXScheduler.sources.TELREVEXUser headMasterUser = myViewBag.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserFromIdSQL(adminUser.Admin);
+                    QuaviZo.sources.TVTUser headMasterUser = myViewBag.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(adminUser.Admin);
                     if (headMasterUser == null)
                     {
                         AjouteDebug("getLCommandes cannot headMasterUser");
@@ -738,8 +738,8 @@ namespace DorvoMex.Controllers
                             var responseString = Encoding.UTF8.GetString(response);
                             AjouteDebug("licence for " + lastLicId + " res=" + responseString);
                             MemoryStream ms = new MemoryStream(response);
-                            XmlSerializer serializer = new XmlSerializer(typeof(List<TELREVEXScheduler.sources.Licence1>));
-                            List<TELREVEXScheduler.sources.Licence1> data = (List<TELREVEXScheduler.sources.Licence1>)serializer.Deserialize(ms);
+                            XmlSerializer serializer = new XmlSerializer(typeof(List<QuaviZo.sources.Licence1>));
+                            List<QuaviZo.sources.Licence1> data = (List<QuaviZo.sources.Licence1>)serializer.Deserialize(ms);
                             if (data != null && data.Count > 0)
                             {
                                 AjouteDebug("getLCommandes licence rerceived current=" + data[0].CommandeId);
@@ -761,7 +761,7 @@ namespace DorvoMex.Controllers
                                     response = webClient2.UploadValues(@"http://ns1.hosting.example/licensebase/ClientFinals/EnregLicence", values);
                                     responseString = Encoding.UTF8.GetString(response);
                                     AjouteDebug("getLCommandes answer=" + responseString);
-                                    TELREVEXScheduler.sources.TELREVEXLicenceItem item = new TELREVEXScheduler.sources.TELREVEXLicenceItem();
+                                    QuaviZo.sources.TVTLicenceItem item = new QuaviZo.sources.TVTLicenceItem();
                                     item.name = convertToLicenceWithMinus(data[0].Code);
                                     telrevexParams.command2 = item.name;
                                     item.dtStart = date;
@@ -778,11 +778,11 @@ namespace DorvoMex.Controllers
                                     item.licId = data[0].LicenceId;
                                     item.level = scheduleLevelId;
                                     item.faitArgument();
-                                    TELREVEXScheduler.sources.TELREVEXLicence telrevexLic = new TELREVEXScheduler.sources.TELREVEXLicence();
+                                    QuaviZo.sources.TVTLicence telrevexLic = new QuaviZo.sources.TVTLicence();
                                     telrevexLic.level = scheduleLevelId;
-                                    telrevexLic.ldi = new List<TELREVEXScheduler.sources.TELREVEXLicenceItem>();
+                                    telrevexLic.ldi = new List<QuaviZo.sources.TVTLicenceItem>();
                                     telrevexLic.ldi.Add(item);
-                                    myViewBag.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXLicenceItemsUpdateAll(telrevexLic);
+                                    myViewBag.myTELREVEXHelper.TVT.tvtEVW.TVTLicenceItemsUpdateAllSQL(telrevexLic);
 
                                 }
 
@@ -841,7 +841,7 @@ namespace DorvoMex.Controllers
                             int commandeId = 0;
                             using (var webClient = new WebClient())
                             {
-                                TELREVEXScheduler.sources.Commande1 comm = new TELREVEXScheduler.sources.Commande1();
+                                QuaviZo.sources.Commande1 comm = new QuaviZo.sources.Commande1();
                                 comm.CommandeId = 0;
                                 comm.Ref_Client = telrevexParams.command1;
                                 comm.DistributeurId = 9;
@@ -876,7 +876,7 @@ namespace DorvoMex.Controllers
                                 byte[] response = webClient.UploadValues(@"http://ns1.hosting.example/licensebase/Commandes/EnregCommande", values);
                                 string responseString = Encoding.UTF8.GetString(response);
                                 AjouteDebug("ADCreateCommand str=" + responseString);
-                                TELREVEXScheduler.sources.ResultatJJ3 retour = new TELREVEXScheduler.sources.ResultatJJ3();
+                                QuaviZo.sources.ResultatJJ3 retour = new QuaviZo.sources.ResultatJJ3();
                                 retour = retour.loadFromString(responseString);
 
                                 if (retour != null && retour.statut.ToLower() == "ok")
@@ -901,7 +901,7 @@ namespace DorvoMex.Controllers
                                 {
                                     using (var webClient = new System.Net.WebClient())
                                     {
-                                        TELREVEXScheduler.sources.Licence1 licence = new TELREVEXScheduler.sources.Licence1();
+                                        QuaviZo.sources.Licence1 licence = new QuaviZo.sources.Licence1();
                                         licence.LicenceId = 0;
                                         licence.Code = "";
                                         licence.CommandeId = commandeId;
@@ -922,7 +922,7 @@ namespace DorvoMex.Controllers
                                         values.Add("objlicence", objlicence);
                                         var response = webClient.UploadValues(@"http://ns1.hosting.example/licensebase/ClientFinals/EnregLicence", values);
                                         string str_data = Encoding.UTF8.GetString(response);
-                                        TELREVEXScheduler.sources.ResultatJJ3 retour = new TELREVEXScheduler.sources.ResultatJJ3();
+                                        QuaviZo.sources.ResultatJJ3 retour = new QuaviZo.sources.ResultatJJ3();
                                         retour = retour.loadFromString(str_data);
                                         if (retour == null)
                                         {
@@ -972,7 +972,7 @@ namespace DorvoMex.Controllers
                     string licenceName = telrevexParams.command1;
                     licenceName = licenceName.Trim();
                     string licenceName2 = licenceName.Replace("-", "");
-                    TELREVEXScheduler.sources.TELREVEXLicenceItem tc = new TELREVEXScheduler.sources.TELREVEXLicenceItem();
+                    QuaviZo.sources.TVTLicenceItem tc = new QuaviZo.sources.TVTLicenceItem();
                     AjouteDebug("getLCommandes32 " + licenceName2);
                     using (var webClient = new System.Net.WebClient())
                     {
@@ -982,13 +982,13 @@ namespace DorvoMex.Controllers
                         var responseString = Encoding.UTF8.GetString(response);
                         AjouteDebug("getLCommandes32 for " + licenceName2 + " res=" + responseString);
                         MemoryStream ms = new MemoryStream(response);
-                        XmlSerializer serializer = new XmlSerializer(typeof(List<TELREVEXScheduler.sources.Licence1>));
-                        List<TELREVEXScheduler.sources.Licence1> data = (List<TELREVEXScheduler.sources.Licence1>)serializer.Deserialize(ms);
+                        XmlSerializer serializer = new XmlSerializer(typeof(List<QuaviZo.sources.Licence1>));
+                        List<QuaviZo.sources.Licence1> data = (List<QuaviZo.sources.Licence1>)serializer.Deserialize(ms);
 
                         if (data != null && data.Count > 0)
                         {
                             AjouteDebug("getLCommandes32 licence found");
-                            TELREVEXScheduler.sources.Licence1 lic = data[0];
+                            QuaviZo.sources.Licence1 lic = data[0];
                             lic.ScheduleLevel = "";
                             lic.ScheduleLevelId = 0;
                             using (var webClient2 = new WebClient())
@@ -1001,7 +1001,7 @@ namespace DorvoMex.Controllers
                                 response = webClient2.UploadValues(@"http://ns1.hosting.example/licensebase/ClientFinals/EnregLicence", values);
                                 responseString = Encoding.UTF8.GetString(response);
                                 AjouteDebug("getLCommandes32 sret final=" + responseString);
-                                myViewBag.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXLicenceItemDeleteSQL(telrevexParams.var1);
+                                myViewBag.myTELREVEXHelper.TVT.tvtEVW.TVTLicenceItemDeleteSQL(telrevexParams.var1);
                             }
                         }
                     }
@@ -1011,7 +1011,7 @@ namespace DorvoMex.Controllers
                     if (telrevexParams.command1 != "" && telrevexParams.command2 != "")
                     {
                         AjouteDebug("getLCommandes33");
-                        List<TELREVEXScheduler.sources.Commande1> commande = null;
+                        List<QuaviZo.sources.Commande1> commande = null;
                         byte[] response = null;
                         using (var webClient = new System.Net.WebClient())
                         {
@@ -1020,13 +1020,13 @@ namespace DorvoMex.Controllers
                             values.Add("idcommande", "" + telrevexParams.var1);
                             response = webClient.UploadValues(@"http://ns1.hosting.example/licensebase/Commandes/LitCommande", values);
                             MemoryStream ms = new MemoryStream(response);
-                            XmlSerializer serializer = new XmlSerializer(typeof(List<TELREVEXScheduler.sources.Commande1>));
-                            commande = (List<TELREVEXScheduler.sources.Commande1>)serializer.Deserialize(ms);
+                            XmlSerializer serializer = new XmlSerializer(typeof(List<QuaviZo.sources.Commande1>));
+                            commande = (List<QuaviZo.sources.Commande1>)serializer.Deserialize(ms);
 
                         }
                         if (commande != null && commande.Count == 1)
                         {
-                            TELREVEXScheduler.sources.Commande1 com = commande[0];
+                            QuaviZo.sources.Commande1 com = commande[0];
                             com.Ref_Client = telrevexParams.command1;
                             CultureInfo culture = new CultureInfo("fr-FR");
                             DateTime creationDate = DateTime.Now;

@@ -8,20 +8,17 @@ using System.Net;
 using System.Net.Mail;
 using System.Net.Mime;
 using System.Web.Http;
-using TELREVEXToolsStock;
 using System.Linq;
-using TELREVEXScheduler.sources;
+using QuaviZo.sources;
 using System.Threading.Tasks;
 using System.Security.Cryptography;
 using DorvoMex.Models;
 using System.Web.UI;
 using HttpGetAttribute = System.Web.Http.HttpGetAttribute;
 using RouteAttribute = System.Web.Http.RouteAttribute;
-using WinProps;
 using Google.Apis.Auth;
 using Google.Authenticator;
 using Google.Apis.Auth.OAuth2.Responses;
-using DorvoMex.sources;
 using Google.Apis.Admin.Directory.directory_v1;
 using System.Xml.Serialization;
 using System.Security.Cryptography.X509Certificates;
@@ -48,7 +45,7 @@ namespace DorvoMex.Controllers
         /// missing, or when rights slot 41 is zero. Any exception is caught at the bottom and turns
         /// into "error".
         /// </summary>
-        async Task<TELREVEXAwesomiumParams> handleZenbetecLicence (myViewBag v, TELREVEXAwesomiumParams telrevexParams)
+        async Task<TVTAwesomiumParams> handleZenbetecLicence (myViewBag v, TVTAwesomiumParams telrevexParams)
         {
             try
             {
@@ -129,7 +126,7 @@ namespace DorvoMex.Controllers
                     int userLevel = telrevexParams.var1;
                     AjouteDebug("handleZenbetecLicence level=" + userLevel);
 
-                    TELREVEXUser userToDelete = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserFromIdSQL(userLevel);
+                    TVTUser userToDelete = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(userLevel);
                     if (userToDelete == null)
                     {
                         telrevexParams.command1 = "error1a";
@@ -146,7 +143,7 @@ namespace DorvoMex.Controllers
                         return telrevexParams;
                     }
 
-                    TELREVEXUser masterUser = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserFromIdSQL(userToDelete.Admin);
+                    TVTUser masterUser = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(userToDelete.Admin);
                     if (masterUser == null)
                     {
                         telrevexParams.command1 = "error1c";
@@ -218,7 +215,7 @@ namespace DorvoMex.Controllers
 
                     // The level must resolve to exactly one record. Zero or several matches both
                     // abort.
-                    List<ScheduleLevels> mysll = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, scheduleLevelID);
+                    List<ScheduleLevels> mysll = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, scheduleLevelID);
                     if (mysll == null || mysll.Count != 1)
                     {
                         telrevexParams.command1 = "error3";
@@ -231,7 +228,7 @@ namespace DorvoMex.Controllers
 
                     // The level record's parent level is looked up next. That parent must be one
                     // of the three allowed branch roots tested below.
-                    mysll = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, sl.level);
+                    mysll = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, sl.level);
                     if (mysll == null || mysll.Count != 1)
                     {
                         telrevexParams.command1 = "error4";
@@ -262,10 +259,10 @@ namespace DorvoMex.Controllers
                     }
                     AjouteDebug("handleZenbetecLicence OK");
 
-                    List<TelrevexLicence> resA = new List<TelrevexLicence>();
+                    List<TvtLicence> resA = new List<TvtLicence>();
                     // These are the local licence items for this level. Cases 1 and 2 use them for
                     // the duplicate check and the delete lookup.
-                    List<TELREVEXLicenceItem> res = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXLicenceItemList(scheduleLevelID);
+                    List<TVTLicenceItem> res = v.myTELREVEXHelper.TVT.tvtEVW.getTVTLicenceItemListSQL(scheduleLevelID);
                     switch (telrevexParams.var2)
                     {
                         case 1:        // recherche code generic licence
@@ -305,7 +302,7 @@ namespace DorvoMex.Controllers
                             // envoi de la licence au serveur de licences
 
                             // notre cloud
-                            string nomCloud = v.myTELREVEXHelper.TELREVEX.telrevex.tvto.bufSX[10];
+                            string nomCloud = v.myTELREVEXHelper.TVT.tvt.tvto.bufSX[10];
                             nomCloud = nomCloud.ToLower();
                             nomCloud = nomCloud.Replace("http://", "");
                             nomCloud = nomCloud.Replace("https://", "");
@@ -355,7 +352,7 @@ namespace DorvoMex.Controllers
                                     {
                                     }
 
-                                    TELREVEXLicenceItem res1 = new TELREVEXLicenceItem();
+                                    TVTLicenceItem res1 = new TVTLicenceItem();
 
 
                                     // Fetches the full licence record again to learn its product
@@ -456,13 +453,13 @@ namespace DorvoMex.Controllers
                                     res1.level = scheduleLevelID;
                                     res1.faitArgument();
 
-                                    TELREVEXLicence licences = new TELREVEXLicence();
+                                    TVTLicence licences = new TVTLicence();
                                     licences.level = scheduleLevelID;
-                                    licences.ldi = new List<TELREVEXLicenceItem>();
+                                    licences.ldi = new List<TVTLicenceItem>();
                                     licences.ldi.Add(res1);
                                     // Only the new item is passed in, wrapped in a container for
                                     // this level.
-                                    v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXLicenceItemsUpdateAll(licences);
+                                    v.myTELREVEXHelper.TVT.tvtEVW.TVTLicenceItemsUpdateAllSQL(licences);
                                 }
                                 else
                                 {
@@ -510,7 +507,7 @@ namespace DorvoMex.Controllers
                             {
                                 AjouteDebug("handleZenbetecLicence delete licence " + cur + " name=" + res[cur].name);
 
-                                v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXLicenceItemDeleteSQL(res[cur].compteur);
+                                v.myTELREVEXHelper.TVT.tvtEVW.TVTLicenceItemDeleteSQL(res[cur].compteur);
 
                                 telrevexParams.command1 = "OK";
                                 return telrevexParams;
@@ -680,7 +677,7 @@ namespace DorvoMex.Controllers
 
                                             if (r3.statut.ToLower() == "ok")
                                             {
-                                                TELREVEXLicenceItem res1 = new TELREVEXLicenceItem();
+                                                TVTLicenceItem res1 = new TVTLicenceItem();
 
                                                 // The stored name is the server's code converted to
                                                 // its dashed form.
@@ -699,11 +696,11 @@ namespace DorvoMex.Controllers
                                                 res1.level = scheduleLevelID;
                                                 res1.faitArgument();
 
-                                                TELREVEXLicence licences = new TELREVEXLicence();
+                                                TVTLicence licences = new TVTLicence();
                                                 licences.level = scheduleLevelID;
-                                                licences.ldi = new List<TELREVEXLicenceItem>();
+                                                licences.ldi = new List<TVTLicenceItem>();
                                                 licences.ldi.Add(res1);
-                                                v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXLicenceItemsUpdateAll(licences);
+                                                v.myTELREVEXHelper.TVT.tvtEVW.TVTLicenceItemsUpdateAllSQL(licences);
 
                                                 string subject = "Commande de Licence Zenbetec";
                                                 string body = "Hello,<br/>";
@@ -719,7 +716,7 @@ namespace DorvoMex.Controllers
                                                 // The notice email is sent only after the local
                                                 // record is saved, and the licence log entry is
                                                 // written after the email.
-                                                await mySendMail(v.myTELREVEXHelper.BraraLinOptionsDir, "user2@mail.example", subject, body, "", "");
+                                                await mySendMail(v.myTELREVEXHelper.TVToolsOptionsDir, "user2@mail.example", subject, body, "", "");
 
                                                 string reason = "Commande;" + types + ";" + res1.nbreDiffs + ";" + res1.name + ";" + c.param2 + ";" + expire.ToString("dd/MM/yyyy", provider) + ";" + scheduleLevelName + ";" + commentaires;
                                                 AjouteDebugLicence(reason);
@@ -775,7 +772,7 @@ namespace DorvoMex.Controllers
                                         // very special tests if this client is not elsewhere!
 
                                         bool found = false;
-                                        List<ScheduleLevels> sllAll = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsList(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser);
+                                        List<ScheduleLevels> sllAll = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsList(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser);
                                         if (sllAll != null && sllAll.Count != 0)
                                         {
                                             for (int k = 0; k < sllAll.Count; k++)
@@ -832,7 +829,7 @@ namespace DorvoMex.Controllers
                             sl.InstallateurId = 0;
                             sl.faitArgument();
                             AjouteDebug("handleZenbetecLicence delete user P3");
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.ScheduleLevelsUpdate(sl, v.telrevexUser.Compteur);
+                            v.myTELREVEXHelper.TVT.tvtEVW.ScheduleLevelsUpdate(sl, v.telrevexUser.Compteur);
                             telrevexParams.command1 = "OK";
                             AjouteDebug("handleZenbetecLicence delete user P4");
 
@@ -929,8 +926,8 @@ namespace DorvoMex.Controllers
                                                     string code = lcl[0].lics[i].Code;
                                                     string codem = convertToLicenceWithMinus(code);
                                                     AjouteDebug("pas de ScheduleLevelId1! cherche licence " + codem);
-                                                    List<TelrevexLicence> resA = new List<TelrevexLicence>();
-                                                    List<TELREVEXLicenceItem> res = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXLicenceItemListSQL(lic.ScheduleLevelId, 1, codem);
+                                                    List<TvtLicence> resA = new List<TvtLicence>();
+                                                    List<TVTLicenceItem> res = v.myTELREVEXHelper.TVT.tvtEVW.getTVTLicenceItemListSQL(lic.ScheduleLevelId, 1, codem);
                                                     if (res != null && res.Count > 0)
                                                     {
                                                         AjouteDebug("pas de ScheduleLevelId1! trouvé licence!! level=" + res[0].level);
@@ -943,7 +940,7 @@ namespace DorvoMex.Controllers
                                                 licence.Type = telrevexParams.var3;
                                                 licence.Date_Expiration = (DateTime?)expire;
                                                 licence.Nb_Licences = telrevexParams.var4;
-                                                licence.ClientBraraLinId = lic.ClientBraraLinId;
+                                                licence.ClientBraraLinId = lic.ClientTVToolsId;
                                                 licence.DistributeurId = lic.DistributeurId;
                                                 licence.InstallateurId = lic.InstallateurId;
                                                 licence.param1 = telrevexParams.command1;
@@ -990,8 +987,8 @@ namespace DorvoMex.Controllers
                                                     if (lic.ScheduleLevelId != 0)
                                                     {
 
-                                                        List<TelrevexLicence> resA = new List<TelrevexLicence>();
-                                                        List<TELREVEXLicenceItem> res = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXLicenceItemList(lic.ScheduleLevelId);
+                                                        List<TvtLicence> resA = new List<TvtLicence>();
+                                                        List<TVTLicenceItem> res = v.myTELREVEXHelper.TVT.tvtEVW.getTVTLicenceItemListSQL(lic.ScheduleLevelId);
                                                         if (res != null && res.Count > 0)
                                                         {
                                                             string code = lcl[0].lics[i].Code;
@@ -1013,7 +1010,7 @@ namespace DorvoMex.Controllers
 
 
                                                                     res[ii].faitArgument();
-                                                                    v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXLicenceItemsUpdateSQL(res[ii]);
+                                                                    v.myTELREVEXHelper.TVT.tvtEVW.TVTLicenceItemsUpdateSQL(res[ii]);
                                                                     break;
 
                                                                 }
@@ -1030,7 +1027,7 @@ namespace DorvoMex.Controllers
                                                     body += "Expiration:" + expire.ToString("dd/MM/yyyy", provider) + "<br/>";
                                                     body += "Réservation faite par " + v.telrevexUser.email + "<br/>";
 
-                                                    await mySendMail(v.myTELREVEXHelper.BraraLinOptionsDir, "user1@mail.example;user2@mail.example", subject, body, "", "");
+                                                    await mySendMail(v.myTELREVEXHelper.TVToolsOptionsDir, "user1@mail.example;user2@mail.example", subject, body, "", "");
 
                                                     string reason = "Modification;" + telrevexParams.command2 + ";" + telrevexParams.var4 + ";" + lic.Code + ";" + licence.param2 + ";" + expire.ToString("dd/MM/yyyy", provider) + ";" + lic.ScheduleLevel + ";" + licence.param1;
                                                     AjouteDebugLicence(reason);
@@ -1111,8 +1108,8 @@ namespace DorvoMex.Controllers
                                                 if (lcl[0].lics[i].ScheduleLevelId != 0)
                                                 {
 
-                                                    List<TelrevexLicence> resA = new List<TelrevexLicence>();
-                                                    List<TELREVEXLicenceItem> res = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXLicenceItemList(lcl[0].lics[i].ScheduleLevelId);
+                                                    List<TvtLicence> resA = new List<TvtLicence>();
+                                                    List<TVTLicenceItem> res = v.myTELREVEXHelper.TVT.tvtEVW.getTVTLicenceItemListSQL(lcl[0].lics[i].ScheduleLevelId);
                                                     if (res != null && res.Count > 0)
                                                     {
                                                         string licn = convertToLicenceWithMinus(lcl[0].lics[i].Code);
@@ -1122,7 +1119,7 @@ namespace DorvoMex.Controllers
                                                             if (res[ii].name == lcl[0].lics[i].Code || res[ii].name == licn)
                                                             {
                                                                 AjouteDebug("trouvé à supprimer licence");
-                                                                v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXLicenceItemDeleteSQL(res[ii].compteur);
+                                                                v.myTELREVEXHelper.TVT.tvtEVW.TVTLicenceItemDeleteSQL(res[ii].compteur);
                                                                 break;
                                                             }
                                                         }
@@ -1149,7 +1146,7 @@ namespace DorvoMex.Controllers
 
                                                 body += "Suppression effectuée par " + v.telrevexUser.email + "<br/>";
 
-                                                await mySendMail(v.myTELREVEXHelper.BraraLinOptionsDir, "user2@mail.example", subject, body, "", "");
+                                                await mySendMail(v.myTELREVEXHelper.TVToolsOptionsDir, "user2@mail.example", subject, body, "", "");
 
                                                 string reason = "Suppression;" + lcl[0].lics[i].sType + ";" + lcl[0].lics[i].Nb_Licences + ";" + lcl[0].lics[i].Code + ";" + lcl[0].lics[i].Date_Achat + ";" + lcl[0].lics[i].Date_Expiration + ";" + lcl[0].lics[i].ScheduleLevel + ";" + lcl[0].lics[i].Commentaires;
                                                 AjouteDebugLicence(reason);
@@ -1180,7 +1177,7 @@ namespace DorvoMex.Controllers
                                 string licence = telrevexParams.command1;
                                 licence = licence.Trim();
                                 string licenceJJ = licence.Replace("-", "");
-                                TELREVEXLicenceItem res1 = new TELREVEXLicenceItem();
+                                TVTLicenceItem res1 = new TVTLicenceItem();
 
 
                                 using (var cliente = new WebClient())
@@ -1235,7 +1232,7 @@ namespace DorvoMex.Controllers
                                                 string body = "Hello,<br/>";
                                                 body += reason + "<br/>";
 
-                                                await mySendMail(v.myTELREVEXHelper.BraraLinOptionsDir, "user2@mail.example", subject, body, "", "");
+                                                await mySendMail(v.myTELREVEXHelper.TVToolsOptionsDir, "user2@mail.example", subject, body, "", "");
 
                                             }
                                         }
@@ -1336,7 +1333,7 @@ namespace DorvoMex.Controllers
 
                                     body += reason + "<br/>";
 
-                                    await mySendMail(v.myTELREVEXHelper.BraraLinOptionsDir, "user2@mail.example", subject, body, "", "");
+                                    await mySendMail(v.myTELREVEXHelper.TVToolsOptionsDir, "user2@mail.example", subject, body, "", "");
 
 
                                 }
@@ -1351,7 +1348,7 @@ namespace DorvoMex.Controllers
                                 string licence = telrevexParams.command1;
                                 licence = licence.Trim();
                                 string licenceJJ = licence.Replace("-", "");
-                                TELREVEXLicenceItem res1 = new TELREVEXLicenceItem();
+                                TVTLicenceItem res1 = new TVTLicenceItem();
 
 
                                 using (var cliente = new WebClient())
@@ -1406,7 +1403,7 @@ namespace DorvoMex.Controllers
 
                                                 body += reason + "<br/>";
 
-                                                await mySendMail(v.myTELREVEXHelper.BraraLinOptionsDir, "user2@mail.example", subject, body, "", "");
+                                                await mySendMail(v.myTELREVEXHelper.TVToolsOptionsDir, "user2@mail.example", subject, body, "", "");
 
                                             }
                                         }

@@ -10,11 +10,8 @@ using System.Windows.Forms;
 using System.Threading.Tasks;
 using System.IO;
 using System.Threading;
-using static TELREVEXScheduler.sources.TELREVEXRunTasksTicket;
-using static TELREVEXScheduler.sources.glb;
-using TELREVEXScheduler.sources;
+using QuaviZo.sources;
 using System.Xml.Serialization;
-using WinProps;
 using DorvoMex.Models;
 using Newtonsoft.Json.Linq;
 using ImageProcessor;
@@ -27,7 +24,7 @@ namespace DorvoMex.Controllers
     public partial class PreparationApiController : ApiController
     {
 
-        private TELREVEXScheduler.sources.TELREVEXAwesomiumParams createNORVANIXCheckout(myViewBag v, TELREVEXScheduler.sources.TELREVEXAwesomiumParams telrevexParams, ScheduleLevels mySlHead, ScheduleLevels mySlspe)
+        private QuaviZo.sources.TVTAwesomiumParams createNORVANIXCheckout(myViewBag v, QuaviZo.sources.TVTAwesomiumParams telrevexParams, ScheduleLevels mySlHead, ScheduleLevels mySlspe)
         {
             try
             {
@@ -75,7 +72,7 @@ namespace DorvoMex.Controllers
                 AjouteDebug("createNORVANIXCheckout magasin name=" + storeName);
 
                 //get informations about MediaItem NORVANIX
-                var MachOrigineMedia = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser.startingLevelDatabase);
+                var MachOrigineMedia = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser.startingLevelDatabase);
                 if (MachOrigineMedia == null)
                 {
                     AjouteDebug("createNORVANIXCheckout cannot find head Database id=" + v.telrevexUser.startingLevelDatabase);
@@ -84,7 +81,7 @@ namespace DorvoMex.Controllers
                 }
 
                 //get list of store
-                var milMgs = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser.startingLevelDatabase, null, "", false, "");
+                var milMgs = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser.startingLevelDatabase, null, "", false, "");
 
                 if (milMgs == null || milMgs.Count == 0)
                 {
@@ -100,7 +97,7 @@ namespace DorvoMex.Controllers
                 // matching. An id that resolves to nothing is caught by the null check below.
                 if (telrevexParams.var2 != 0)
                 {//store selected manually                    
-                    mediaItemStore = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, telrevexParams.var2);
+                    mediaItemStore = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, telrevexParams.var2);
                 }
                 else
                 {
@@ -128,7 +125,7 @@ namespace DorvoMex.Controllers
                 }
 
 
-                var mil1 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, mediaItemStore.compteur, null, "", false, "");
+                var mil1 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, mediaItemStore.compteur, null, "", false, "");
                 if (mil1 == null || mil1.Count == 0)
                 {
                     AjouteDebug("createNORVANIXCheckout cannot find mil2");
@@ -162,7 +159,7 @@ namespace DorvoMex.Controllers
                         telrevexParams.command1 = "error";
                         return telrevexParams;
                     }
-                    specificMi = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, id2);
+                    specificMi = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, id2);
                 }
 
                 if (specificMi == null)
@@ -172,7 +169,7 @@ namespace DorvoMex.Controllers
                     return telrevexParams;
                 }
 
-                var mil3 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, specificMi.compteur, null, "", false, "");
+                var mil3 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, specificMi.compteur, null, "", false, "");
                 MediaItems signboardMi = null;
 
                 // An empty or null listing is not an error here, because the missing folder is
@@ -198,7 +195,7 @@ namespace DorvoMex.Controllers
                         telrevexParams.command1 = "error";
                         return telrevexParams;
                     }
-                    signboardMi = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, id2);
+                    signboardMi = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, id2);
                 }
                 if (signboardMi == null)
                 {
@@ -207,7 +204,7 @@ namespace DorvoMex.Controllers
                     return telrevexParams;
                 }
 
-                var mil5 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, signboardMi.compteur, null, "", false, "");
+                var mil5 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, signboardMi.compteur, null, "", false, "");
                 MediaItems caissesMi = null;
 
                 if (mil5 != null && mil5.Count > 0)
@@ -225,9 +222,9 @@ namespace DorvoMex.Controllers
                 {
                     // The paste returns nothing that is used here. The folder is found by listing
                     // signboardMi again and matching the name "caisses-v3".
-                    pasteDirectoryTELREVEX(signboardMi.compteur, 425076, 5, "Caisses-V3", false, false, false);
+                    pasteDirectoryTVT(signboardMi.compteur, 425076, 5, "Caisses-V3", false, false, false);
 
-                    mil5 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, signboardMi.compteur, null, "", false, "");
+                    mil5 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, signboardMi.compteur, null, "", false, "");
                     if (mil5 != null && mil5.Count > 0)
                     {
                         for (int j = 0; j < mil5.Count; j++)
@@ -251,7 +248,7 @@ namespace DorvoMex.Controllers
                 }
 
 
-                var mil2 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, caissesMi.compteur, null, "", false, "");
+                var mil2 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, caissesMi.compteur, null, "", false, "");
                 // databaseMi can stay null. The schedule level is then still found or created, but
                 // Checkout.xml is not modified and the result is still "OK".
                 MediaItems databaseMi = null;
@@ -271,7 +268,7 @@ namespace DorvoMex.Controllers
 
                 // This searches the existing levels under mySlspe for one named "checkoutsv3",
                 // ignoring case, so an existing level is reused rather than duplicated.
-                var list1 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, specificScheduleLevelId, 1, "");
+                var list1 = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, specificScheduleLevelId, 1, "");
 
                 if (list1 != null && list1.Count > 0)
                 {
@@ -289,7 +286,7 @@ namespace DorvoMex.Controllers
                 if (slchekoutV3 == null)
                 {//create a level
                     AjouteDebug("createNORVANIXCheckout CheckoutsV3 not found, creating level");
-                    System.Collections.Generic.List<TELREVEXScheduler.sources.ScheduleLevels> mySlsAll = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsList(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser);
+                    System.Collections.Generic.List<QuaviZo.sources.ScheduleLevels> mySlsAll = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsList(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser);
 
                     if (mySlsAll != null && mySlsAll.Count > 0)
                     {
@@ -300,7 +297,7 @@ namespace DorvoMex.Controllers
 
                         // The first entry of the lookup by the new id is taken as the created
                         // level.
-                        var list2 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, id, 0, "");
+                        var list2 = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, id, 0, "");
 
                         // If the new level cannot be read back, only a debug line is written.
                         // slchekoutV3 stays null and the XML update below is skipped.
@@ -316,7 +313,7 @@ namespace DorvoMex.Controllers
                             DateTime localDate5 = DateTime.Now;
                             // The last-modified time is set before publishing so the publish sees
                             // the new level as changed.
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.updateScheduleLastModifiedSQL(id, localDate5);
+                            v.myTELREVEXHelper.TVT.tvtEVW.updateScheduleLastModifiedSQL(id, localDate5);
 
                             publishSchedule(v, 0, id, 0, slchekoutV3, 0, 1, "", "", "", ""); ;
                         }
@@ -339,7 +336,7 @@ namespace DorvoMex.Controllers
                     if (File.Exists(databaseNameLocal))
                     {
                         AjouteDebug("createNORVANIXCheckout database exist");
-                        TELREVEXScheduler.sources.myXML bannerDocument = new TELREVEXScheduler.sources.myXML();
+                        QuaviZo.sources.myXML bannerDocument = new QuaviZo.sources.myXML();
                         bannerDocument = bannerDocument.loadMyXML(databaseNameLocal);
 
                         // The file is only rewritten when it loads and has at least two fields.

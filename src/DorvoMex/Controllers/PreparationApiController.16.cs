@@ -40,7 +40,7 @@ namespace DorvoMex.Controllers
 				}
 				int deviceID = tvtParams.var1;
 				int mode = tvtParams.var2;
-				QuaviZo.sources.BraraLinResponseComputersEVW res = v.myTVTHelper.getComputer(deviceID);
+				QuaviZo.sources.TVToolsResponseComputersEVW res = v.myTVTHelper.getComputer(deviceID);
 				// A device with level 0 has no place in the schedule tree, so it is treated the
 				// same as an unknown device.
 				if (res == null || (res != null && res.level == 0))
@@ -269,7 +269,7 @@ namespace DorvoMex.Controllers
 				string commande = "ConfigCheckoutV3 " + nomCaisse + "," + databaseURL + "," + checkoutType + "," + scheduleLevel + "";
                 AjouteDebug("configureDeviceFromDatabase commande=" + commande);
 
-                List<QuaviZo.sources.BraraLinResponseComputersEVW> tresp = getPlayerPCList2("", 0);
+                List<QuaviZo.sources.TVToolsResponseComputersEVW> tresp = getPlayerPCList2("", 0);
 				if (tresp == null || (tresp != null && tresp.Count == 0))
 				{
 					AjouteDebug("configureDeviceFromDatabase no device!");
@@ -294,7 +294,7 @@ namespace DorvoMex.Controllers
 				everyWhereConnection econn = configureEVW(v, true);
 				if (econn.status == true)
 				{
-					QuaviZo.sources.BraraLinResponseComputersEVW t = null;
+					QuaviZo.sources.TVToolsResponseComputersEVW t = null;
 					// get info about this device
 					DorvoMex.nvService.BraraLinResponseByte1 res4 = new DorvoMex.nvService.BraraLinResponseByte1();
 					initBraraLinResponseByte1(ref res4);
@@ -311,8 +311,8 @@ namespace DorvoMex.Controllers
 							string tt = v.myTVTHelper.TVT.unzipString(res4.res);
 							if (tt != null)
 							{
-								t = new QuaviZo.sources.BraraLinResponseComputersEVW();
-								t = (QuaviZo.sources.BraraLinResponseComputersEVW)v.myTVTHelper.TVT.DeserializeObjectString(tt, t);
+								t = new QuaviZo.sources.TVToolsResponseComputersEVW();
+								t = (QuaviZo.sources.TVToolsResponseComputersEVW)v.myTVTHelper.TVT.DeserializeObjectString(tt, t);
 							}
 						}
 					}
@@ -819,7 +819,7 @@ namespace DorvoMex.Controllers
 				everyWhereConnection econn = configureEVW(v, true);
 				if (econn.status == true)
 				{
-					DorvoMex.nvService.BraraLinResponse retour2 = econn.oserviceEVW.genericMethod(33, 0, 0, "", "");
+					DorvoMex.nvService.TVToolsResponse retour2 = econn.oserviceEVW.genericMethod(33, 0, 0, "", "");
 					if (retour2 != null)
 					{
 						// Method 33 returns the scheduler number as text. A value that does not

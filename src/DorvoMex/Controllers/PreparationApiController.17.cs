@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Http;
-using TELREVEXScheduler.sources;
+using QuaviZo.sources;
 using DorvoMex.Models;
 
 namespace DorvoMex.Controllers
@@ -18,7 +18,7 @@ namespace DorvoMex.Controllers
         /// levels rule the request out, and sets command1 to "error" on any exception that escapes
         /// the inner handlers.
         /// </summary>
-        private TELREVEXAwesomiumParams norvanixExportDatas(myViewBag v, TELREVEXAwesomiumParams telrevexParams)
+        private TVTAwesomiumParams norvanixExportDatas(myViewBag v, TVTAwesomiumParams telrevexParams)
         {
             try
             {
@@ -56,7 +56,7 @@ namespace DorvoMex.Controllers
                         && v.telrevexUser.email.ToLower() != "store@accounts.example"
                         && v.telrevexUser.email.ToLower() != "store-d@accounts.example"
                         && v.telrevexUser.email.ToLower() != "store-j@accounts.example") { return null; }
-                    sll = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, scheduleLevelId, 1, "");
+                    sll = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, scheduleLevelId, 1, "");
                     if (sll != null && sll.Count > 0)
                     {
                         // Iterates backwards so that RemoveAt does not shift the indexes still to
@@ -86,7 +86,7 @@ namespace DorvoMex.Controllers
                 else
                 {
                     AjouteDebug("norvanixExportDatas A3");
-                    sll = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, scheduleLevelId, 0, "");
+                    sll = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, scheduleLevelId, 0, "");
                 }
                 // Every later sheet loops over sll, so an empty list ends the export here with
                 // null.
@@ -99,7 +99,7 @@ namespace DorvoMex.Controllers
 
                 // The full computer list is loaded once and then scanned again for each store in
                 // the summary and detail sheets.
-                List<TELREVEXComputer> tvtcl = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXComputersSQL(0, "", 0);
+                List<TVTComputer> tvtcl = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXComputersSQL(0, "", 0);
                 if (tvtcl == null || tvtcl.Count == 0) { AjouteDebug("norvanixExportDatas tvtcl is null!!"); return null; }
                 // Maps level ids to levels; it is used to resolve order level names and to walk
                 // the level hierarchy in the device checks.
@@ -267,7 +267,7 @@ namespace DorvoMex.Controllers
                         // Licence names are normalised to lowercase without dashes so they match
                         // the order sheet codes, which get the same treatment. For example
                         // "AB-12-CD" becomes "ab12cd".
-                        List<TELREVEXLicenceItem> lic = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXLicenceItemListSQL(0, 2, "");
+                        List<TVTLicenceItem> lic = v.myTELREVEXHelper.TVT.tvtEVW.getTVTLicenceItemListSQL(0, 2, "");
                         for (int j = 0; j < lic.Count; j++)
                         {
                             string name = lic[j].name;
@@ -400,7 +400,7 @@ namespace DorvoMex.Controllers
                                     AjouteDebug("!!!norvanixExportDatas no schedule level found for " + slName);
                                     continue;
                                 }
-                                List<TELREVEXLicenceItem> licList = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXLicenceItemList(dsl.compteur);
+                                List<TVTLicenceItem> licList = v.myTELREVEXHelper.TVT.tvtEVW.getTVTLicenceItemListSQL(dsl.compteur);
                                 if (licList != null && licList.Count > 0)
                                 {
                                     string s = com.lics[j].Code;
@@ -517,7 +517,7 @@ namespace DorvoMex.Controllers
                         int levDeviceCount2 = 0;
                         int levDeviceCount3 = 0;
                         int levLicCount = 0;
-                        List<TELREVEXLicenceItem> lic = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXLicenceItemList(sll[i].compteur);
+                        List<TVTLicenceItem> lic = v.myTELREVEXHelper.TVT.tvtEVW.getTVTLicenceItemListSQL(sll[i].compteur);
                         if (lic != null && lic.Count > 0)
                         {
                             for (int j = 0; j < lic.Count; j++)
@@ -632,7 +632,7 @@ namespace DorvoMex.Controllers
                         int levDeviceCount2 = 0;
                         int levDeviceCount3 = 0;
                         int levLicCount = 0;
-                        List<TELREVEXLicenceItem> lic = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXLicenceItemList(sll[i].compteur);
+                        List<TVTLicenceItem> lic = v.myTELREVEXHelper.TVT.tvtEVW.getTVTLicenceItemListSQL(sll[i].compteur);
                         if (lic != null && lic.Count > 0)
                         {
                             for (int j = 0; j < lic.Count; j++)
@@ -644,7 +644,7 @@ namespace DorvoMex.Controllers
                                 }
                             }
                         }
-                        List<TELREVEXComputer> deviceL = new List<TELREVEXComputer>();
+                        List<TVTComputer> deviceL = new List<TVTComputer>();
                         for (int j = 0; j < tvtcl.Count; j++)
                         {
                             string scl = tvtcl[j].PCName;
@@ -1096,7 +1096,7 @@ namespace DorvoMex.Controllers
                             bool bl = false;
                             int levCount = 0;
                             int levId = sll[i].compteur;
-                            List<TELREVEXLicenceItem> lic = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXLicenceItemList(sll[i].compteur);
+                            List<TVTLicenceItem> lic = v.myTELREVEXHelper.TVT.tvtEVW.getTVTLicenceItemListSQL(sll[i].compteur);
                             if (lic != null && lic.Count > 0)
                             {
                                 for (int j = 0; j < lic.Count; j++)

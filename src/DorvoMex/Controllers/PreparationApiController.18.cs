@@ -3,22 +3,17 @@ using System.Collections.Generic;
 using System.Web.Http;
 using DorvoMex.Models;
 using System.IO;
-using TELREVEXScheduler.sources;
+using QuaviZo.sources;
 using System.Web;
 using Newtonsoft.Json.Linq;
 using System.Globalization;
 using System.Linq;
-using static DorvoMex.pageBase;
-using DorvoMex.TELREVEXDatabasePrepLib;
-using static DorvoMex.Includes.TELREVEXModalFrame;
 using DorvoMex.Controllers;
 using Google.Apis.Util;
-using static DorvoMex.Controllers.PreparationApiController;
 using System.Linq.Expressions;
 using System.Security.Cryptography;
 using System.Text;
 using QRCoder;
-using DorvoMex.power;
 
 namespace DorvoMex.Controllers
 {
@@ -98,7 +93,7 @@ namespace DorvoMex.Controllers
 
                     AjouteDebug("ADImportBaseGaragesSeul name=" + name);
 
-                    TELREVEXUser ug = null;
+                    TVTUser ug = null;
                     for (int i = 0; i < dD.userl.Count; i++)
                     {
                         if (dD.userl[i].Name.ToLower() == i_name)
@@ -128,18 +123,18 @@ namespace DorvoMex.Controllers
                                 + "From user " + dD.refUser.Name + "\r\n"
                                 + "on " + dt.ToShortDateString() + " " + dt.ToShortTimeString();
 
-                            ug.startingLevel = v.myTELREVEXHelper.TELREVEX.telrevexEVW.ScheduleLevelsAddSubLevel(v.myTELREVEXHelper.TELREVEX.myCompanyID, dD.headScheduleLevelId, name, dD.slSource.paramSL, dD.slSource.masterLevel);
+                            ug.startingLevel = v.myTELREVEXHelper.TVT.tvtEVW.ScheduleLevelsAddSubLevel(v.myTELREVEXHelper.TVT.myCompanyID, dD.headScheduleLevelId, name, dD.slSource.paramSL, dD.slSource.masterLevel);
 
                             // The video folder is created with arguments (1, 1) and the playlist
                             // folder with (5, 1). When a creation returns null, the matching
                             // starting level keeps the value it had after copyUser.
-                            MediaItems mu = v.myTELREVEXHelper.TELREVEX.telrevexEVW.createMediaItems(dD.headMediaId, 1, 1, v.myTELREVEXHelper.TELREVEX.myCompanyID, "", name, 0, 0, v.telrevexUser.email);
+                            MediaItems mu = v.myTELREVEXHelper.TVT.tvtEVW.createMediaItems(dD.headMediaId, 1, 1, v.myTELREVEXHelper.TVT.myCompanyID, "", name, 0, 0, v.telrevexUser.email);
                             if (mu != null)
                             {
                                 ug.startingLevelVideos = mu.compteur;
                             }
 
-                            mu = v.myTELREVEXHelper.TELREVEX.telrevexEVW.createMediaItems(dD.headPlaylistId, 5, 1, v.myTELREVEXHelper.TELREVEX.myCompanyID, "", name, 0, 0, v.telrevexUser.email);
+                            mu = v.myTELREVEXHelper.TVT.tvtEVW.createMediaItems(dD.headPlaylistId, 5, 1, v.myTELREVEXHelper.TVT.myCompanyID, "", name, 0, 0, v.telrevexUser.email);
                             if (mu != null)
                             {
                                 ug.startingLevelDatabase = mu.compteur;
@@ -147,7 +142,7 @@ namespace DorvoMex.Controllers
 
                             ug.startingLevelMD = v.telrevexUser.startingLevelMD;
 
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXUserAdd(ug, v.myTELREVEXHelper.TELREVEX.myCompanyID);
+                            v.myTELREVEXHelper.TVT.tvtEVW.TELREVEXUserAdd(ug, v.myTELREVEXHelper.TVT.myCompanyID);
                             // Added to userl so that a later call for another num with the same dD
                             // finds it instead of creating a duplicate.
                             dD.userl.Add(ug);
@@ -161,7 +156,7 @@ namespace DorvoMex.Controllers
                     {
                         // Garage accounts are looked up only among users under this distributor
                         // account, so two distributors may each have a garage with the same name.
-                        List<TELREVEXUser> utl = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, false, ug.Compteur, 1, "");
+                        List<TVTUser> utl = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserListSQL(v.myTELREVEXHelper.TVT.myCompanyID, false, ug.Compteur, 1, "");
                         if (d.garages != null && d.garages.Count > 0)
                         {
                             for (int i2 = 0; i2 < d.garages.Count; i2++)
@@ -212,7 +207,7 @@ namespace DorvoMex.Controllers
                                 name = refe + " " + name;
 
                                 i_name = name.ToLower();
-                                TELREVEXUser ugb = null;
+                                TVTUser ugb = null;
                                 if (utl != null && utl.Count > 0)
                                 {
                                     for (int i = 0; i < utl.Count; i++)
@@ -243,7 +238,7 @@ namespace DorvoMex.Controllers
                                         + "on " + dt.ToShortDateString() + " " + dt.ToShortTimeString();
 
 
-                                    v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXUserAdd(ugb, v.myTELREVEXHelper.TELREVEX.myCompanyID);
+                                    v.myTELREVEXHelper.TVT.tvtEVW.TELREVEXUserAdd(ugb, v.myTELREVEXHelper.TVT.myCompanyID);
                                     // Added to utl so that a garage listed twice in d.garages is
                                     // not created twice.
                                     utl.Add(ugb);
@@ -416,7 +411,7 @@ namespace DorvoMex.Controllers
         {
             try
             {
-                List<MediaItems> mil = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, id,null,"",false,"");
+                List<MediaItems> mil = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, id,null,"",false,"");
                 if (mil != null && mil.Count > 0)
                 {
                     for (int i = 0; i < mil.Count; i++)
@@ -498,7 +493,7 @@ namespace DorvoMex.Controllers
                             AjouteDebug("ADPublishOP rootname1 empty for id=" + id);
                             continue;
                         }
-                        List<MediaItems> milId = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, id, null, "", false, "");
+                        List<MediaItems> milId = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, id, null, "", false, "");
 
 
 
@@ -552,7 +547,7 @@ namespace DorvoMex.Controllers
                                 bool found = false;
 
                                 int num1 = 0;
-                                List<Employee> al1 = null;
+                                List<DorvoMex.Models.Employee> al1 = null;
                                 int nb = 0;
                                 int nb1 = 0;
                                 int clickedCurId = -1;
@@ -788,7 +783,7 @@ namespace DorvoMex.Controllers
                                         // nb++ and nb1++ pass the current value and then advance
                                         // it, so two inserts in one call never share an id or a
                                         // field 4 value.
-                                        al1 = masterDbPasteOtherTELREVEX1(v, origName, databaseName, xml1, xml, i, nb++, clickedCurId, nb1++, al1, num1, true);
+                                        al1 = masterDbPasteOtherTVT1(v, origName, databaseName, xml1, xml, i, nb++, clickedCurId, nb1++, al1, num1, true);
                                         bool changed = false;
                                         int nextId = clickedCurId;
                                         if (nextId == -1)
@@ -933,7 +928,7 @@ namespace DorvoMex.Controllers
                             AjouteDebug("ADPublishOPDelete rootname1 empty for id=" + id);
                             continue;
                         }
-                        List<MediaItems> milId = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, id, null, "", false, "");
+                        List<MediaItems> milId = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, id, null, "", false, "");
 
 
 

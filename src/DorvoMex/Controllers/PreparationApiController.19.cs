@@ -23,12 +23,7 @@ using System.Web.UI.WebControls;
 using DorvoMex.Models;
 using QuaviZo.sources;
 using static System.Net.WebRequestMethods;
-using static DorvoMex.Controllers.TVTApiController;
-using static DorvoMex.Controllers.TVTScoutWatch;
-using static DorvoMex.Models.AccountModel;
-using static DorvoMex.Startup;
 using File = System.IO.File;
-using TimeZone = QuaviZo.sources.TimeZone;
 
 namespace DorvoMex.Controllers
 {
@@ -266,7 +261,7 @@ namespace DorvoMex.Controllers
                                         }
 
                                         // charger les éléments de xml dans xml1
-                                        List<Employee> nPlaylist = null;
+                                        List<DorvoMex.Models.Employee> nPlaylist = null;
                                         int curId = 0;
                                         int i1 = 0;
                                         // parcours des IDs

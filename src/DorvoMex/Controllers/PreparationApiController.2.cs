@@ -39,7 +39,7 @@ namespace DorvoMex.Controllers
                     AjouteDebug("error: Facebook not configured on this server");
                     return "error:P1";
                 }
-                TELREVEXScheduler.sources.FacebookParams fp = new TELREVEXScheduler.sources.FacebookParams();
+                QuaviZo.sources.FacebookParams fp = new QuaviZo.sources.FacebookParams();
                 fp = fp.load(c2);
                 if (fp == null)
                 {
@@ -198,7 +198,7 @@ namespace DorvoMex.Controllers
 
         [System.Web.Http.Authorize]
         [System.Web.Http.HttpPost]
-        public string getFaceBookDataFromProd6(TELREVEXScheduler.sources.FacebookElt fe, bool doNotSave=false)
+        public string getFaceBookDataFromProd6(QuaviZo.sources.FacebookElt fe, bool doNotSave=false)
         {
             try
             {
@@ -220,7 +220,7 @@ namespace DorvoMex.Controllers
                 AjouteDebug("getFaceBookDataFromProd6 P1");
                 string c2 = v.MediasDir + "\\misc\\FacebookParams.xml";
                 if (!File.Exists(c2)) return "error: Facebook not configured on this server";
-                TELREVEXScheduler.sources.FacebookParams fp = new TELREVEXScheduler.sources.FacebookParams();
+                QuaviZo.sources.FacebookParams fp = new QuaviZo.sources.FacebookParams();
                 fp = fp.load(c2);
                 if (fp == null || fp.Elts == null)
                 {
@@ -496,7 +496,7 @@ namespace DorvoMex.Controllers
             if (File.Exists(fileName1))
             {
                 AjouteDebug("proxy file exist");
-                TELREVEXScheduler.sources.proxyBraraLin ptt = new TELREVEXScheduler.sources.proxyBraraLin();
+                QuaviZo.sources.proxyBraraLin ptt = new QuaviZo.sources.proxyBraraLin();
                 ptt = ptt.load(fileName1);
                 if (ptt != null)
                 {
@@ -530,7 +530,7 @@ namespace DorvoMex.Controllers
             if (File.Exists(fileName1))
             {
                 AjouteDebug("proxy file exist");
-                TELREVEXScheduler.sources.proxyBraraLin ptt = new TELREVEXScheduler.sources.proxyBraraLin();
+                QuaviZo.sources.proxyBraraLin ptt = new QuaviZo.sources.proxyBraraLin();
                 ptt = ptt.load(fileName1);
                 if (ptt != null)
                 {
@@ -566,7 +566,7 @@ namespace DorvoMex.Controllers
             }
             return null;
         }
-        private string getFacebookFromProd6(myViewBag v, TELREVEXScheduler.sources.FacebookElt fe)
+        private string getFacebookFromProd6(myViewBag v, QuaviZo.sources.FacebookElt fe)
         {
             try
             {
@@ -575,8 +575,8 @@ namespace DorvoMex.Controllers
                 initBraraLinResponseByte(ref objr);
                 //le service
                 objr.v1 = 1;
-                string sb1 = v.myTELREVEXHelper.TELREVEX.SerializeObject(fe);
-                objr.res = v.myTELREVEXHelper.TELREVEX.zipString(sb1);
+                string sb1 = v.myTELREVEXHelper.TVT.SerializeObject(fe);
+                objr.res = v.myTELREVEXHelper.TVT.zipString(sb1);
 
                 string sb = getAnswerFromProd6(v, 121, objr);
                 AjouteDebug("getFacebookFromProd6 après");
@@ -590,7 +590,7 @@ namespace DorvoMex.Controllers
             AjouteDebug("getFacebookFromProd6 fin");
             return "OK";
         }
-        private string getInstagram(myViewBag v, TELREVEXScheduler.sources.FacebookParams fp, TELREVEXScheduler.sources.FacebookElt fe)
+        private string getInstagram(myViewBag v, QuaviZo.sources.FacebookParams fp, QuaviZo.sources.FacebookElt fe)
         {
             string pageId = fe.pageId;
             try
@@ -634,7 +634,7 @@ namespace DorvoMex.Controllers
                     {
                         AjouteDebug("getFacebook catch error3: " + web.Response);
                         reques = new System.IO.StreamReader(web.Response.GetResponseStream()).ReadToEnd();
-                        TELREVEXScheduler.sources.FacebookErrorHead cit1 = Newtonsoft.Json.JsonConvert.DeserializeObject<TELREVEXScheduler.sources.FacebookErrorHead>(reques);
+                        QuaviZo.sources.FacebookErrorHead cit1 = Newtonsoft.Json.JsonConvert.DeserializeObject<QuaviZo.sources.FacebookErrorHead>(reques);
                         if (cit1 != null)
                         {
                             fe.errorCode = cit1.error.code;
@@ -658,7 +658,7 @@ namespace DorvoMex.Controllers
                 XmlNode objEltTVTrss = objXml.CreateElement("TVTRSS");
                 XmlNode objEltItems = objXml.CreateElement("Items");
 
-                TELREVEXScheduler.sources.instagramHead cit = JsonConvert.DeserializeObject<TELREVEXScheduler.sources.instagramHead>(reques);
+                QuaviZo.sources.instagramHead cit = JsonConvert.DeserializeObject<QuaviZo.sources.instagramHead>(reques);
                 if (cit != null && cit.data != null)
                 { 
                     AjouteDebug("instagram1 cit.data.count=" + cit.data.Count());
@@ -674,7 +674,7 @@ namespace DorvoMex.Controllers
                         seLogerFaitMenage(locus + "\\pictures");
                         slp = new seLogerPictures();
                     }
-                    foreach (TELREVEXScheduler.sources.instagramItem c in cit.data)
+                    foreach (QuaviZo.sources.instagramItem c in cit.data)
                     {
                         XmlNode objEltItem = objXml.CreateElement("Item");
                         string pubDate = c.timestamp.ToString("r");

@@ -291,14 +291,14 @@ namespace DorvoMex.Controllers
                 ug.startingLevel = v.myTVTHelper.TVT.tvtEVW.ScheduleLevelsAddSubLevel(v.myTVTHelper.TVT.myCompanyID,
                     headSl.compteur, name, dD.slSource.paramSL, dD.slSource.masterLevel);
                 // Sauve les paramètres
-                TVTDeviceParameters newP = new TVTDeviceParameters();
+                TELREVEXDeviceParameters newP = new TELREVEXDeviceParameters();
                 newP.levelID = ug.startingLevel;
                 newP.setVar9 = 2;
                 // The garage reference is stored in var9, with setVar9 set to 2. The device
                 // parameter file lives at prive\devicesParameters\<levelId>.xml.
                 newP.var9 = g.refe;
                 string filenameDP = "prive\\devicesParameters\\" + ug.startingLevel + ".xml";
-                TVTDevicesParameters parameters = new TVTDevicesParameters();
+                TELREVEXDevicesParameters parameters = new TELREVEXDevicesParameters();
                 parameters.parameters.Add(newP);
                 string source = v.myTVTHelper.TVT.SerializeObject(
                     parameters);

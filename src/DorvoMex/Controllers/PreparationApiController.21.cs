@@ -4,14 +4,13 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Web;
 using System.Web.Http;
-using TELREVEXScheduler.sources;
+using QuaviZo.sources;
 using DorvoMex.Models;
 
 using ICSharpCode.SharpZipLib.Zip;
 
 namespace DorvoMex.Controllers
 {
-    [Route("api/PreparationApi/{action}", Name = "PreparationApi")]
     public partial class PreparationApiController : ApiController
     {
 		/// <summary>
@@ -170,7 +169,7 @@ namespace DorvoMex.Controllers
 		/// params on success. Returns null when access is refused, when the command fails or when
 		/// an exception is thrown.
 		/// </summary>
-		private async Task<TELREVEXAwesomiumParams> ADGetDistributors(myViewBag v, TELREVEXAwesomiumParams telrevexParams)
+		private async Task<TVTAwesomiumParams> ADGetDistributors(myViewBag v, TVTAwesomiumParams telrevexParams)
 		{
 			if (v == null || v.telrevexUser == null)
 			{
@@ -180,7 +179,7 @@ namespace DorvoMex.Controllers
 			{
 				return null;
 			}
-			string nomCloud = v.myTELREVEXHelper.TELREVEX.telrevex.tvto.bufSX[10];
+			string nomCloud = v.myTELREVEXHelper.TVT.tvt.tvto.bufSX[10];
 			nomCloud = nomCloud.ToLower();
 			nomCloud = nomCloud.Replace("http://", "");
 			nomCloud = nomCloud.Replace("https://", "");
@@ -231,7 +230,7 @@ namespace DorvoMex.Controllers
 						distribData dD = ADGetDatasFromExcel(v, nomCloud);
 						if (dD != null)
 						{
-							TELREVEXUser newu = await ADCreateDistributor(v, dD, telrevexParams.command2);
+							TVTUser newu = await ADCreateDistributor(v, dD, telrevexParams.command2);
 							if (newu != null)
 							{
 								// On success, var1 holds the new user's Compteur, and var2 to var4
@@ -247,7 +246,7 @@ namespace DorvoMex.Controllers
 						break;
 
 					case 3: //Read Garages List from distributor
-						TELREVEXUser selDistrib = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserFromIdSQL(telrevexParams.var2);
+						TVTUser selDistrib = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(telrevexParams.var2);
 						if (selDistrib == null)
 						{
 							AjouteDebug("ADGetDistributors selDistrib=null");
@@ -294,7 +293,7 @@ namespace DorvoMex.Controllers
 						{
 							// On success, var2 to var4 are overwritten with the distributor
 							// playlist, media and schedule level ids.
-							TELREVEXUser newu = await ADCreateGarage(v, dD, telrevexParams.var2, telrevexParams.command2, telrevexParams.var4);
+							TVTUser newu = await ADCreateGarage(v, dD, telrevexParams.var2, telrevexParams.command2, telrevexParams.var4);
 							if (newu != null)
 							{
 								telrevexParams.command1 = "OK";
@@ -313,7 +312,7 @@ namespace DorvoMex.Controllers
 						distribData dD5 = ADGetDatasFromExcel(v, nomCloud, false);
 						if (dD5 != null)
 						{
-							TELREVEXUser newu = await ADDeleteGarage(v, dD5, telrevexParams.var2);
+							TVTUser newu = await ADDeleteGarage(v, dD5, telrevexParams.var2);
 							if (newu != null)
 							{
 								telrevexParams.command1 = "OK";
@@ -406,7 +405,7 @@ namespace DorvoMex.Controllers
 					return;
 				}
 
-				TELREVEXLicenceItem rlicence = new TELREVEXLicenceItem();
+				TVTLicenceItem rlicence = new TVTLicenceItem();
 				using (System.Net.WebClient client = new System.Net.WebClient())
 				{
 					System.Collections.Specialized.NameValueCollection formData = new System.Collections.Specialized.NameValueCollection();
@@ -580,18 +579,18 @@ namespace DorvoMex.Controllers
 				if ((dD.distribs.Count > 0)||(!loadExcel))
 				{
 
-					List<ScheduleLevels> d = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, dD.headScheduleLevelId, 0);
+					List<ScheduleLevels> d = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, dD.headScheduleLevelId, 0);
 					// Exactly one head schedule level must be found. Otherwise nothing is
 					// returned.
 					if ((d != null) && (d.Count == 1))
 					{
 						dD.slSource = d[0];
 						dD.slSource.putArgument();
-						dD.mil = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, dD.headMediaId);
-						dD.pll = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, dD.headPlaylistId);
-						dD.sll = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, dD.headScheduleLevelId, 1);
-						dD.userl = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, false, dD.headUserId, 1);
-						dD.refUser = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserFromIdSQL(dD.refUserId);
+						dD.mil = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, dD.headMediaId);
+						dD.pll = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, dD.headPlaylistId);
+						dD.sll = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, dD.headScheduleLevelId, 1);
+						dD.userl = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserListSQL(v.myTELREVEXHelper.TVT.myCompanyID, false, dD.headUserId, 1);
+						dD.refUser = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(dD.refUserId);
 						return dD;
 					}
 					else
@@ -614,7 +613,7 @@ namespace DorvoMex.Controllers
 		/// Runs only for the garages account. It reads distributors and garages from the sheet and
 		/// then imports each distributor with ADImportBaseGaragesSeul.
 		/// </summary>
-		private void ADImportBaseGarages(myViewBag v,TELREVEXAwesomiumParams telrevexParams  )
+		private void ADImportBaseGarages(myViewBag v,TVTAwesomiumParams telrevexParams  )
 		{
 			try
 			{
@@ -678,16 +677,16 @@ namespace DorvoMex.Controllers
 							}
 							if (dD.distribs.Count > 0)
 							{
-								List<ScheduleLevels> d = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, dD.headScheduleLevelId, 0);
+								List<ScheduleLevels> d = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, dD.headScheduleLevelId, 0);
 								if ((d != null) && (d.Count == 1))
 								{
 									dD.slSource = d[0];
 									dD.slSource.putArgument();
-									dD.mil = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, dD.headMediaId);
-									dD.pll = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, dD.headPlaylistId);
-									dD.sll = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, dD.headScheduleLevelId, 1);
-									dD.userl = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, false, dD.headUserId, 1);
-									dD.refUser = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserFromIdSQL(dD.refUserId);
+									dD.mil = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, dD.headMediaId);
+									dD.pll = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, dD.headPlaylistId);
+									dD.sll = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, dD.headScheduleLevelId, 1);
+									dD.userl = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserListSQL(v.myTELREVEXHelper.TVT.myCompanyID, false, dD.headUserId, 1);
+									dD.refUser = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(dD.refUserId);
 									AjouteDebug("ADImportBaseGarages res=" + SerializeObject(dD));
 									for (int i = 0; i < dD.distribs.Count; i++)
 										ADImportBaseGaragesSeul(v, dD, i);
@@ -721,7 +720,7 @@ namespace DorvoMex.Controllers
 		/// command2. The outcome is reported in command1: "OK", "Invalid file name", an exception
 		/// message, or "Unknown error" when the prefix does not match.
 		/// </summary>
-		private async Task<TELREVEXAwesomiumParams> cFOCloud_SauveFichierDansMisc(myViewBag v, TELREVEXAwesomiumParams telrevexParams)
+		private async Task<TVTAwesomiumParams> cFOCloud_SauveFichierDansMisc(myViewBag v, TVTAwesomiumParams telrevexParams)
 		{
 			try
 			{

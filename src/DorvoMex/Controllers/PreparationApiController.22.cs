@@ -7,13 +7,13 @@ using System.Threading.Tasks;
 using System.Web.Http;
 using System.Xml.Serialization;
 using DorvoMex.Models;
-using TELREVEXScheduler.sources;
+using QuaviZo.sources;
 
 namespace DorvoMex.Controllers
 {
     public partial class PreparationApiController : ApiController
     {
-        private async Task<TELREVEXAwesomiumParams> cFOCloud_EnregMapBox(myViewBag v, TELREVEXAwesomiumParams telrevexParams)
+        private async Task<TVTAwesomiumParams> cFOCloud_EnregMapBox(myViewBag v, TVTAwesomiumParams telrevexParams)
         {
             string errorMsg = "";
 
@@ -113,7 +113,7 @@ namespace DorvoMex.Controllers
 
             // errorMsg is only filled on failures, so a clean request sends no mail.
             if (errorMsg != "")
-                await mySendMail(v.myTELREVEXHelper.BraraLinOptionsDir, "mapbox-alerts@mail.example", "MapBoxGro webapi", errorMsg, "", "");
+                await mySendMail(v.myTELREVEXHelper.TVToolsOptionsDir, "mapbox-alerts@mail.example", "MapBoxGro webapi", errorMsg, "", "");
 
             return telrevexParams;
         }
@@ -123,7 +123,7 @@ namespace DorvoMex.Controllers
         /// files with var1 == 4), each stamped with its file's last write time. The text of
         /// adPublish.txt is appended after the list.
         /// </summary>
-        private TELREVEXAwesomiumParams AdPublishLogs(myViewBag v, TELREVEXAwesomiumParams telrevexParams)
+        private TVTAwesomiumParams AdPublishLogs(myViewBag v, TVTAwesomiumParams telrevexParams)
         {
             try
             {
@@ -207,7 +207,7 @@ namespace DorvoMex.Controllers
         /// saves a file. A null request returns null. An unknown var1 or an exception falls through
         /// and returns the params with command1 = "error".
         /// </summary>
-        async private Task<TELREVEXAwesomiumParams> commandFromOtherCloud(myViewBag v, TELREVEXAwesomiumParams telrevexParams)
+        async private Task<TVTAwesomiumParams> commandFromOtherCloud(myViewBag v, TVTAwesomiumParams telrevexParams)
         {
             try
             {
@@ -284,7 +284,7 @@ namespace DorvoMex.Controllers
                         // Once three are counted (isDeleted, dx, media, or the extra count for a
                         // change with no isDeleted), the next thumbnail is used.
                         int nn = 0;
-                        TELREVEXScheduler.sources.TVTXMLXMLChange xc = telrevexXML.XMLChanges[i];
+                        QuaviZo.sources.TVTXMLXMLChange xc = telrevexXML.XMLChanges[i];
                         if (xc.Items != null && xc.Items.Count() > 0)
                         {
                             List<string> itl = xc.Items.ToList();
@@ -637,7 +637,7 @@ namespace DorvoMex.Controllers
                 if (rowPos == 0) refName += "_Left";
                 if (rowPos == 1) refName += "_Right";
 
-                List<MediaItems> jt1 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, playlistLevel, null, "", false, "");
+                List<MediaItems> jt1 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, playlistLevel, null, "", false, "");
                 if (jt1 != null && jt1.Count > 0)
                 {
                     for (int k = 0; k < jt1.Count; k++)
@@ -649,7 +649,7 @@ namespace DorvoMex.Controllers
                             //browse to find the databases
                             int compteur = jt1[k].compteur;
                             //browse
-                            List<MediaItems> jt2 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, compteur, null, "", false, "");
+                            List<MediaItems> jt2 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, compteur, null, "", false, "");
                             if (jt2 != null && jt2.Count > 0)
                             {
                                 for (int k2 = 0; k2 < jt2.Count; k2++)

@@ -7,7 +7,7 @@ using System.Web.Http;
 using System.Web;
 using System.IO;
 using System.Text;
-using TELREVEXScheduler.sources;
+using QuaviZo.sources;
 using DorvoMex.Models;
 using DorvoMex.nvService;
 using DevExpress.Spreadsheet;
@@ -19,8 +19,6 @@ using ImageProcessor;
 using ImageProcessor.Imaging.Formats;
 using System.Windows.Forms;
 using System.Xml;
-using static DorvoMex.Controllers.GoogleAPi;
-using static DorvoMex.Controllers.FoldersController;
 
 namespace DorvoMex.Controllers
 {
@@ -77,19 +75,19 @@ namespace DorvoMex.Controllers
                     return;
                 }
 
-                MediaItems miMasterDb = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, databaseId);
+                MediaItems miMasterDb = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, databaseId);
                 if (miMasterDb == null)
                 {
                     AjouteDebug("createVisioscreenPied cannot find miMasterDB");
                     return;
                 }
-                MediaItems miLevel = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, miMasterDb.level);
+                MediaItems miLevel = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, miMasterDb.level);
                 if (miLevel == null)
                 {
                     AjouteDebug("createVisioscreenPied cannot findimiLevel");
                     return;
                 }
-                List<ScheduleLevels> listScheduleLevels = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, scheduleLevelId, 0, "");
+                List<ScheduleLevels> listScheduleLevels = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, scheduleLevelId, 0, "");
                 if (listScheduleLevels == null || listScheduleLevels.Count == 0)
                 {
                     AjouteDebug("createVisioscreenPied schedule level not found");
@@ -103,7 +101,7 @@ namespace DorvoMex.Controllers
                 Boolean foundSL = false;
                 int scheduleLevelIdHead = 0;
                 ScheduleLevels S3 = null;
-                List<ScheduleLevels> listScheduleLevels2 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, scheduleLevelId, 1, "");
+                List<ScheduleLevels> listScheduleLevels2 = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, scheduleLevelId, 1, "");
                 if (listScheduleLevels2 != null && listScheduleLevels2.Count > 0)
                 {
                     AjouteDebug("createVisioscreenPied S1 count=" + listScheduleLevels2.Count);
@@ -113,7 +111,7 @@ namespace DorvoMex.Controllers
                         if (listScheduleLevels2[i].name.ToLower() == vitrineName.ToLower())
                         {
                             AjouteDebug("createVisioscreenPied trouvé SL:" + vitrineName);
-                            List<ScheduleLevels> listScheduleLevels3 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, listScheduleLevels2[i].compteur, 1, "");
+                            List<ScheduleLevels> listScheduleLevels3 = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, listScheduleLevels2[i].compteur, 1, "");
                             AjouteDebug("createVisioscreenPied trouvé SL count=" + listScheduleLevels3.Count);
                             if (listScheduleLevels3 != null && listScheduleLevels3.Count > 0)
                             {
@@ -151,14 +149,14 @@ namespace DorvoMex.Controllers
                 int mediaLevelIdHead = 0;
                 string rooRname = Path.GetDirectoryName(fullName);
                 string rooRname2 = "";
-                List<MediaItems> lmi = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, miLevel.compteur, null, "", false, "");
+                List<MediaItems> lmi = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, miLevel.compteur, null, "", false, "");
                 if (lmi != null && lmi.Count > 0)
                 {
                     for (int i = 0; i < lmi.Count; i++)
                     {
                         if (lmi[i].dirType == 1 && lmi[i].name.ToLower() == vitrineName.ToLower())
                         {
-                            List<MediaItems> lmi2 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, lmi[i].compteur, null, "", false, "");
+                            List<MediaItems> lmi2 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, lmi[i].compteur, null, "", false, "");
                             if (lmi2 != null && lmi2.Count > 0)
                             {
                                 int j = 0;
@@ -172,7 +170,7 @@ namespace DorvoMex.Controllers
                                         {
                                             if (screenHead.screen[j].playlistId == 0)
                                             {
-                                                List<MediaItems> lmi3 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, lmi2[z].compteur, null, "", false, "");
+                                                List<MediaItems> lmi3 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, lmi2[z].compteur, null, "", false, "");
                                                 if (lmi3 != null && lmi3.Count > 0)
                                                 {
                                                     for (int k = 0; k < lmi3.Count; k++)
@@ -205,7 +203,7 @@ namespace DorvoMex.Controllers
                     AjouteDebug("createVisioscreenPied foundSL == false || foundML==false");
                     if (scheduleLevelIdHead != 0)
                     {
-                        v.myTELREVEXHelper.TELREVEX.telrevexEVW.ScheduleLevelsDelete(scheduleLevelIdHead);
+                        v.myTELREVEXHelper.TVT.tvtEVW.ScheduleLevelsDelete(scheduleLevelIdHead);
                         scheduleLevelIdHead = 0;
                     }
                     if (rootMei != null)
@@ -221,19 +219,19 @@ namespace DorvoMex.Controllers
                         catch
                         {
                         }
-                        v.myTELREVEXHelper.TELREVEX.telrevexEVW.MediaItemsDelete(mediaLevelIdToDelete, 1, v.telrevexUser.Compteur, rootNameToDelete);
+                        v.myTELREVEXHelper.TVT.tvtEVW.MediaItemsDelete(mediaLevelIdToDelete, 1, v.telrevexUser.Compteur, rootNameToDelete);
                         updateLastModifiedDate(v, miLevel.compteur);
-                        v.myTELREVEXHelper.TELREVEX.telrevexEVW.finChangementPourMediaItem(0, 2, v.myTELREVEXHelper.TELREVEX.IDMachine, mediaLevelIdToDelete, 5, v.telrevexUser.email);
+                        v.myTELREVEXHelper.TVT.tvtEVW.finChangementPourMediaItem(0, 2, v.myTELREVEXHelper.TVT.IDMachine, mediaLevelIdToDelete, 5, v.telrevexUser.email);
                         rootMei = null;
                     }
 
-                    scheduleLevelIdHead = v.myTELREVEXHelper.TELREVEX.telrevexEVW.ScheduleLevelsAddSubLevel(v.myTELREVEXHelper.TELREVEX.myCompanyID, scheduleLevelId, vitrineName, slPublish.paramSL, slPublish.masterLevel);
+                    scheduleLevelIdHead = v.myTELREVEXHelper.TVT.tvtEVW.ScheduleLevelsAddSubLevel(v.myTELREVEXHelper.TVT.myCompanyID, scheduleLevelId, vitrineName, slPublish.paramSL, slPublish.masterLevel);
                     if (scheduleLevelIdHead == 0)
                     {
                         AjouteDebug("createVisioscreenPied cannot create level " + vitrineName);
                         return;
                     }
-                    listScheduleLevels = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, scheduleLevelIdHead, 0, "");
+                    listScheduleLevels = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, scheduleLevelIdHead, 0, "");
                     if (listScheduleLevels == null || listScheduleLevels.Count == 0)
                     {
                         AjouteDebug("createVisioscreenPied schedule level not found 1");
@@ -241,7 +239,7 @@ namespace DorvoMex.Controllers
                     }
                     S3 = listScheduleLevels[0];
                     S3.putArgument();
-                    rootMei = v.myTELREVEXHelper.TELREVEX.telrevexEVW.createMediaItems(miMasterDb.level, 5, 1, v.myTELREVEXHelper.TELREVEX.myCompanyID, "", vitrineName, 0, 0, v.telrevexUser.email);
+                    rootMei = v.myTELREVEXHelper.TVT.tvtEVW.createMediaItems(miMasterDb.level, 5, 1, v.myTELREVEXHelper.TVT.myCompanyID, "", vitrineName, 0, 0, v.telrevexUser.email);
                     if (rootMei == null)
                     {
                         AjouteDebug("createVisioscreenPied cannot create media level");
@@ -254,7 +252,7 @@ namespace DorvoMex.Controllers
                     for (int i = 0; i < screenHead.screen.Count(); i++)
                     {
                         string screenName = screenHead.screen[i].name;
-                        MediaItems rootMeiHead = v.myTELREVEXHelper.TELREVEX.telrevexEVW.createMediaItems(mediaLevelIdHead, 5, 1, v.myTELREVEXHelper.TELREVEX.myCompanyID, "", screenName, 0, 0, v.telrevexUser.email);
+                        MediaItems rootMeiHead = v.myTELREVEXHelper.TVT.tvtEVW.createMediaItems(mediaLevelIdHead, 5, 1, v.myTELREVEXHelper.TVT.myCompanyID, "", screenName, 0, 0, v.telrevexUser.email);
                         if (rootMeiHead == null)
                         {
                             AjouteDebug("createVisioscreenPied cannot create media level1");
@@ -266,7 +264,7 @@ namespace DorvoMex.Controllers
                         int mediaLevelIdHead1 = rootMeiHead.compteur;
                         string source = v.MediasDir + "\\misc\\Databases\\" + rooRname2 + "\\masterdb.xml";
                         AjouteDebug("createVisioscreenPied source=" + source);
-                        MediaItems miHead = v.myTELREVEXHelper.TELREVEX.telrevexEVW.createMediaItems(mediaLevelIdHead1, 5, 0, v.myTELREVEXHelper.TELREVEX.myCompanyID, screenName, "masterDb.xml", 0, 0, v.telrevexUser.email);
+                        MediaItems miHead = v.myTELREVEXHelper.TVT.tvtEVW.createMediaItems(mediaLevelIdHead1, 5, 0, v.myTELREVEXHelper.TVT.myCompanyID, screenName, "masterDb.xml", 0, 0, v.telrevexUser.email);
                         if (miHead != null)
                         {
                                 string dest = v.MediasDir + "\\misc\\Databases\\_default\\masterdb.xml";
@@ -305,13 +303,13 @@ namespace DorvoMex.Controllers
                                     creeTousDirectory(source);
                                     r.saveMyXML(source, false, false);
                                     if (r.error != "") AjouteDebug("!!!! createVisioscreenPied  for " + source + " Error=" + r.error);
-                                    int scheduleLevelIdHead1 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.ScheduleLevelsAddSubLevel(v.myTELREVEXHelper.TELREVEX.myCompanyID, S3.compteur, screenHead.screen[i].name, S3.paramSL, S3.masterLevel);
+                                    int scheduleLevelIdHead1 = v.myTELREVEXHelper.TVT.tvtEVW.ScheduleLevelsAddSubLevel(v.myTELREVEXHelper.TVT.myCompanyID, S3.compteur, screenHead.screen[i].name, S3.paramSL, S3.masterLevel);
                                     if (scheduleLevelIdHead1 == 0)
                                     {
                                         AjouteDebug("createVisioscreenPied cannot create SL level");
                                         return;
                                     }
-                                    List<ScheduleLevels> listScheduleLevels1 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, scheduleLevelIdHead1, 0, "");
+                                    List<ScheduleLevels> listScheduleLevels1 = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, scheduleLevelIdHead1, 0, "");
                                     if (listScheduleLevels1 == null || listScheduleLevels1.Count != 1)
                                     {
                                         AjouteDebug("createVisioscreenPied cannot create level1");
@@ -325,7 +323,7 @@ namespace DorvoMex.Controllers
                                     if (isPortrait)
                                     {
                                         TELREVEXDeviceParameters o = null;
-                                        o = new TELREVEXScheduler.sources.TELREVEXDeviceParameters();
+                                        o = new QuaviZo.sources.TELREVEXDeviceParameters();
                                         o.levelID = s10.compteur;
                                         if (isPortrait)
                                         {
@@ -336,7 +334,7 @@ namespace DorvoMex.Controllers
                                         string p10 = "prive\\devicesParameters\\" + s10.compteur + ".xml";
                                         TELREVEXDevicesParameters p1jm = new TELREVEXDevicesParameters();
                                         p1jm.parameters.Add(o);
-                                        string p2 = v.myTELREVEXHelper.TELREVEX.SerializeObject(p1jm);
+                                        string p2 = v.myTELREVEXHelper.TVT.SerializeObject(p1jm);
                                         creeTousDirectory(p10);
                                         v.myTELREVEXHelper.saveFile(p10, 0, p2, 1);
                                     }
@@ -344,10 +342,10 @@ namespace DorvoMex.Controllers
 
 
                                     s10.faitArgument();
-                                    v.myTELREVEXHelper.TELREVEX.telrevexEVW.ScheduleLevelsUpdate(s10, v.telrevexUser.Compteur);
+                                    v.myTELREVEXHelper.TVT.tvtEVW.ScheduleLevelsUpdate(s10, v.telrevexUser.Compteur);
                                     screenHead.screen[i].scheduleLevelId = miHead.Compteur;
                                     AjouteDebug("createVisioscreenPied  A3");
-                                    TELREVEXAwesomiumParams t2 = new TELREVEXAwesomiumParams();
+                                    TVTAwesomiumParams t2 = new TVTAwesomiumParams();
                                     if (isPortrait) t2.var2 = 1;
                                     t2.var1 = miHead.compteur;
                                     creeSchedule2(v, s10, false, 6, 0, t2);

@@ -5,10 +5,9 @@ using System.Collections.Generic;
 using System.Web.Hosting;
 using System.Linq;
 using DorvoMex.Models;
-using TELREVEXScheduler.sources;
+using QuaviZo.sources;
 using Ical.Net;
 using DorvoMex.Classes;
-using WinProps;
 using Ical.Net.Serialization.iCalendar.Serializers;
 
 using Newtonsoft.Json;
@@ -16,14 +15,13 @@ using Newtonsoft.Json;
 
 namespace DorvoMex.Controllers
 {
-    [Route("api/PreparationApi/{action}", Name = "PreparationApi")]
     public partial class PreparationApiController : ApiController
     {
         #region getMedias
 
-        private TelrevexAngMediaItem getMediasFromUserOneId(myViewBag v, int id, int type, int notBase64)
+        private TvtAngMediaItem getMediasFromUserOneId(myViewBag v, int id, int type, int notBase64)
         {
-            List<TelrevexAngMediaItem> mil = null;
+            List<TvtAngMediaItem> mil = null;
             try
             {
                 if (v.telrevexUser != null)
@@ -216,7 +214,7 @@ namespace DorvoMex.Controllers
                     }
                     AjouteDebug("getMediasFromUserOneId id=" + id + " type=" + type + " notBase64=" + notBase64);
 
-                    MediaItems mi1 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, id);
+                    MediaItems mi1 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, id);
                     if (mi1 != null)
                     {
 
@@ -237,7 +235,7 @@ namespace DorvoMex.Controllers
 
                                 break;
                         }
-                        mil = new List<TelrevexAngMediaItem>();
+                        mil = new List<TvtAngMediaItem>();
 
                         if (notBase64 == 2)
                         {
@@ -268,9 +266,9 @@ namespace DorvoMex.Controllers
         }
 
 
-        private List<TelrevexAngMediaItem> getMediasFromUserId1(myViewBag v, int id, int type, int notBase64, int specialParameter=0)
+        private List<TvtAngMediaItem> getMediasFromUserId1(myViewBag v, int id, int type, int notBase64, int specialParameter=0)
         {
-            List<TelrevexAngMediaItem> mil = null;
+            List<TvtAngMediaItem> mil = null;
             try
             {
                 if (v.telrevexUser != null)
@@ -307,7 +305,7 @@ namespace DorvoMex.Controllers
                             startingLevel = v.telrevexUser.startingLevelCommands;
                             if (startingLevel == 0)
                             {
-                                startingLevel =v.myTELREVEXHelper.TELREVEX.telrevexEVW.getRootMediaItemIDSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, 3);
+                                startingLevel =v.myTELREVEXHelper.TVT.tvtEVW.getRootMediaItemIDSQL(v.myTELREVEXHelper.TVT.myCompanyID, 3);
                                 if (startingLevel == 0) return null;
                             }
                             break;
@@ -649,12 +647,12 @@ namespace DorvoMex.Controllers
 
                         if (type == (int)telrevexUpdateCommands.mediaitems_request_groups)
                         {
-                            ScheduleGroups sg = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleGroupsSQL(startingLevel);
+                            ScheduleGroups sg = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleGroupsSQL(startingLevel);
                             if (sg != null)
                             {
                                 AjouteDebug("getMediasFromUserId sg!=null");
 
-                                TelrevexAngMediaItem t = new TelrevexAngMediaItem();
+                                TvtAngMediaItem t = new TvtAngMediaItem();
                                 t.text = sg.name;
                                 t.parent = id;
                                 t.id = -sg.compteur - 2;
@@ -662,7 +660,7 @@ namespace DorvoMex.Controllers
                                 t.dirType = 1;
                                 if (t.dirType == 1)
                                     t.hasItems = true;
-                                if (mil == null) mil = new List<TelrevexAngMediaItem>();
+                                if (mil == null) mil = new List<TvtAngMediaItem>();
                                 if (mil != null)
                                     mil.Add(t);
                             }
@@ -684,13 +682,13 @@ namespace DorvoMex.Controllers
                                 rootname1 = getFullMediaItemName1(v, id, "");
                                 if (rootname1 != "" || type == (int)telrevexUpdateCommands.mediaitems_request_designs)
                                 {
-                                    MediaItems mi1 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, id);
+                                    MediaItems mi1 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, id);
 
                                     if (mi1 != null)
                                     {
                                         idcompare = mi1.compteur;
                                         mi1.level = 0;
-                                        mil = new List<TelrevexAngMediaItem>();
+                                        mil = new List<TvtAngMediaItem>();
                                         addMediaItem(v, mi1, mil, rootname1, type, notBase64, false, specialParameter);
                                     }
                                 }
@@ -707,12 +705,12 @@ namespace DorvoMex.Controllers
                                         int im1 = v.telrevexUser.R.rights[dstart + i];
                                         if (im1 != 0)
                                         {
-                                            MediaItems mi1 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, id);
+                                            MediaItems mi1 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, id);
                                             if (mi1 != null)
                                             {
                                                 idcompare = mi1.compteur;
                                                 mi1.level = 0;
-                                                if (mil == null) mil = new List<TelrevexAngMediaItem>();
+                                                if (mil == null) mil = new List<TvtAngMediaItem>();
 
                                                 addMediaItem(v, mi1, mil, rootname1, type, notBase64, false, specialParameter);
                                             }
@@ -847,7 +845,7 @@ namespace DorvoMex.Controllers
                                                     AjouteDebug("getMediasFromUserId rights are not null!");
                                                     id = v.telrevexUser.R.rights[di + k];
                                                     rootname1 = getFullMediaItemName1(v, id, "");
-                                                    MediaItems mi1 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, id);
+                                                    MediaItems mi1 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, id);
                                                     AjouteDebug("getMediasFromUserId rights found name=" + mi1?.name);
                                                     if (mi1 != null)
                                                     {
@@ -856,7 +854,7 @@ namespace DorvoMex.Controllers
                                                         if (idcompare != 0)
                                                         {
 
-                                                            int rootid = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getRootMediaItemIDSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, startsection);
+                                                            int rootid = v.myTELREVEXHelper.TVT.tvtEVW.getRootMediaItemIDSQL(v.myTELREVEXHelper.TVT.myCompanyID, startsection);
                                                             string li = getMediaItemDirectories1(v, mi1.compteur, "", rootid); // li is all the parent ids of the directory
                                                             AjouteDebug("getMediasFromUserId ATTACHED ids=" + idcompare + " rootID=" + rootid + " li=" + li);
                                                             List<string> idls = li.Split(';').ToList();
@@ -914,7 +912,7 @@ namespace DorvoMex.Controllers
 
                             id = -id;
                             id = id - 2;
-                            mil2 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getWebAccessGroupSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, id);
+                            mil2 = v.myTELREVEXHelper.TVT.tvtEVW.getWebAccessGroupSQL(v.myTELREVEXHelper.TVT.myCompanyID, id);
 
                             if (mil2 != null && mil2.Count > 0)
                             {
@@ -928,7 +926,7 @@ namespace DorvoMex.Controllers
                                         if (b1 == false)
                                         {
 
-                                            TelrevexAngMediaItem t = new TelrevexAngMediaItem();
+                                            TvtAngMediaItem t = new TvtAngMediaItem();
                                             t.text = mil2[i].name;
                                             t.parent = -id - 2;
                                             t.id = -mil2[i].compteur - 2;
@@ -936,7 +934,7 @@ namespace DorvoMex.Controllers
                                             t.dirType = mil2[i].dirType;
                                             if (t.dirType == 1)
                                                 t.hasItems = true;
-                                            if (mil == null) mil = new List<TelrevexAngMediaItem>();
+                                            if (mil == null) mil = new List<TvtAngMediaItem>();
                                             if (mil != null)
                                                 mil.Add(t);
 
@@ -946,7 +944,7 @@ namespace DorvoMex.Controllers
                                     else
                                     {
                                         // alors nous regardons les items inside pour plus de détails
-                                        List<SEItem> seil = v.myTELREVEXHelper.TELREVEX.telrevexEVW.readAllSEItemOfScheduleGroupSQL(mil2[i].compteur);
+                                        List<SEItem> seil = v.myTELREVEXHelper.TVT.tvtEVW.readAllSEItemOfScheduleGroupSQL(mil2[i].compteur);
                                         if (seil != null && seil.Count > 0)
                                         {
                                             for (int j = 0; j < seil.Count; j++)
@@ -971,13 +969,13 @@ namespace DorvoMex.Controllers
 
 
                                                 }
-                                                MediaItems mi3 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, seil[j].MediaItemID);
+                                                MediaItems mi3 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, seil[j].MediaItemID);
 
                                                 if (mi3 != null)
                                                 {
                                                     string rootname1 = getFullMediaItemName1(v, mi3.level, "");
                                                     AjouteDebug("getMediasFromUserId1 mi!=null root=" + rootname1);
-                                                    if (mil == null) mil = new List<TelrevexAngMediaItem>();
+                                                    if (mil == null) mil = new List<TvtAngMediaItem>();
 
                                                     mi3.level = -id-2;
                                                     addMediaItem(v, mi3, mil, rootname1, typem, notBase64, true, specialParameter);
@@ -995,7 +993,7 @@ namespace DorvoMex.Controllers
                         else
                         {
 
-                            MediaItems mi2 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, id);
+                            MediaItems mi2 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, id);
                             if (mi2 != null)
                             {
                                 mi2.putArgument();
@@ -1022,7 +1020,7 @@ namespace DorvoMex.Controllers
                                         break;
                                 }
 
-                                mil2 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, id, null,"",false);
+                                mil2 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, id, null,"",false);
                                 // démarage Attached items
                                 if (mi2.excelS1 != "")
                                 {
@@ -1038,7 +1036,7 @@ namespace DorvoMex.Controllers
                                                 int j = int.Parse(strl1[i]);
                                                 string rootname2 = getFullMediaItemName1(v, j, "");
 
-                                               mil2 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, j, mil2, rootname2,true);
+                                               mil2 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, j, mil2, rootname2,true);
 
                                                 
 
@@ -1057,7 +1055,7 @@ namespace DorvoMex.Controllers
 
                                 if (mil2 != null && mil2.Count > 0)
                                 {
-                                    if (mil == null) mil = new List<TelrevexAngMediaItem>();
+                                    if (mil == null) mil = new List<TvtAngMediaItem>();
 
                                     for (int i = 0; i < mil2.Count; i++)
                                     {
@@ -1100,7 +1098,7 @@ namespace DorvoMex.Controllers
                                 {
                                     if (mi2.dirType == 0)
                                     {
-                                        if (mil == null) mil = new List<TelrevexAngMediaItem>();
+                                        if (mil == null) mil = new List<TvtAngMediaItem>();
 
                                         if (notBase64 == 2)
                                         {
@@ -1146,7 +1144,7 @@ namespace DorvoMex.Controllers
             }
             if (mil == null)
             {
-                mil = new List<TelrevexAngMediaItem>();
+                mil = new List<TvtAngMediaItem>();
             }
 
             return mil;

@@ -9,7 +9,7 @@ namespace DorvoMex.Controllers
     using System.Threading.Tasks;
     using System.Web.Http;
     using DevExpress.Spreadsheet;
-    using TELREVEXScheduler.sources;
+    using QuaviZo.sources;
     using DorvoMex.Models;
 
     public partial class PreparationApiController : ApiController
@@ -171,7 +171,7 @@ namespace DorvoMex.Controllers
         {
             try
             {
-                string bufSX10 = v.myTELREVEXHelper.TELREVEX.telrevex.tvto.bufSX[10];
+                string bufSX10 = v.myTELREVEXHelper.TVT.tvt.tvto.bufSX[10];
                 bufSX10 = bufSX10.ToLower();
                 bufSX10 = bufSX10.Replace("http://", "");
                 bufSX10 = bufSX10.Replace("https://", "");
@@ -186,10 +186,10 @@ namespace DorvoMex.Controllers
                     AjouteDebug("verifieADUser cannot get dD");
                     return;
                 }
-                List<TELREVEXUser> ls = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, false, 0, 0, "");
+                List<TVTUser> ls = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserListSQL(v.myTELREVEXHelper.TVT.myCompanyID, false, 0, 0, "");
                 if(ls != null && ls.Count > 0)
                 {
-                    TELREVEXUser headUser = null;
+                    TVTUser headUser = null;
                     for(int i1=0;i1<ls.Count;i1++)
                     {
                         if(ls[i1].Compteur == 2572)
@@ -204,7 +204,7 @@ namespace DorvoMex.Controllers
                         AjouteDebug("verifieADUser cannot find headUser");
                         return;
                     }
-                    List<TELREVEXUser> childLs = getAllChildUsers(headUser, null,ls);
+                    List<TVTUser> childLs = getAllChildUsers(headUser, null,ls);
                     if(childLs != null && childLs.Count>0)
                     {
                         AjouteDebug("verifieADUser count=" + childLs.Count);
@@ -259,7 +259,7 @@ namespace DorvoMex.Controllers
                                 childLs[i1].putArgument();
                                 childLs[i1].lastModified = System.DateTime.Now;
                                 childLs[i1].faitArgument();
-                                v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXUserUpdate(childLs[i1]);
+                                v.myTELREVEXHelper.TVT.tvtEVW.TELREVEXUserUpdate(childLs[i1]);
                             }
                         }
                     }
@@ -272,7 +272,7 @@ namespace DorvoMex.Controllers
                 AjouteDebug("verifieADUser Exception error:" + e.Message.ToString());
             }
         }
-        TELREVEXAwesomiumParams handleCustomFonts(myViewBag v, TELREVEXAwesomiumParams telrevexParams)
+        TVTAwesomiumParams handleCustomFonts(myViewBag v, TVTAwesomiumParams telrevexParams)
         {
             try
             {
@@ -318,7 +318,7 @@ namespace DorvoMex.Controllers
                         if (v.telrevexUser.R.rights[41] != 0)
                         {
                             destPath = v.MediasDir + "\\misc\\webaccessFontFiles\\customs\\" + userid;
-                            v.myTELREVEXHelper.TELREVEX.deleteDirectory(destPath, false);
+                            v.myTELREVEXHelper.TVT.deleteDirectory(destPath, false);
                             telrevexParams.command1 = "OK";
                         }
                         else
@@ -338,7 +338,7 @@ namespace DorvoMex.Controllers
             }
             return telrevexParams;
         }
-        TELREVEXAwesomiumParams getAllMediasFromLevel(myViewBag v, TELREVEXAwesomiumParams telrevexParams)
+        TVTAwesomiumParams getAllMediasFromLevel(myViewBag v, TVTAwesomiumParams telrevexParams)
         {
             try
             {
@@ -352,7 +352,7 @@ namespace DorvoMex.Controllers
                     telrevexParams.command1 = "Error: UnAuthorized";
                     return telrevexParams;
                 }
-                MediaItems mi = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, compteur);
+                MediaItems mi = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, compteur);
                 
                 if(mi.dirType != 1 && mi.type != 1)
                 {
@@ -486,7 +486,7 @@ namespace DorvoMex.Controllers
             }
             return telrevexParams;
         }
-        string verifieRedmineUser(myViewBag v, TELREVEXAwesomiumParams telrevexParams)
+        string verifieRedmineUser(myViewBag v, TVTAwesomiumParams telrevexParams)
         {
             try
             {
@@ -502,7 +502,7 @@ namespace DorvoMex.Controllers
                 {
                     if (v.logasEmail != "")
                     {
-                        TELREVEXUser ttU = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserSQL(v.logasEmail,0,0);
+                        TVTUser ttU = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserSQL(v.logasEmail,0,0);
                         if (ttU != null)
                         {
                             ttU.putArgument();
@@ -566,7 +566,7 @@ namespace DorvoMex.Controllers
                         v.telrevexUser.lastModified = System.DateTime.Now;
                         v.telrevexUser.redmineUser = telrevexParams.command1;
                         v.telrevexUser.faitArgument();
-                        v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXUserUpdate(v.telrevexUser);
+                        v.myTELREVEXHelper.TVT.tvtEVW.TELREVEXUserUpdate(v.telrevexUser);
                     }
                     return "OK: "+v.telrevexUser.redmineUser;
                 }
@@ -580,7 +580,7 @@ namespace DorvoMex.Controllers
                 return "Error: exception";
             }
         }
-        async Task<string> creeRedmineUser(myViewBag v, TELREVEXAwesomiumParams telrevexParams)
+        async Task<string> creeRedmineUser(myViewBag v, TVTAwesomiumParams telrevexParams)
         {
             try
             {
@@ -613,7 +613,7 @@ namespace DorvoMex.Controllers
                         AjouteDebug("verifieRedmineUser associateUser="+ret);
                         string body = "";
                         string cloudName = "BraraLin";
-                        if (TELREVEXScheduler.Helper.helper.TELREVEXSchedulerName != "") cloudName = TELREVEXScheduler.Helper.helper.TELREVEXSchedulerName;
+                        if (QuaviZo.Helper.helper.TVTSchedulerName != "") cloudName = QuaviZo.Helper.helper.TVTSchedulerName;
                         string subject = "Création d'un compte pour le système de ticket de BraraLin";
                         body = "Bonjour,<br/><br/>Merci de trouver ci-dessous les informations de connexion:<br/>";
                         body = body + "Compte: " + myUser.login + "<br/>";
@@ -622,7 +622,7 @@ namespace DorvoMex.Controllers
                         body += "adresse de connexion: https://support.example/login <br/>";
                         body += "<br/>";
                         body += "Pour des informations complémentaires, merci de consulter https://support.example/my/account";
-                        await mySendMail(v.myTELREVEXHelper.BraraLinOptionsDir, myUser.login/* email address*/, subject, body, "", "");
+                        await mySendMail(v.myTELREVEXHelper.TVToolsOptionsDir, myUser.login/* email address*/, subject, body, "", "");
                     }
                     else
                     {
@@ -640,7 +640,7 @@ namespace DorvoMex.Controllers
                         v.telrevexUser.lastModified = System.DateTime.Now;
                         v.telrevexUser.redmineUser = telrevexParams.command1;
                         v.telrevexUser.faitArgument();
-                        v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXUserUpdate(v.telrevexUser);
+                        v.myTELREVEXHelper.TVT.tvtEVW.TELREVEXUserUpdate(v.telrevexUser);
                     }
                     return "OK: " + v.telrevexUser.redmineUser;
                 }
@@ -653,7 +653,7 @@ namespace DorvoMex.Controllers
                 return "Error: exception";
             }
         }
-        string redmineReport(myViewBag v, TELREVEXAwesomiumParams telrevexParams)
+        string redmineReport(myViewBag v, TVTAwesomiumParams telrevexParams)
         {
             try
             {
@@ -708,7 +708,7 @@ namespace DorvoMex.Controllers
                     {
                         if (v.logasEmail != "")
                         {
-                            TELREVEXUser ttU = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserSQL(v.logasEmail,0,0);
+                            TVTUser ttU = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserSQL(v.logasEmail,0,0);
                             if (ttU != null)
                             {
                                 ttU.putArgument();
@@ -751,7 +751,7 @@ namespace DorvoMex.Controllers
                     catch { };
                 }
 
-                bufSX10 = v.myTELREVEXHelper.TELREVEX.telrevex.tvto.bufSX[10];
+                bufSX10 = v.myTELREVEXHelper.TVT.tvt.tvto.bufSX[10];
                 bufSX10 = bufSX10.ToLower();
                 bufSX10 = bufSX10.Replace("http://", "");
                 bufSX10 = bufSX10.Replace("https://", "");

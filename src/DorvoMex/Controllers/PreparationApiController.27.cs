@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.Http;
 using Newtonsoft.Json;
-using TELREVEXScheduler.sources;
+using QuaviZo.sources;
 using DorvoMex.Models;
 
 namespace DorvoMex.Controllers
@@ -70,7 +70,7 @@ namespace DorvoMex.Controllers
                 {
                     numberByRow = int.Parse(argument);
                 }
-                MediaItems miMasterDB = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, databaseID);
+                MediaItems miMasterDB = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, databaseID);
                 if (miMasterDB == null)
                 {
                     AjouteDebug("handleCommandSpecialType16 miMasterDB == null");
@@ -78,7 +78,7 @@ namespace DorvoMex.Controllers
                 }
                 // The database media item's level gives the item whose name prefixes the
                 // "_Diffusion" schedule level searched for below.
-                MediaItems miLevel = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, miMasterDB.level);
+                MediaItems miLevel = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, miMasterDB.level);
                 if (miLevel == null)
                 {
                     AjouteDebug("handleCommandSpecialType16 miLevel == null");
@@ -106,7 +106,7 @@ namespace DorvoMex.Controllers
                 {
                     return "Error: error7";
                 }
-                List<ScheduleLevels> mysl = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, scheduleLevelID, 0, "");
+                List<ScheduleLevels> mysl = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, scheduleLevelID, 0, "");
                 if (mysl == null || mysl.Count == 0)
                 {
                     AjouteDebug("handleCommandSpecialType16 schedule level not found");
@@ -122,7 +122,7 @@ namespace DorvoMex.Controllers
                 // The last argument is 1 here, where the parent lookup above used 0. Only the
                 // schedule level whose name equals "<level name>_Diffusion" is used, compared
                 // without case.
-                var mysll = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, scheduleLevelID, 1, "");
+                var mysll = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, scheduleLevelID, 1, "");
                 if (mysll != null && mysll.Count > 0)
                 {
                     for (int i2 = 0; i2 < mysll.Count; i2++)
@@ -132,7 +132,7 @@ namespace DorvoMex.Controllers
                             AjouteDebug("handleCommandSpecialType16 trouvé SL:" + slName);
                             // These are the row levels under the Diffusion level. Their order
                             // defines the device slot order used later through mysll1[i2].
-                            mysll1 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, mysll[i2].compteur, 1, "");
+                            mysll1 = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, mysll[i2].compteur, 1, "");
                             if (mysll1 != null && mysll1.Count > 0)
                             {
                                 // Only layouts with two screens per row are validated. For any
@@ -420,13 +420,13 @@ namespace DorvoMex.Controllers
                     {
                         numberByRow = int.Parse(argument);
                     }
-                    MediaItems miMasterDB = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, databaseID);
+                    MediaItems miMasterDB = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, databaseID);
                     if (miMasterDB == null)
                     {
                         AjouteDebug("handleModifSpecialType16 miMasterDB == null");
                         return false;
                     }
-                    MediaItems miLevel = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, miMasterDB.level);
+                    MediaItems miLevel = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, miMasterDB.level);
                     if (miLevel == null)
                     {
                         AjouteDebug("handleModifSpecialType16 miLevel == null");
@@ -451,7 +451,7 @@ namespace DorvoMex.Controllers
                     {
                         return false;
                     }
-                    List<ScheduleLevels> mysl = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, scheduleLevelID, 0, "");
+                    List<ScheduleLevels> mysl = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, scheduleLevelID, 0, "");
                     if (mysl == null || mysl.Count == 0)
                     {
                         AjouteDebug("handleModifSpecialType16 schedule level not found");
@@ -464,7 +464,7 @@ namespace DorvoMex.Controllers
                     int slID = 0;
                     ScheduleLevels mysl2 = null;
                     List<ScheduleLevels> mysll1 = null;
-                    var mysll = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, scheduleLevelID, 1, "");
+                    var mysll = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, scheduleLevelID, 1, "");
                     if (mysll != null && mysll.Count > 0)
                     {
                         for (int i = 0; i < mysll.Count; i++)
@@ -472,7 +472,7 @@ namespace DorvoMex.Controllers
                             if (mysll[i].name.ToLower() == slName.ToLower())
                             {
                                 AjouteDebug("createZenbetecVitrine trouvé SL:" + slName);
-                                mysll1 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, mysll[i].compteur, 1, "");
+                                mysll1 = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, mysll[i].compteur, 1, "");
                                 if (mysll1 != null && mysll1.Count > 0)
                                 {
                                     if (numberByRow == 2)

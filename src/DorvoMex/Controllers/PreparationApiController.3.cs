@@ -809,7 +809,7 @@ namespace DorvoMex.Controllers
 
                 if (v.tvtUser.email != "superuser@support.example")
                 {
-                    List<QuaviZo.sources.BraraLinResponseComputersEVW> evwcl = getPlayerPCList2("", level);
+                    List<QuaviZo.sources.TVToolsResponseComputersEVW> evwcl = getPlayerPCList2("", level);
 
                     if (evwcl != null && evwcl.Count > 0)
                     {

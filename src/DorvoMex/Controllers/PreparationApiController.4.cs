@@ -3,11 +3,8 @@ using System.Net.Http;
 using System.Web.Http;
 using System.Web.Http.Description;
 using DorvoMex.Models;
-using DorvoMex.Models.myJson;
 
 using QuaviZo.sources;
-using TVTScheduler.services;
-using TVTScheduler.wrappers;
 using Google.Authenticator;
 
 namespace DorvoMex.Controllers

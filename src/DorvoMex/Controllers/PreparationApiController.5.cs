@@ -19,7 +19,6 @@ using Newtonsoft.Json.Linq;
 using System.Linq.Expressions;
 using System.Web.Services;
 using System.Web.UI;
-using WinProps;
 using System.Web.Http;
 using Microsoft.Owin.Security.OAuth;
 using ImageProcessor;

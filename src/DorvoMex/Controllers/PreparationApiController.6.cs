@@ -6,7 +6,7 @@ using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using System.Web.Http;
-using TELREVEXScheduler.sources;
+using QuaviZo.sources;
 using DorvoMex.Models;
 
 namespace DorvoMex.Controllers
@@ -18,7 +18,7 @@ namespace DorvoMex.Controllers
         /// needed. Returns the client item, or null on any failure, refused access or missing user.
         /// Either ChunkCopy, a file path that is moved away, or postedFile supplies the content.
         /// </summary>
-        private async Task<TelrevexAngMediaItem> createMediaItemAndBuildThumbnail(myViewBag v, System.Web.HttpPostedFile postedFile, int dirID, string file, string ChunkCopy, int databaseID, string canvaId, bool mustTranscode)
+        private async Task<TvtAngMediaItem> createMediaItemAndBuildThumbnail(myViewBag v, System.Web.HttpPostedFile postedFile, int dirID, string file, string ChunkCopy, int databaseID, string canvaId, bool mustTranscode)
         {
             string res = "";
 
@@ -44,7 +44,7 @@ namespace DorvoMex.Controllers
                         }
                     }
 
-                    List<TelrevexAngMediaItem> tl = new List<TelrevexAngMediaItem>();
+                    List<TvtAngMediaItem> tl = new List<TvtAngMediaItem>();
                     string root = getFullMediaItemName1(v, dirID, "");
                     AjouteDebug("createMediaItemAndBuildThumbnail root=" + root);
                     // The directory access check runs before any row is created, so a refused user
@@ -58,7 +58,7 @@ namespace DorvoMex.Controllers
                     // name is used and the incoming file name is ignored.
                     if (databaseID != 0)
                     {
-                        mi = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, databaseID);
+                        mi = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, databaseID);
                         if (mi == null)
                         {
                             AjouteDebug("createMediaItemAndBuildThumbnail cannot get mi from DatabaseID=" + databaseID);
@@ -95,7 +95,7 @@ namespace DorvoMex.Controllers
                             // name. For example compteur 1234 turns "My clip.MOV" into
                             // "ID1234.MOV" and "a_psd.png" into "ID1234_psd.png". The extension
                             // keeps its case, and the original name stays in realName and title.
-                            mi = v.myTELREVEXHelper.TELREVEX.telrevexEVW.createMediaItems(dirID, 1, 0, v.myTELREVEXHelper.TELREVEX.myCompanyID,
+                            mi = v.myTELREVEXHelper.TVT.tvtEVW.createMediaItems(dirID, 1, 0, v.myTELREVEXHelper.TVT.myCompanyID,
                                 "Nouveau Media", "", 0, 0, v.telrevexUser.email);
                             if (mi == null)
                             {
@@ -135,7 +135,7 @@ namespace DorvoMex.Controllers
                             // An item with the same name in the same directory is returned as is.
                             // The upload is then neither saved nor moved, and nothing is
                             // transcoded.
-                            mi = v.myTELREVEXHelper.TELREVEX.telrevexEVW.findIfMediasIsAllreadyHereSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, dirID, file, 1);
+                            mi = v.myTELREVEXHelper.TVT.tvtEVW.findIfMediasIsAllreadyHereSQL(v.myTELREVEXHelper.TVT.myCompanyID, dirID, file, 1);
                             if (mi != null)
                             {
                                 AjouteDebug("createMediaItemAndBuildThumbnail MediaItems allready here!");
@@ -144,7 +144,7 @@ namespace DorvoMex.Controllers
                                 return tl[0];
                             }
 
-                            mi = v.myTELREVEXHelper.TELREVEX.telrevexEVW.createMediaItems(dirID, 1, 0, v.myTELREVEXHelper.TELREVEX.myCompanyID,
+                            mi = v.myTELREVEXHelper.TVT.tvtEVW.createMediaItems(dirID, 1, 0, v.myTELREVEXHelper.TVT.myCompanyID,
                                 "", file, 0, 0, v.telrevexUser.email);
                             if (mi == null)
                             {
@@ -171,8 +171,8 @@ namespace DorvoMex.Controllers
                         mi.author = v.telrevexUser.email;
                         mi.faitArgument();
                         AjouteDebug("createMediaItemAndBuildThumbnail mi.title=" + mi.title);
-                        v.myTELREVEXHelper.TELREVEX.telrevexEVW.updateModifsMediaItemsSQL(mi, v.telrevexUser.Compteur, 1);
-                        MediaItems mi1 = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, mi.compteur);
+                        v.myTELREVEXHelper.TVT.tvtEVW.updateModifsMediaItemsSQL(mi, v.telrevexUser.Compteur, 1);
+                        MediaItems mi1 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, mi.compteur);
                         if(mi1 != null)
                         {
                             AjouteDebug("createMediaItemAndBuildThumbnail mi1.title=" + mi1.title);
@@ -224,7 +224,7 @@ namespace DorvoMex.Controllers
                             }
                             creeTousDirectory(finalpsd);
                             File.Move(ChunkCopy, finalpsd);
-                            TELREVEXScheduler.sources.configuration myConfiguration = System.Web.HttpContext.Current.Application["Configuration"] as TELREVEXScheduler.sources.configuration;
+                            QuaviZo.sources.configuration myConfiguration = System.Web.HttpContext.Current.Application["Configuration"] as QuaviZo.sources.configuration;
                             string localDir = myConfiguration.applicationDir;
                             string defaultFile = localDir + "\\psd_en_cours.png";
                             try
@@ -259,7 +259,7 @@ namespace DorvoMex.Controllers
                             }
                             creeTousDirectory(finalpsd);
                             postedFile.SaveAs(finalpsd);
-                            TELREVEXScheduler.sources.configuration myConfiguration = System.Web.HttpContext.Current.Application["Configuration"] as TELREVEXScheduler.sources.configuration;
+                            QuaviZo.sources.configuration myConfiguration = System.Web.HttpContext.Current.Application["Configuration"] as QuaviZo.sources.configuration;
                             string localDir = myConfiguration.applicationDir;
                             string defaultFile = localDir + "\\psd_en_cours.png";
                             try
@@ -307,7 +307,7 @@ namespace DorvoMex.Controllers
                                         mi.name = mi.name.Replace(".mov", ".mp4");
                                         String finalName = res.Replace(".mov", ".mp4");
                                         System.IO.File.Move(res, finalName);
-                                        v.myTELREVEXHelper.TELREVEX.telrevexEVW.updateModifsMediaItemsSQL(mi, v.telrevexUser.Compteur, 1);
+                                        v.myTELREVEXHelper.TVT.tvtEVW.updateModifsMediaItemsSQL(mi, v.telrevexUser.Compteur, 1);
                                         res = finalName;
                                         AjouteDebug("!!!!! mov detected res=" + res);
                                     }
@@ -375,7 +375,7 @@ namespace DorvoMex.Controllers
                             AjouteDebug("createMediaItemAndBuildThumbnail file moved");
                         }
                         int typeJob = 0;
-                        TELREVEXAwesomiumParams gpFOC = null;
+                        TVTAwesomiumParams gpFOC = null;
                         if (!psdMode)
                         { 
                             // typeJob is 2 when the other cloud accepted the job and 0 when it is
@@ -388,12 +388,12 @@ namespace DorvoMex.Controllers
                         }
                         
                         mi.encoded = 2;
-                        v.myTELREVEXHelper.TELREVEX.telrevexEVW.updateMediaItemsEncodedSQL(mi.compteur, mi.encoded);
-                        v.myTELREVEXHelper.TELREVEX.telrevexEVW.createNewJob(mi.compteur, res, 4, "", 0, typeJob);
+                        v.myTELREVEXHelper.TVT.tvtEVW.updateMediaItemsEncodedSQL(mi.compteur, mi.encoded);
+                        v.myTELREVEXHelper.TVT.tvtEVW.createNewJob(mi.compteur, res, 4, "", 0, typeJob);
                     }
                     updateLastModifiedDateForDirectory(v, dirID, DateTime.Now, true);
                     AjouteDebug("createMediaItemAndBuildThumbnail mei created id=" + mi.compteur);
-                    v.myTELREVEXHelper.TELREVEX.telrevexEVW.finChangementPourMediaItem(0, 2, v.myTELREVEXHelper.TELREVEX.IDMachine, mi.compteur, 4, v.telrevexUser.email); 
+                    v.myTELREVEXHelper.TVT.tvtEVW.finChangementPourMediaItem(0, 2, v.myTELREVEXHelper.TVT.IDMachine, mi.compteur, 4, v.telrevexUser.email); 
 
                     if (mi.excelExport != 0)
                     {
@@ -402,7 +402,7 @@ namespace DorvoMex.Controllers
                     }
 
                     // The list is rebuilt so the returned item reflects the row after its updates.
-                    tl = new List<TelrevexAngMediaItem>();
+                    tl = new List<TvtAngMediaItem>();
                     AjouteDebug("createMediaItemAndBuildThumbnail root=" + root);
                     addMediaItem(v, mi, tl, root, 0, 0, false, 0);
               
@@ -430,7 +430,7 @@ namespace DorvoMex.Controllers
         /// bearer token. Returns the parameters sent back, or null when no credential is obtained
         /// or any step throws.
         /// </summary>
-        private TELREVEXAwesomiumParams envoieCommandeSurAutreCloud(myViewBag v, string cloud, TELREVEXAwesomiumParams telrevexParams)
+        private TVTAwesomiumParams envoieCommandeSurAutreCloud(myViewBag v, string cloud, TVTAwesomiumParams telrevexParams)
         {
             string reason = "";
             try
@@ -474,7 +474,7 @@ namespace DorvoMex.Controllers
 
                     readStream.Close();
 
-                    telrevexParams = Newtonsoft.Json.JsonConvert.DeserializeObject<TELREVEXAwesomiumParams>(result);
+                    telrevexParams = Newtonsoft.Json.JsonConvert.DeserializeObject<TVTAwesomiumParams>(result);
 
                     return telrevexParams;
                 }
@@ -494,7 +494,7 @@ namespace DorvoMex.Controllers
         /// cloud and goes to command7. For example "A,B" sends to cloud "B". Fewer than two fields
         /// throw and return null.
         /// </summary>
-        private async Task<TELREVEXAwesomiumParams> regardeSiDoitEncoderSurAutreCloud(myViewBag v, MediaItems mi, string localName, string final)
+        private async Task<TVTAwesomiumParams> regardeSiDoitEncoderSurAutreCloud(myViewBag v, MediaItems mi, string localName, string final)
         {
 
             try
@@ -521,7 +521,7 @@ namespace DorvoMex.Controllers
                         sw.Dispose();
                         AjouteDebug("regardeSiDoitEncoderSurAutreCloud content=" + temp);
                         List<string> templ = (temp.Split(new char[] { ',' })).ToList() ;
-                        TELREVEXAwesomiumParams telrevexParams = new TELREVEXAwesomiumParams();
+                        TVTAwesomiumParams telrevexParams = new TVTAwesomiumParams();
                         telrevexParams.com = 91;
 
                         // The path sent is relative to the media's directory and points at the
@@ -535,7 +535,7 @@ namespace DorvoMex.Controllers
                         // The size in bytes of the original file.
                         telrevexParams.command5 = fi.Length.ToString();
                         telrevexParams.command7 = templ[1];
-                        TELREVEXAwesomiumParams res = envoieCommandeSurAutreCloud(v, templ[1], telrevexParams);
+                        TVTAwesomiumParams res = envoieCommandeSurAutreCloud(v, templ[1], telrevexParams);
                         if (res != null)
                         {
                             AjouteDebug("regardeSiDoitEncoderSurAutreCloud success pour telrevexParams!!! "+telrevexParams.command1);
@@ -545,7 +545,7 @@ namespace DorvoMex.Controllers
 
                             // A mail is sent on both success and failure, and it is awaited, so
                             // the upload request waits for it.
-                            await mySendMail(v.myTELREVEXHelper.BraraLinOptionsDir, "transcode-alerts@mailer.example", subject, body, "", "");
+                            await mySendMail(v.myTELREVEXHelper.TVToolsOptionsDir, "transcode-alerts@mailer.example", subject, body, "", "");
                             return res;
                         }
                         else
@@ -555,7 +555,7 @@ namespace DorvoMex.Controllers
 
                             string body = telrevexParams.command4 + "<br/>";
 
-                            await mySendMail(v.myTELREVEXHelper.BraraLinOptionsDir, "transcode-alerts@mailer.example", subject, body, "", "");
+                            await mySendMail(v.myTELREVEXHelper.TVToolsOptionsDir, "transcode-alerts@mailer.example", subject, body, "", "");
                         }
                     }
                     else
@@ -592,7 +592,7 @@ namespace DorvoMex.Controllers
         {
             try
             {
-                List<TELREVEXMediasDatabase> tl = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXMediasDatabasesSQL(mediaId, 0, 1);
+                List<TVTMediasDatabase> tl = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXMediasDatabasesSQL(mediaId, 0, 1);
                 if(tl != null && tl.Count >0)
                 {
                     AjouteDebug("cherchePlaylistsUtiliseesParMediaEtAvertiDiffuseurs must update playlists");
@@ -696,7 +696,7 @@ namespace DorvoMex.Controllers
                     string root = getFullMediaItemName1(v, dirId, "");
                     AjouteDebug("getFacebookDirectoryId root=" + root);
 
-                    MediaItems mi = v.myTELREVEXHelper.TELREVEX.telrevexEVW.findIfMediasIsAllreadyHereSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, dirId, "_social", 1);
+                    MediaItems mi = v.myTELREVEXHelper.TVT.tvtEVW.findIfMediasIsAllreadyHereSQL(v.myTELREVEXHelper.TVT.myCompanyID, dirId, "_social", 1);
                     if (mi != null)
                     {
                         AjouteDebug("getFacebookDirectoryId find id=" + mi.compteur);
@@ -736,12 +736,12 @@ namespace DorvoMex.Controllers
                 while (adminNum != 0 && max < 20)
                 {
                     max++;
-                    TELREVEXUser admin = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserFromIdSQL(adminNum);
+                    TVTUser admin = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(adminNum);
                     if (admin != null)
                     {
                         admin.putArgument();
                         admin.R.chargeRights(admin.rightString);
-                        if (admin.bookingConfigurationNum != 0 && admin.R.rights[(int)TELREVEXUser.constRightIds.OWN_ROOM] != 0)
+                        if (admin.bookingConfigurationNum != 0 && admin.R.rights[(int)TVTUser.constRightIds.OWN_ROOM] != 0)
                         {
                             // The number is copied onto the in-memory user only; nothing here
                             // saves it.
@@ -759,7 +759,7 @@ namespace DorvoMex.Controllers
             }
             if (v.telrevexUser.bookingConfigurationNum != 0)
             {
-                List<TELREVEXBookingElt> res = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXRoomBookingElts(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser.bookingConfigurationNum);
+                List<TVTBookingElt> res = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXRoomBookingElts(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser.bookingConfigurationNum);
                 if (res == null || res.Count == 0)
                 {
                     AjouteDebug("setUserTELREVEXBookingElt res=null! for " + v.telrevexUser.bookingConfigurationNum + " for user " + v.telrevexUser.Name);
@@ -769,7 +769,7 @@ namespace DorvoMex.Controllers
                     // Only the first element is used; its buildings are loaded with it.
                     v.telrevexBookingElt = res[0];
                     v.telrevexBookingElt.metArgument();
-                    v.telrevexBookingElt.Batiments = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getBatimentSQL(v.telrevexBookingElt.idBElt, 0);
+                    v.telrevexBookingElt.Batiments = v.myTELREVEXHelper.TVT.tvtEVW.getBatimentSQL(v.telrevexBookingElt.idBElt, 0);
                 }
             }
 
@@ -830,13 +830,13 @@ namespace DorvoMex.Controllers
                     s = s.Replace("TELREVEXCloud:/Medias/", "");
                     s = s.Replace('/', '\\');
                     s = s.Replace("%20", " ");
-                    concatAttPath = v.myTELREVEXHelper.TELREVEX.BraraLinDir + "\\" + s;
+                    concatAttPath = v.myTELREVEXHelper.TVT.TVToolsDir + "\\" + s;
                     attPath = System.IO.Path.GetFileName(concatAttPath);
                     AjouteDebug("prepareAttachment attPath=" + concatAttPath);
                     int ida = getIDFromName(v, s);
                     if (ida != 0)
                     {
-                        MediaItems mia = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, ida);
+                        MediaItems mia = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, ida);
                         if (mia != null)
                         {
                             // The item's title replaces the file name only when it looks like a
@@ -948,13 +948,13 @@ namespace DorvoMex.Controllers
                     s = s.Replace("TELREVEXCloud:/Medias/", "");
                     s = s.Replace('/', '\\');
                     s = s.Replace("%20", " ");
-                    concatAttPath = v.myTELREVEXHelper.TELREVEX.BraraLinDir + "\\" + s;
+                    concatAttPath = v.myTELREVEXHelper.TVT.TVToolsDir + "\\" + s;
                     attPath = System.IO.Path.GetFileName(concatAttPath);
                     AjouteDebug("prepareAttachment attPath=" + concatAttPath);
                     int ida = getIDFromName(v, s);
                     if (ida != 0)
                     {
-                        MediaItems mia = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, ida);
+                        MediaItems mia = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, ida);
                         if (mia != null)
                         {
                             if (mia.title != "" && mia.title.Contains('.'))

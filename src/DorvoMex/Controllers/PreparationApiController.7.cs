@@ -11,10 +11,8 @@ using System.IO;
 using System.Xml.Serialization;
 using System.Net.Mail;
 using DorvoMex.Models;
-using TVTScheduler;
 using QuaviZo.sources;
 using libphonenumber;
-using Chilkat;
 
 namespace DorvoMex.Controllers
 {
@@ -74,8 +72,8 @@ namespace DorvoMex.Controllers
                 {
                     if (v.setTVTBookingElt == false)
                     {
-                        AjouteDebug("bookingCreateEvent setUserTVTBookingElt=false");
-                        setUserTVTBookingElt(v);
+                        AjouteDebug("bookingCreateEvent setUserTELREVEXBookingElt=false");
+                        setUserTELREVEXBookingElt(v);
                     }
                     if (v.tvtBookingElt == null)
                     {
@@ -198,7 +196,7 @@ namespace DorvoMex.Controllers
                                 }
                                 else
                                 {
-                                    rev.attachment1 = prepareTVToolsAttachment(v, resa.attachment1, rev.attachment1);
+                                    rev.attachment1 = prepareBraraLinAttachment(v, resa.attachment1, rev.attachment1);
                                 }
                             }
                             else
@@ -212,7 +210,7 @@ namespace DorvoMex.Controllers
                                 }
                                 else
                                 {
-                                    rev.attachment2 = prepareTVToolsAttachment(v, resa.attachment2, rev.attachment2);
+                                    rev.attachment2 = prepareBraraLinAttachment(v, resa.attachment2, rev.attachment2);
                                 }
                             }
                             else
@@ -226,7 +224,7 @@ namespace DorvoMex.Controllers
                                 }
                                 else
                                 {
-                                    rev.attachment3 = prepareTVToolsAttachment(v, resa.attachment3, rev.attachment3);
+                                    rev.attachment3 = prepareBraraLinAttachment(v, resa.attachment3, rev.attachment3);
                                 }
                             }
                             else
@@ -363,15 +361,15 @@ namespace DorvoMex.Controllers
                             rev.colorID = ((int)resa.color).ToString();
                             rev.doNotShow = resa.doNotShow;
                             if (resa.attachment1 != "")
-                                rev.attachment1 = prepareTVToolsAttachment(v, resa.attachment1, "");
+                                rev.attachment1 = prepareBraraLinAttachment(v, resa.attachment1, "");
                             else
                                 rev.attachment1 = "";
                             if (resa.attachment2 != "")
-                                rev.attachment2 = prepareTVToolsAttachment(v, resa.attachment2, "");
+                                rev.attachment2 = prepareBraraLinAttachment(v, resa.attachment2, "");
                             else
                                 rev.attachment2 = "";
                             if (resa.attachment3 != "")
-                                rev.attachment3 = prepareTVToolsAttachment(v, resa.attachment3, "");
+                                rev.attachment3 = prepareBraraLinAttachment(v, resa.attachment3, "");
                             else
                                 rev.attachment3 = "";
                             rev.author = v.tvtUser.Name;

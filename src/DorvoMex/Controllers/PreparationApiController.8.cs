@@ -8,8 +8,7 @@ using System.Threading.Tasks;
 using System.Web;
 using System.Web.Http;
 using System.Web.Security;
-using TELREVEXScheduler;
-using TELREVEXScheduler.sources;
+using QuaviZo.sources;
 using DorvoMex.Models;
 
 namespace DorvoMex.Controllers
@@ -82,7 +81,7 @@ namespace DorvoMex.Controllers
                 // myBookingModel.verifieEvent and writes a job file when that succeeds.
                 if (v.telrevexBookingElt.mode == (int)bookingSource2.roomeventTVTick)
                 {
-                    List<TELREVEXRoomEventBDD> events = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXRoomEventsSQL(v.telrevexBookingElt.idBElt,"",3);
+                    List<TVTRoomEventBDD> events = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXRoomEventsSQL(v.telrevexBookingElt.idBElt,"",3);
 
                     // An empty pending list returns "no event" with no products, even in modes 3
                     // and 5.
@@ -161,7 +160,7 @@ namespace DorvoMex.Controllers
                                         id = int.Parse(events[cur].eventId);
                                     }
                                     catch { }
-                                    List<TELREVEXRoomBraraLinEventBDD> braralinEvents = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXRoomBraraLinEventsSQL(id, "", 0, new DateTime(1900,1,1), 1);
+                                    List<TVTRoomTVToolsEventBDD> braralinEvents = v.myTELREVEXHelper.TVT.tvtEVW.getTVTRoomTVToolsEventsSQL(id, "", 0, new DateTime(1900,1,1), 1);
 
                                     // Only null is tested. An empty list makes braralinEvents[0]
                                     // throw, which ends in the outer catch rather than in "no
@@ -173,7 +172,7 @@ namespace DorvoMex.Controllers
                                         res.error = "no event1";
                                         return res;
                                     }
-                                    TELREVEXRoomBraraLinEventBDD rev = braralinEvents[0];
+                                    TVTRoomTVToolsEventBDD rev = braralinEvents[0];
                                     // If no building holds the room, r and bat are still null
                                     // here. Reading r.id then throws, and the outer catch reports
                                     // it as an "Exception error".
@@ -193,9 +192,9 @@ namespace DorvoMex.Controllers
                                     // The event row is written first, then the room and building
                                     // last-modified marks are bumped, so readers keyed on those
                                     // marks see the new status.
-                                    v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXRoomBraraLinEventUpdateSQL(rev);
-                                    v.myTELREVEXHelper.TELREVEX.telrevexEVW.RoomUpdateLastModifiedEventSQL(r.id);
-                                    v.myTELREVEXHelper.TELREVEX.telrevexEVW.BatimentUpdateLastModifiedEventSQL(bat.id);
+                                    v.myTELREVEXHelper.TVT.tvtEVW.TVTRoomTVToolsEventUpdateSQL(rev);
+                                    v.myTELREVEXHelper.TVT.tvtEVW.RoomUpdateLastModifiedEventSQL(r.id);
+                                    v.myTELREVEXHelper.TVT.tvtEVW.BatimentUpdateLastModifiedEventSQL(bat.id);
 
                                     // The display files are regenerated only when the approved
                                     // booking starts inside today's window. For example, with
@@ -222,7 +221,7 @@ namespace DorvoMex.Controllers
                                     // Log text is "room dd/MM/yyyy HH:mm: title", with a trailing
                                     // colon after the minutes.
                                     log.Param1 = events[cur].roomName + " " + events[cur].StartDate.ToString("dd/MM/yyyy HH:mm:", provider) + " "+events[cur].title;
-                                    v.myTELREVEXHelper.TELREVEX.telrevexEVW.sauveLogs(log, log.idUser);
+                                    v.myTELREVEXHelper.TVT.tvtEVW.sauveLogs(log, log.idUser);
 
                                     res.error = "OK";
                                     // The mail is prepared from events[cur] before its request row
@@ -232,7 +231,7 @@ namespace DorvoMex.Controllers
                                     // A flag of 0 deletes a single request row by its compteur,
                                     // while a flag of 1 (used elsewhere) deletes every request of
                                     // the booking element by idBElt.
-                                    v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXRoomEventDeleteSQL(events[cur].compteur, "",0);
+                                    v.myTELREVEXHelper.TVT.tvtEVW.TVTRoomEventDeleteSQL(events[cur].compteur, "",0);
 
                                 }
                                 else
@@ -287,7 +286,7 @@ namespace DorvoMex.Controllers
                                         id = int.Parse(events[cur].eventId);
                                     }
                                     catch { }
-                                    List<TELREVEXRoomBraraLinEventBDD> braralinEvents = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXRoomBraraLinEventsSQL(id, "", 0, new DateTime(1900,1,1), 1);
+                                    List<TVTRoomTVToolsEventBDD> braralinEvents = v.myTELREVEXHelper.TVT.tvtEVW.getTVTRoomTVToolsEventsSQL(id, "", 0, new DateTime(1900,1,1), 1);
 
                                     if (braralinEvents == null)
                                     {
@@ -300,7 +299,7 @@ namespace DorvoMex.Controllers
                                         // below are skipped.
                                         return res;
                                     }
-                                    TELREVEXRoomBraraLinEventBDD rev = braralinEvents[0];
+                                    TVTRoomTVToolsEventBDD rev = braralinEvents[0];
                                     if (rev.roomId != r.id || rev.batId != bat.id)
                                     {
                                         AjouteDebug("getConsentList not same room!");
@@ -317,28 +316,28 @@ namespace DorvoMex.Controllers
                                     rev.consentName = v.telrevexUser.Name;
                                     rev.consentId = v.telrevexUser.Compteur;
                                     rev.consentDate = DateTime.Now;
-                                    v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXRoomBraraLinEventUpdateSQL(rev);
-                                    v.myTELREVEXHelper.TELREVEX.telrevexEVW.RoomUpdateLastModifiedEventSQL(r.id);
-                                    v.myTELREVEXHelper.TELREVEX.telrevexEVW.BatimentUpdateLastModifiedEventSQL(bat.id);
+                                    v.myTELREVEXHelper.TVT.tvtEVW.TVTRoomTVToolsEventUpdateSQL(rev);
+                                    v.myTELREVEXHelper.TVT.tvtEVW.RoomUpdateLastModifiedEventSQL(r.id);
+                                    v.myTELREVEXHelper.TVT.tvtEVW.BatimentUpdateLastModifiedEventSQL(bat.id);
                                     res.error = "OK";
                                     await prepareMailForConsent(v, r, events[cur],0,false);
-                                    v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXRoomEventDeleteSQL(events[cur].compteur, "",0);
+                                    v.myTELREVEXHelper.TVT.tvtEVW.TVTRoomEventDeleteSQL(events[cur].compteur, "",0);
                                     r = null;
                                     bat = null;
                                 }
                             }
                             // remove all events
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXRoomEventDeleteSQL(v.telrevexBookingElt.idBElt, "",1);
+                            v.myTELREVEXHelper.TVT.tvtEVW.TVTRoomEventDeleteSQL(v.telrevexBookingElt.idBElt, "",1);
                             // With the list emptied, the final loop returns no products after a
                             // bulk action.
-                            events = new List<TELREVEXRoomEventBDD>();
+                            events = new List<TVTRoomEventBDD>();
                             logs log2 = new logs();
                             log2.dt = DateTime.Now;
                             log2.idElt = 0;
                             log2.idUser = v.telrevexUser.Compteur;
                             log2.type = (int)LOGS_ACTIONS.SET_EVENT_STATUS;
                             log2.Param1 = "Agree all consents";
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.sauveLogs(log2, log2.idUser);
+                            v.myTELREVEXHelper.TVT.tvtEVW.sauveLogs(log2, log2.idUser);
 
                             break;
 
@@ -351,21 +350,21 @@ namespace DorvoMex.Controllers
                                 // Param2 is copied into title before the booking is deleted and
                                 // the mail is prepared, so both see that text.
                                 events[cur].title = events[cur].Param2;
-                                TELREVEXAwesomiumParams tvres = await deleteBookingEvent(v, events[cur].roomId, events[cur].eventId,"",false,true);
+                                TVTAwesomiumParams tvres = await deleteBookingEvent(v, events[cur].roomId, events[cur].eventId,"",false,true);
                                 // No room is passed in reject-all, unlike reject-one, which passes
                                 // the room it found.
                                 await prepareMailForConsent(v, null, events[cur],2,false);
                             }
                             // remove all events
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXRoomEventDeleteSQL(v.telrevexBookingElt.idBElt, "",1);
-                            events = new List<TELREVEXRoomEventBDD>();
+                            v.myTELREVEXHelper.TVT.tvtEVW.TVTRoomEventDeleteSQL(v.telrevexBookingElt.idBElt, "",1);
+                            events = new List<TVTRoomEventBDD>();
                             logs log3 = new logs();
                             log3.dt = DateTime.Now;
                             log3.idElt = 0;
                             log3.idUser = v.telrevexUser.Compteur;
                             log3.type = (int)LOGS_ACTIONS.DELETE_EVENT_STATUS;
                             log3.Param1 = "delete all consents";
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.sauveLogs(log3, log3.idUser);
+                            v.myTELREVEXHelper.TVT.tvtEVW.sauveLogs(log3, log3.idUser);
                             break;
 
                         case (4):
@@ -410,9 +409,9 @@ namespace DorvoMex.Controllers
                                 }
 
                                 events[cur].title = events[cur].Param2;
-                                TELREVEXAwesomiumParams tvres = await deleteBookingEvent(v, events[cur].roomId, events[cur].eventId,"",false,true);
+                                TVTAwesomiumParams tvres = await deleteBookingEvent(v, events[cur].roomId, events[cur].eventId,"",false,true);
                                 await prepareMailForConsent(v,r, events[cur],2,false);
-                                v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXRoomEventDeleteSQL(events[cur].compteur, "",0);
+                                v.myTELREVEXHelper.TVT.tvtEVW.TVTRoomEventDeleteSQL(events[cur].compteur, "",0);
                                 deletedEventText = events[cur].roomName + " " + events[cur].StartDate.ToString("dd/MM/yyyy HH:mm:", provider) + " " + events[cur].title;
                                 // The request is removed from the local list so that the response
                                 // no longer shows it.
@@ -424,20 +423,20 @@ namespace DorvoMex.Controllers
                             log4.idUser = v.telrevexUser.Compteur;
                             log4.type = (int)LOGS_ACTIONS.DELETE_EVENT_STATUS;
                             log4.Param1 = deletedEventText;
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.sauveLogs(log4, log4.idUser);
+                            v.myTELREVEXHelper.TVT.tvtEVW.sauveLogs(log4, log4.idUser);
                             break;
 
                         case (5):
                             // clear all
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXRoomEventDeleteSQL(v.telrevexBookingElt.idBElt, "",1);
-                            events = new List<TELREVEXRoomEventBDD>();
+                            v.myTELREVEXHelper.TVT.tvtEVW.TVTRoomEventDeleteSQL(v.telrevexBookingElt.idBElt, "",1);
+                            events = new List<TVTRoomEventBDD>();
                             logs log5 = new logs();
                             log5.dt = DateTime.Now;
                             log5.idElt = 0;
                             log5.idUser = v.telrevexUser.Compteur;
                             log5.type = (int)LOGS_ACTIONS.CLEAR_EVENT_STATUS;
                             log5.Param1 = "delete all consent datas";
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.sauveLogs(log5, log5.idUser);
+                            v.myTELREVEXHelper.TVT.tvtEVW.sauveLogs(log5, log5.idUser);
                             break;
                         case (0):
                         default:
@@ -460,7 +459,7 @@ namespace DorvoMex.Controllers
                         // discarded because it is never added to products.
                         if (events[i].EndDate < dt)
                         {
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXRoomEventDeleteSQL(events[i].compteur, "",0);
+                            v.myTELREVEXHelper.TVT.tvtEVW.TVTRoomEventDeleteSQL(events[i].compteur, "",0);
                         }
                         else
                         {
@@ -483,7 +482,7 @@ namespace DorvoMex.Controllers
                 }
                 else
                 {
-                    List<TELREVEXRoomEventBDD> events = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXRoomEventsSQL(v.telrevexBookingElt.idBElt,"",3);
+                    List<TVTRoomEventBDD> events = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXRoomEventsSQL(v.telrevexBookingElt.idBElt,"",3);
 
                     if (events == null || events.Count == 0)
                     {
@@ -586,7 +585,7 @@ namespace DorvoMex.Controllers
                                         log.idUser = v.telrevexUser.Compteur;
                                         log.type = (int)LOGS_ACTIONS.SET_EVENT_STATUS;
                                         log.Param1 = events[cur].roomName + " " + events[cur].StartDate.ToString("dd/MM/yyyy HH:mm:", provider) + " "+ events[cur].title;
-                                        v.myTELREVEXHelper.TELREVEX.telrevexEVW.sauveLogs(log, log.idUser);
+                                        v.myTELREVEXHelper.TVT.tvtEVW.sauveLogs(log, log.idUser);
                                         AjouteDebug("getConsentList success");
                                        
                                             // change avec jobs id
@@ -608,7 +607,7 @@ namespace DorvoMex.Controllers
                                     // The request row is deleted whether or not verification
                                     // succeeded, so a failed approval no longer appears as
                                     // pending.
-                                    v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXRoomEventDeleteSQL(events[cur].compteur, "",0);
+                                    v.myTELREVEXHelper.TVT.tvtEVW.TVTRoomEventDeleteSQL(events[cur].compteur, "",0);
                                 }
                                 else
                                 {
@@ -683,7 +682,7 @@ namespace DorvoMex.Controllers
                                     }
                                     else res.error = "error: " + res1;
                                     // The request row is deleted even when verification failed.
-                                    v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXRoomEventDeleteSQL(events[cur].compteur, "",0);
+                                    v.myTELREVEXHelper.TVT.tvtEVW.TVTRoomEventDeleteSQL(events[cur].compteur, "",0);
 
                                     // r and bat are cleared here, though the next iteration
                                     // assigns them afresh anyway.
@@ -692,15 +691,15 @@ namespace DorvoMex.Controllers
                                 }
                             }
                             // remove all events
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXRoomEventDeleteSQL(v.telrevexBookingElt.idBElt, "",1);
-                            events = new List<TELREVEXRoomEventBDD>();
+                            v.myTELREVEXHelper.TVT.tvtEVW.TVTRoomEventDeleteSQL(v.telrevexBookingElt.idBElt, "",1);
+                            events = new List<TVTRoomEventBDD>();
                             logs log2 = new logs();
                             log2.dt = DateTime.Now;
                             log2.idElt = 0;
                             log2.idUser = v.telrevexUser.Compteur;
                             log2.type = (int)LOGS_ACTIONS.SET_EVENT_STATUS;
                             log2.Param1 = "Agree all consents";
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.sauveLogs(log2, log2.idUser);
+                            v.myTELREVEXHelper.TVT.tvtEVW.sauveLogs(log2, log2.idUser);
                             break;
 
                         case (3):
@@ -712,19 +711,19 @@ namespace DorvoMex.Controllers
                                 events[cur].title = events[cur].Param2;
                                 // The deletion result is not inspected, and the mail is sent
                                 // regardless of it.
-                                TELREVEXAwesomiumParams tvres = await deleteBookingEvent(v, events[cur].roomId, events[cur].eventId,"",false,true);
+                                TVTAwesomiumParams tvres = await deleteBookingEvent(v, events[cur].roomId, events[cur].eventId,"",false,true);
                                 await prepareMailForConsent(v, null, events[cur],2,false);
                             }
                             // remove all events
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXRoomEventDeleteSQL(v.telrevexBookingElt.idBElt, "",1);
-                            events = new List<TELREVEXRoomEventBDD>();
+                            v.myTELREVEXHelper.TVT.tvtEVW.TVTRoomEventDeleteSQL(v.telrevexBookingElt.idBElt, "",1);
+                            events = new List<TVTRoomEventBDD>();
                             logs log3 = new logs();
                             log3.dt = DateTime.Now;
                             log3.idElt = 0;
                             log3.idUser = v.telrevexUser.Compteur;
                             log3.type = (int)LOGS_ACTIONS.DELETE_EVENT_STATUS;
                             log3.Param1 = "delete all consents";
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.sauveLogs(log3, log3.idUser);
+                            v.myTELREVEXHelper.TVT.tvtEVW.sauveLogs(log3, log3.idUser);
                             break;
 
                         case (4):
@@ -764,9 +763,9 @@ namespace DorvoMex.Controllers
                                 events[cur].title = events[cur].Param2;
                                 // The booking is deleted before the mail is prepared and before
                                 // the request row is removed.
-                                TELREVEXAwesomiumParams tvres = await deleteBookingEvent(v, events[cur].roomId, events[cur].eventId,"",false,true);
+                                TVTAwesomiumParams tvres = await deleteBookingEvent(v, events[cur].roomId, events[cur].eventId,"",false,true);
                                 await prepareMailForConsent(v, r, events[cur],2,false);
-                                v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXRoomEventDeleteSQL(events[cur].compteur, "",0);
+                                v.myTELREVEXHelper.TVT.tvtEVW.TVTRoomEventDeleteSQL(events[cur].compteur, "",0);
                                 deletedEventText = events[cur].roomName + " " + events[cur].StartDate.ToString("dd/MM/yyyy HH:mm:", provider) + " " + events[cur].title;
                                 events.RemoveAt(cur);
                             }
@@ -776,20 +775,20 @@ namespace DorvoMex.Controllers
                             log4.idUser = v.telrevexUser.Compteur;
                             log4.type = (int)LOGS_ACTIONS.DELETE_EVENT_STATUS;
                             log4.Param1 = deletedEventText;
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.sauveLogs(log4, log4.idUser);
+                            v.myTELREVEXHelper.TVT.tvtEVW.sauveLogs(log4, log4.idUser);
                             break;
 
                         case (5):
                             // clear all
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXRoomEventDeleteSQL(v.telrevexBookingElt.idBElt, "",1);
-                            events = new List<TELREVEXRoomEventBDD>();
+                            v.myTELREVEXHelper.TVT.tvtEVW.TVTRoomEventDeleteSQL(v.telrevexBookingElt.idBElt, "",1);
+                            events = new List<TVTRoomEventBDD>();
                             logs log5 = new logs();
                             log5.dt = DateTime.Now;
                             log5.idElt = 0;
                             log5.idUser = v.telrevexUser.Compteur;
                             log5.type = (int)LOGS_ACTIONS.CLEAR_EVENT_STATUS;
                             log5.Param1 = "delete all consent datas";
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.sauveLogs(log5, log5.idUser);
+                            v.myTELREVEXHelper.TVT.tvtEVW.sauveLogs(log5, log5.idUser);
                             break;
                         case (0):
                         default:
@@ -808,7 +807,7 @@ namespace DorvoMex.Controllers
                         pe._EndDate = events[i].EndDate;
                         if (events[i].EndDate < dt)
                         {
-                            v.myTELREVEXHelper.TELREVEX.telrevexEVW.TELREVEXRoomEventDeleteSQL(events[i].compteur, "",0);
+                            v.myTELREVEXHelper.TVT.tvtEVW.TVTRoomEventDeleteSQL(events[i].compteur, "",0);
                         }
                         else
                         {
@@ -840,7 +839,7 @@ namespace DorvoMex.Controllers
         /// 8 and 16. For example, a meeting covering 14:00–14:30 with dtStart at 14:00 gives 2 + 4
         /// = 6.
         /// </summary>
-        private int searchAppointmentsHeure(string path, Product prod, List<TELREVEXRoomBraraLinEventBDD> myEvents, DateTime dtStart)
+        private int searchAppointmentsHeure(string path, Product prod, List<TVTRoomTVToolsEventBDD> myEvents, DateTime dtStart)
         {
             int res = 0;
             if (searchAppointments(path, prod, myEvents, dtStart)) res +=2;
@@ -860,12 +859,12 @@ namespace DorvoMex.Controllers
         /// Tests whether any event overlaps the 15-minute slot starting at dtStart. path and prod
         /// are not read here.
         /// </summary>
-        private bool searchAppointments(string path, Product prod,  List<TELREVEXRoomBraraLinEventBDD> myEvents, DateTime dtStart)
+        private bool searchAppointments(string path, Product prod,  List<TVTRoomTVToolsEventBDD> myEvents, DateTime dtStart)
         {
             DateTime dtStop = dtStart.AddMinutes(15);
             for (int i = 0; i < myEvents.Count; i++)
             {
-                TELREVEXRoomBraraLinEventBDD ev = myEvents[i];
+                TVTRoomTVToolsEventBDD ev = myEvents[i];
                 // The slot is half-open, so touching ends do not count. For example, an event from
                 // 14:15 to 14:30 does not overlap the slot from 14:00 to 14:15.
                 if (ev.StartDate < dtStop && ev.EndDate > dtStart)

@@ -7,7 +7,7 @@ using System.Web.Hosting;
 using System.Web.Http;
 using System.Collections.Generic;
 using System.Linq;
-using TELREVEXScheduler.sources;
+using QuaviZo.sources;
 using DorvoMex.Models;
 using System.Windows;
 
@@ -15,7 +15,7 @@ namespace DorvoMex.Controllers
 {
     [Route("api/PreparationApi/{action}", Name = "PreparationApi")]
 
-    public class PreparationApiController : ApiController
+    public partial class PreparationApiController : ApiController
     {
 
         // 2022/10/30
@@ -23,7 +23,7 @@ namespace DorvoMex.Controllers
 
         [Authorize]
         [HttpPost]
-        public async Task<IEnumerable<TelrevexLicence>> getLicences(
+        public async Task<IEnumerable<TvtLicence>> getLicences(
             int userID,
             bool generatePdf = false,
             bool returnFilename = false)
@@ -41,7 +41,7 @@ namespace DorvoMex.Controllers
                 AjouteDebug("getLicences1 level=" + userID);
                 
                 int mode = 0;
-                TELREVEXScheduler.sources.configuration myConfiguration = HttpContext.Current.Application["Configuration"] as TELREVEXScheduler.sources.configuration;
+                QuaviZo.sources.configuration myConfiguration = HttpContext.Current.Application["Configuration"] as QuaviZo.sources.configuration;
                 string cloud=myConfiguration.mediasURL.ToLower();
                 // The cloud is matched by substring on the lower-cased media URL. The order of the
                 // checks matters if one URL could contain more than one of these names.
@@ -82,7 +82,7 @@ namespace DorvoMex.Controllers
                 }
 
                 AjouteDebug("getLicences level=" + userID);
-                TELREVEXScheduler.sources.TELREVEXUser userToDelete = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserFromIdSQL(userID);
+                QuaviZo.sources.TVTUser userToDelete = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(userID);
                 if (userToDelete == null)
                 {
                     AjouteDebug("getLicences no User");
@@ -96,7 +96,7 @@ namespace DorvoMex.Controllers
                     return null;
                 }
 
-                TELREVEXScheduler.sources.TELREVEXUser masterUser = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserFromIdSQL(userToDelete.Admin);
+                QuaviZo.sources.TVTUser masterUser = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(userToDelete.Admin);
                 if (masterUser == null)
                 {
                     AjouteDebug("getLicences cannot admin user");
@@ -104,7 +104,7 @@ namespace DorvoMex.Controllers
                 }
                 // This can be null when masterUser.Admin points to no user. Mode 1 never reads it;
                 // modes 2 and 0 reject the request in that case.
-                TELREVEXScheduler.sources.TELREVEXUser headMasterUser = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserFromIdSQL(masterUser.Admin);
+                QuaviZo.sources.TVTUser headMasterUser = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(masterUser.Admin);
 
 
                 // The mode chosen from the cloud URL decides which hierarchy check applies. Mode 1
@@ -191,7 +191,7 @@ namespace DorvoMex.Controllers
                 AjouteDebug("getLicences scheduleLevelID=" + scheduleLevelID);
                 // Exactly one schedule level must match the customer's startingLevel. Zero or
                 // several matches end the request with null.
-                List<ScheduleLevels> mysll = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, scheduleLevelID, levelStartPos: 0, levelStartName: "");
+                List<ScheduleLevels> mysll = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, scheduleLevelID, levelStartPos: 0, levelStartName: "");
                 if (mysll == null || mysll.Count != 1)
                 {
                     AjouteDebug("getLicences error3");
@@ -202,7 +202,7 @@ namespace DorvoMex.Controllers
                 // The second lookup uses the parent level of the customer's level (sl.level after
                 // putArgument). It must return exactly one entry, and mode 1 then checks that
                 // entry against a fixed set of allowed parent levels.
-                mysll = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, sl.level, levelStartPos: 0, levelStartName: "");
+                mysll = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, sl.level, levelStartPos: 0, levelStartName: "");
                 if (mysll == null || mysll.Count != 1)
                 {
                     AjouteDebug("getLicences error4");
@@ -229,9 +229,9 @@ namespace DorvoMex.Controllers
                         break;
                 }
                 AjouteDebug("getLicences OK");
-                List<TelrevexLicence> resA = new List<TelrevexLicence>();
+                List<TvtLicence> resA = new List<TvtLicence>();
                 // chercher les licences liées a scheduleLevelID
-                List<TELREVEXScheduler.sources.TELREVEXLicenceItem> res = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXLicenceItemList(scheduleLevelID);
+                List<QuaviZo.sources.TVTLicenceItem> res = v.myTELREVEXHelper.TVT.tvtEVW.getTVTLicenceItemListSQL(scheduleLevelID);
                 // No licences is not an error. The caller receives an empty list instead of null,
                 // and no document is generated.
                 if (res == null || res.Count == 0)
@@ -261,7 +261,7 @@ namespace DorvoMex.Controllers
                     for (int i = 0; i < res.Count; i++)
                     {
                         res[i].putArgument();
-                        TelrevexLicence l = new TelrevexLicence();
+                        TvtLicence l = new TvtLicence();
                         l.compteur = res[i].compteur;
                         l.level = res[i].level;
                         l.name = convertToLicenceWithMinus(res[i].name);
@@ -320,7 +320,7 @@ namespace DorvoMex.Controllers
                 using (DevExpress.Spreadsheet.Workbook workbook = new DevExpress.Spreadsheet.Workbook())
                 {
                     // Load a document.
-                    TELREVEXScheduler.sources.configuration myConfiguration = (HttpContext.Current.Application["Configuration"] as TELREVEXScheduler.sources.configuration);
+                    QuaviZo.sources.configuration myConfiguration = (HttpContext.Current.Application["Configuration"] as QuaviZo.sources.configuration);
                     String filename = myConfiguration.applicationDir+ @"\excelCommandes.xlsx";
                     workbook.LoadDocument(filename, DevExpress.Spreadsheet.DocumentFormat.Xlsx);
 

@@ -15,7 +15,7 @@ using DorvoMex.Models;
 using System.Linq;
 using System.Windows.Forms;
 using System.Data.SqlClient;
-using TELREVEXScheduler.sources;
+using QuaviZo.sources;
 using Boolean = System.Boolean;
 using String = System.String;
 using Google.Apis.Auth;
@@ -30,7 +30,7 @@ namespace DorvoMex.Controllers
     {
         #region get master
 
-        private userRights completeUserRights(myViewBag v, userRights r, TELREVEXUser u)
+        private userRights completeUserRights(myViewBag v, userRights r, TVTUser u)
         {
             try
             {
@@ -137,7 +137,7 @@ namespace DorvoMex.Controllers
                     if (sUd != 0)
                     {
                         r.scheduleLevelId2 = sUd;
-                        List<ScheduleLevels> sLv = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, r.scheduleLevelId2, 0, "");
+                        List<ScheduleLevels> sLv = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, r.scheduleLevelId2, 0, "");
                         if (sLv != null && sLv.Count > 0)
                         {
                             r.scheduleLevelName2 = sLv[0].name; // root level
@@ -147,7 +147,7 @@ namespace DorvoMex.Controllers
                 }
                 if (r.scheduleLevelId != 0)
                 {
-                    List<ScheduleLevels> sUl = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID, v.telrevexUser, r.scheduleLevelId, 0, "");
+                    List<ScheduleLevels> sUl = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, r.scheduleLevelId, 0, "");
                     if (sUl !=null && sUl.Count > 0)
                     {
                         r.scheduleLevelName = sUl[0].name; // root level
@@ -258,7 +258,7 @@ namespace DorvoMex.Controllers
                     while (cur != 0 && pcok < 20)
                     {
                         pcok++;
-                        TELREVEXUser curU = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserFromIdSQL(cur);
+                        TVTUser curU = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(cur);
                         if (curU != null)
                         {
                             curU.putArgument();
@@ -523,14 +523,14 @@ namespace DorvoMex.Controllers
                     return null;
                 }
 
-                TELREVEXUser u = null;
+                TVTUser u = null;
                 if (level == v.telrevexUser.Compteur)
                 {
                     u = v.telrevexUser;
                 }
                 else
                 {
-                    u = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserFromIdSQL(level);
+                    u = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(level);
                 }
                 if (u == null)
                 {
@@ -553,11 +553,11 @@ namespace DorvoMex.Controllers
                 CultureInfo cc = new CultureInfo("fr-FR");
                 DateTime dt = DateTime.Now;
                 string ins = level.ToString();
-                Dictionary<int, TELREVEXUser> users = new Dictionary<int, TELREVEXUser>();
-                List<TELREVEXUser> TVTu = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getTELREVEXUserListSQL(v.myTELREVEXHelper.TELREVEX.myCompanyID,false, 0, 0, "");
+                Dictionary<int, TVTUser> users = new Dictionary<int, TVTUser>();
+                List<TVTUser> TVTu = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserListSQL(v.myTELREVEXHelper.TVT.myCompanyID,false, 0, 0, "");
                 if (TVTu != null && TVTu.Count > 0)
                 {
-                    List<TELREVEXUser> curusers = this.getAllChildUsers(u, null, TVTu);
+                    List<TVTUser> curusers = this.getAllChildUsers(u, null, TVTu);
                     if (curusers != null && curusers.Count > 0)
                     {
                         for (int i = 0; i < curusers.Count; i++)
@@ -568,7 +568,7 @@ namespace DorvoMex.Controllers
                     }
                 }
                 AjouteDebug("getUserLogsDetails P2 ins="+ ins);
-                List<logs> myLogs = v.myTELREVEXHelper.TELREVEX.telrevexEVW.getlogsSQL(0, 0, 6, dt, dt, ins);
+                List<logs> myLogs = v.myTELREVEXHelper.TVT.tvtEVW.getlogsSQL(0, 0, 6, dt, dt, ins);
                 if (myLogs != null && myLogs.Count > 0)
                 {
                     AjouteDebug("getUserLogsDetails myLogs.Count=" + myLogs.Count);
@@ -718,7 +718,7 @@ namespace DorvoMex.Controllers
                         if (l.Param == "" && myLogs[i].Param1 != "") l.Param = myLogs[i].Param1;
                         li.Add(l);
                     }
-                    TELREVEXScheduler.sources.configuration c = System.Web.HttpContext.Current.Application["Configuration"] as TELREVEXScheduler.sources.configuration;
+                    QuaviZo.sources.configuration c = System.Web.HttpContext.Current.Application["Configuration"] as QuaviZo.sources.configuration;
                     string path = c.applicationDir + "\\getUserLogsDetails.xml";
                     StreamWriter file = File.CreateText(path);
                     file.Write(SerializeObject(li));
@@ -747,7 +747,7 @@ namespace DorvoMex.Controllers
                 {
                     return 0;
                 }
-                int r = v.myTELREVEXHelper.TELREVEX.telrevexEVW.createUniqueIDSQL(userId);
+                int r = v.myTELREVEXHelper.TVT.tvtEVW.createUniqueIDSQL(userId);
                 AjouteDebug("createUniqueIDSQL uniqueID:" + r + " for user:" +userId);
 
 

@@ -32,7 +32,7 @@ namespace DorvoMex.Models
 		public int consent { get; set; }
 		public string confCode { get; set; }
 		public int recurrenceType { get; set; }
-		public TELREVEXScheduler.sources.recurBooking RecurBooking { get; set; }
+		public QuaviZo.sources.recurBooking RecurBooking { get; set; }
 		public string authorEmail { get; set; }
 		public int doNotShow { get; set; }
 
@@ -97,7 +97,7 @@ namespace DorvoMex.Models
 		public string Params { get; set; }
 		public string signageName { get; set; }
 		public string calendarName { get; set; }
-		public TELREVEXScheduler.sources.RoomDatas roomDatas { get; set; }
+		public QuaviZo.sources.RoomDatas roomDatas { get; set; }
 		public string personInCharge { get; set; }
 		public string defaultDescription { get; set; }
 
@@ -107,7 +107,7 @@ namespace DorvoMex.Models
 		/// </summary>
 		public bookingRoom()
 		{
-			roomDatas = new TELREVEXScheduler.sources.RoomDatas();
+			roomDatas = new QuaviZo.sources.RoomDatas();
 			this.signageName = "";
 			this.calendarName = "";
 			this.personInCharge = "";

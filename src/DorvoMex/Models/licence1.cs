@@ -107,7 +107,7 @@ namespace DorvoMex.Models
                 Date_ExpirationD = new DateTime(1900, 1, 1);
 
             if (com.Nb_Licences != null) Nb_Licences = com.Nb_Licences.Value;
-            if (com.ClientTVToolsId != null) ClientTVToolsId = com.ClientTVToolsId.Value;
+            if (com.ClientBraraLinId != null) ClientTVToolsId = com.ClientBraraLinId.Value;
             if (com.DistributeurId != null) DistributeurId = com.DistributeurId.Value;
             if (com.InstallateurId != null) InstallateurId = com.InstallateurId.Value;
             if (com.ScheduleLevelId != null) ScheduleLevelId = com.ScheduleLevelId.Value;

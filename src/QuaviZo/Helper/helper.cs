@@ -769,7 +769,7 @@ namespace QuaviZo.Helper {
                     tvtEVW.ok = 1;
                     EVWCompanyID = 0;
                     errorM = null;
-                    String companyDB = tvtEVW.Connect(decryptString(mySingletonForTVT.myTVTOptions.serverPassword), decryptString(mySingletonForTVT.myTVTOptions.serverCompany), ref errorM);
+                    String companyDB = tvtEVW.ConnectSQL(decryptString(mySingletonForTVT.myTVTOptions.serverPassword), decryptString(mySingletonForTVT.myTVTOptions.serverCompany), ref errorM);
                     if (errorM != null && errorM != "") {
                         AjouteDebug("connectToEveryWhere error: " + errorM);
                     } else {
@@ -2186,7 +2186,7 @@ namespace QuaviZo.Helper {
 
                 if (error == null && emi0 != null && emi0.lp != null) {
                     for (int i = 0; i < emi0.lp.Count; i++) {
-                        PageTVT r = emi0.lp[i];
+                        PageTELREVEX r = emi0.lp[i];
                         if (r != null) {
                             if (r.dureePage == 0) {
                                 durat += (r.myTempsf * 1000);

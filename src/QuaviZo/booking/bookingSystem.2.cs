@@ -139,11 +139,11 @@ namespace QuaviZo.booking
                     AjouteDebugSynchro("testSynchroBookingElt démarre procédure");
                     // The work lists are rebuilt on every pass, so the flags set on them never
                     // carry over from an earlier pass.
-                    bt.TELREVEXRoomEvents = new List<TELREVEXRoomEvent>();
+                    bt.TELREVEXRoomEvents = new List<TVTRoomEvent>();
                     r1.lastCount = r1.count;
                     r2.lastCount = r2.count;
-                    r1.tvtrCopie = new List<TELREVEXRoomEvent>();
-                    r2.tvtrCopie = new List<TELREVEXRoomEvent>();
+                    r1.tvtrCopie = new List<TVTRoomEvent>();
+                    r2.tvtrCopie = new List<TVTRoomEvent>();
                     if (r1.tvtr != null && r1.tvtr.Count > 0)
                     {
                         for (int j = 0; j < r1.tvtr.Count; j++)
@@ -151,7 +151,7 @@ namespace QuaviZo.booking
                             // Copies are flagged by side: 1 for room 1, 2 for room 2. A room-1
                             // copy that still has flag 1 after the matching below has no twin in
                             // room 2.
-                            TELREVEXRoomEvent re = r1.tvtr[j].copie();
+                            TVTRoomEvent re = r1.tvtr[j].copie();
                             re.flag = 1;
                             r1.tvtrCopie.Add(re);
                         }
@@ -161,7 +161,7 @@ namespace QuaviZo.booking
                     {
                         for (int j = 0; j < r2.tvtr.Count; j++)
                         {
-                            TELREVEXRoomEvent re = r2.tvtr[j].copie();
+                            TVTRoomEvent re = r2.tvtr[j].copie();
                             re.flag = 2;
                             r2.tvtrCopie.Add(re);
 
@@ -175,13 +175,13 @@ namespace QuaviZo.booking
                     {
                         for(int k=0;k< r2.tvtrCopie.Count; k++)
                         {
-                            TELREVEXRoomEvent re = r2.tvtrCopie[k];
+                            TVTRoomEvent re = r2.tvtrCopie[k];
                             bool doit = true;
                             if (r1.tvtrCopie != null && r1.tvtrCopie.Count > 0)
                             {
                                 for (int j = 0; j < r1.tvtrCopie.Count; j++)
                                 {
-                                    TELREVEXRoomEvent ret = r1.tvtrCopie[j];
+                                    TVTRoomEvent ret = r1.tvtrCopie[j];
                                     if (re.startTime == ret.startTime && re.endTime  == ret.endTime)
                                     {
 
@@ -231,8 +231,8 @@ namespace QuaviZo.booking
                                 }
                                 else
                                 {
-                                    TELREVEXRoomEvent re2 = re.copie();
-                                    TELREVEXRoomEventBDD rev = new TELREVEXRoomEventBDD();
+                                    TVTRoomEvent re2 = re.copie();
+                                    TVTRoomEventBDD rev = new TVTRoomEventBDD();
                                     // The new event goes to room 1 and is marked synchro = 1, so
                                     // that if its source later disappears, a later pass deletes it
                                     // instead of copying it again.
@@ -274,7 +274,7 @@ namespace QuaviZo.booking
                                         {
                                             for (int jj = 0; jj < r.tvtr.Count; jj++)
                                             {
-                                                TELREVEXRoomEvent ret = r.tvtr[jj];
+                                                TVTRoomEvent ret = r.tvtr[jj];
                                                 AjouteDebugSynchro("testSynchroBookingElt R[" + jj + "] name=" + ret.name + " synchro=" + ret.synchro + " start:" + ret.startTime.ToString("MM-dd HH:mm") + " end:" + ret.endTime.ToString("MM-dd HH:mm"));
                                                 if (re.startTime == ret.startTime && re.endTime == ret.endTime)
                                                 {
@@ -474,7 +474,7 @@ namespace QuaviZo.booking
                     {
                         for (int j = 0; j < r1.tvtrCopie.Count; j++)
                         {
-                            TELREVEXRoomEvent re = r1.tvtrCopie[j];
+                            TVTRoomEvent re = r1.tvtrCopie[j];
                             // The action-log check runs for every room-1 copy, including matched
                             // ones, before the flag test. The single & evaluates both sides
                             // anyway.
@@ -490,7 +490,7 @@ namespace QuaviZo.booking
                                 }
                                 else
                                 {
-                                    TELREVEXRoomEventBDD rev = new TELREVEXRoomEventBDD();
+                                    TVTRoomEventBDD rev = new TVTRoomEventBDD();
                                     rev.roomId = r2.id;
                                     rev.eventId = "";
                                     rev.StartDate = re.startTime;
@@ -528,7 +528,7 @@ namespace QuaviZo.booking
                                         {
                                             for (int jj = 0; jj < r.tvtr.Count; jj++)
                                             {
-                                                TELREVEXRoomEvent ret = r.tvtr[jj];
+                                                TVTRoomEvent ret = r.tvtr[jj];
                                                 AjouteDebugSynchro("testSynchroBookingElt R1[" + jj + "] name=" + ret.name + " synchro=" + ret.synchro + " start:" + ret.startTime.ToString("MM-dd HH:mm") + " end:" + ret.endTime.ToString("MM-dd HH:mm"));
                                                 if (re.startTime == ret.startTime && re.endTime == ret.endTime)
                                                 {

@@ -16,7 +16,7 @@ namespace QuaviZo.booking
         /// caught here. A bind, find or load failure goes up to the caller.
         /// </summary>
         public void getAppointments2(Microsoft.Exchange.WebServices.Data.ExchangeService myService, Microsoft.Exchange.WebServices.Data.FolderId fId,
-            Room r, Batiment bat, TELREVEXBookingElt Be, bool doNotSaveID, List<GeneralParams> gpl, DateTime _StartDate, DateTime _EndDate, bool modeStats, ref String debugMess, ref String error)
+            Room r, Batiment bat, TVTBookingElt Be, bool doNotSaveID, List<GeneralParams> gpl, DateTime _StartDate, DateTime _EndDate, bool modeStats, ref String debugMess, ref String error)
         {
 
             debugMess = debugMess + "getAppointments2E from " + _StartDate.ToLongDateString() + " to " + _EndDate.ToLongDateString() + "\r\n";
@@ -444,7 +444,7 @@ namespace QuaviZo.booking
                                                                 }
                                                                 if (extended != "")
                                                                 {
-                                                                    TELREVEXRoomEventBDD rev = new TELREVEXRoomEventBDD();
+                                                                    TVTRoomEventBDD rev = new TVTRoomEventBDD();
                                                                     rev.Param1 = extended;
                                                                     rev.putArgument1();
                                                                     AjouteDebug("room:" + r.name + " extended=" + extended + " confCode=" + rev.confCode);
@@ -504,7 +504,7 @@ namespace QuaviZo.booking
                                                                             {
                                                                                 GuidString = GuidString.Substring(ii1 + 1);
                                                                             }
-                                                                            string configFileName = myTELREVEXHelper.BraraLinOptionsDir + "\\prive\\dotNET\\QuaviZoScanner\\jobs\\mail_" + GuidString + ".xml";
+                                                                            string configFileName = myTELREVEXHelper.TVToolsOptionsDir + "\\prive\\dotNET\\QuaviZoScanner\\jobs\\mail_" + GuidString + ".xml";
                                                                             myTELREVEXHelper.creeTousDirectory(configFileName);
 
                                                                             gpm.command3 = authorMail;
@@ -724,7 +724,7 @@ namespace QuaviZo.booking
                                                 }
                                                 break;
                                             case 7:
-                                                ajouteConfirmation(r.id, bp.command4, myTELREVEXHelper.TELREVEX.BraraLinDir);
+                                                ajouteConfirmation(r.id, bp.command4, myTELREVEXHelper.TVT.TVToolsDir);
                                                 break;
                                         }
                                     }
@@ -810,7 +810,7 @@ namespace QuaviZo.booking
             // Process each appointment.  
             foreach (Microsoft.Exchange.WebServices.Data.Appointment AK_appoint in AK_Appointments)
             {
-                TELREVEXRoomEvent tvtr = new TELREVEXRoomEvent();
+                TVTRoomEvent tvtr = new TVTRoomEvent();
 
                 tvtr.room_name = r.name;
                 tvtr.signage_name = r.signageName;
@@ -1082,7 +1082,7 @@ namespace QuaviZo.booking
                     if (AK_appoint.HasAttachments)
                     {
                         bool hasLogo = false;
-                        string logoFile = myTELREVEXHelper.TELREVEX.BraraLinDir + "\\misc\\booking\\logo_" + Be.idBElt + ".txt";
+                        string logoFile = myTELREVEXHelper.TVT.TVToolsDir + "\\misc\\booking\\logo_" + Be.idBElt + ".txt";
                         if (File.Exists(logoFile))
                         {
                             AjouteDebug("logoFile detected");
@@ -1162,7 +1162,7 @@ namespace QuaviZo.booking
                 debugMess = debugMess + "Room: " + r.name + " Appointment:" + tvtr.name + " start_time: " + tvtr.start_time + " end_time: " + tvtr.end_time + "\r\n";
                 if (extented != "")
                 {
-                    TELREVEXRoomEventBDD rev = new TELREVEXRoomEventBDD();
+                    TVTRoomEventBDD rev = new TVTRoomEventBDD();
                     rev.Param1 = extented;
                     rev.putArgument1();
 
@@ -1207,10 +1207,10 @@ namespace QuaviZo.booking
                             int user = 100000000;
                             // The argument 100000000 is passed as the user for createUniqueIDSQL.
                             // The returned ID becomes the code.
-                            int uniqueID = myTELREVEXHelper.TELREVEX.telrevexEVW.createUniqueIDSQL(user);
+                            int uniqueID = myTELREVEXHelper.TVT.tvtEVW.createUniqueIDSQL(user);
                             AjouteDebug("uniqueID:" + uniqueID + " for user:" + user);
                             tvtr.confCode = uniqueID.ToString();
-                            TELREVEXRoomEventBDD rev = new TELREVEXRoomEventBDD();
+                            TVTRoomEventBDD rev = new TVTRoomEventBDD();
                             rev.Param1 = extented;
                             rev.putArgument1();
                             rev.confCode = tvtr.confCode;
@@ -1241,7 +1241,7 @@ namespace QuaviZo.booking
                                 {
                                     GuidString = GuidString.Substring(ii + 1);
 
-                                    string configFileName = myTELREVEXHelper.BraraLinOptionsDir + "\\prive\\dotNET\\QuaviZoScanner\\jobs\\mail_" + GuidString + ".xml";
+                                    string configFileName = myTELREVEXHelper.TVToolsOptionsDir + "\\prive\\dotNET\\QuaviZoScanner\\jobs\\mail_" + GuidString + ".xml";
                                     myTELREVEXHelper.creeTousDirectory(configFileName);
                                     AjouteDebug("uniqueID configFile=" + configFileName);
                                     GeneralParams gpm = new GeneralParams();
@@ -1377,7 +1377,7 @@ namespace QuaviZo.booking
                             if (r.occupied)
                             {
                                 r.occupied = false;
-                                myTELREVEXHelper.TELREVEX.telrevexEVW.RoomUpdateOccupiedSQL(r.id, r.occupied);
+                                myTELREVEXHelper.TVT.tvtEVW.RoomUpdateOccupiedSQL(r.id, r.occupied);
                             }
                             Microsoft.Exchange.WebServices.Data.SendInvitationsOrCancellationsMode sendResponse = AK_appoint.IsMeeting ? Microsoft.Exchange.WebServices.Data.SendInvitationsOrCancellationsMode.SendToAllAndSaveCopy : Microsoft.Exchange.WebServices.Data.SendInvitationsOrCancellationsMode.SendToNone;
 

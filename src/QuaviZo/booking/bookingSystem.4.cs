@@ -22,7 +22,7 @@ namespace QuaviZo.booking
         /// existing item. It returns the Exchange item id on success. It returns "" on a conflict,
         /// when the item is not found, or on any exception; exceptions are caught and only logged.
         /// </summary>
-        public async Task<string> creeEventE(TELREVEXBookingElt Be, Batiment bat, Room r, TELREVEXRoomEventBDD rev)
+        public async Task<string> creeEventE(TVTBookingElt Be, Batiment bat, Room r, TVTRoomEventBDD rev)
         {
             string debugMess = "";
             try
@@ -179,7 +179,7 @@ namespace QuaviZo.booking
                         if (rev.confCode == "")
                         {
                             Int32 userId = 100000000;
-                            Int32 id = myTELREVEXHelper.TELREVEX.telrevexEVW.createUniqueIDSQL(userId);
+                            Int32 id = myTELREVEXHelper.TVT.tvtEVW.createUniqueIDSQL(userId);
                             rev.putArgument1();
                             rev.confCode = id.ToString();
                             rev.faitArgument();
@@ -403,7 +403,7 @@ namespace QuaviZo.booking
                                     string rString = string.Empty;
                                     foreach (Appointment AK_appoint in AK_appointments)
                                     {
-                                        TELREVEXRoomEvent e = new TELREVEXRoomEvent();
+                                        TVTRoomEvent e = new TVTRoomEvent();
                                         e.room_name = r.name;
                                         e.signage_name = r.signageName;
                                         if (e.signage_name == "") e.signage_name = e.room_name;

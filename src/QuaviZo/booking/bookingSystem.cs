@@ -13,7 +13,6 @@ using System.Linq;
 using System.Web;
 using QuaviZo.Helper;
 using QuaviZo.sources;
-using DorvoMex.sources;
 
 namespace QuaviZo.booking
 {

@@ -5,7 +5,6 @@ using System.Web;
 using QuaviZo.sources;
 using Microsoft.Exchange.WebServices.Data;
 using System.IO;
-using WinProps;
 using QuaviZo.Helper;
 using System.Xml.Serialization;
 
@@ -108,12 +107,12 @@ namespace QuaviZo.booking
             }
         }
 
-        public void handleActionsLogElt(Room r, Batiment bat, TELREVEXBookingElt Be, string eventId)
+        public void handleActionsLogElt(Room r, Batiment bat, TVTBookingElt Be, string eventId)
         {
             try
             {
                 TELREVEXActionLog al = new TELREVEXActionLog();
-                string fn = myTELREVEXHelper.TELREVEX.TVToolsLocalDirectory + "\\prive\\dotnet\\TELREVEXBooking\\actionsLog.xml";
+                string fn = myTELREVEXHelper.TVT.TVToolsLocalDirectory + "\\prive\\dotnet\\TELREVEXBooking\\actionsLog.xml";
                 if (File.Exists(fn))
                 {
                     // An unreadable file is replaced by an empty log, and the write below then

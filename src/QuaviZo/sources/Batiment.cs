@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Xml.Serialization;
-using WinProps;
 
 namespace QuaviZo.sources
 {

@@ -445,11 +445,11 @@ namespace QuaviZo.sources
         [XmlIgnore]
         public roomStatsDemand d = new roomStatsDemand();  // dernière demande de stats pour détecter des changements
         [XmlIgnore]
-        public List<TELREVEXRoomEvent> tvtr = new List<TELREVEXRoomEvent>();
+        public List<TVTRoomEvent> tvtr = new List<TVTRoomEvent>();
         [XmlIgnore]
-        public List<TELREVEXRoomEvent> tvtrCopie = new List<TELREVEXRoomEvent>(); // copie de tvtr utilisé pour coompare dans le tableau de bord
+        public List<TVTRoomEvent> tvtrCopie = new List<TVTRoomEvent>(); // copie de tvtr utilisé pour coompare dans le tableau de bord
         [XmlIgnore]
-        public List<TELREVEXRoomEvent> old_tvtr = null; // tvtr avant le dernier changement
+        public List<TVTRoomEvent> old_tvtr = null; // tvtr avant le dernier changement
         [XmlIgnore]
         public string url = "";
         [XmlIgnore]
@@ -486,11 +486,11 @@ namespace QuaviZo.sources
         /// informations fields come fresh from Param1. As a side effect, the equipment booleans of
         /// this room are reset from Flags1. The mode argument is not used.
         /// </summary>
-        public TELREVEXRoomInfo copieRI(int mode)
+        public TVTRoomInfo copieRI(int mode)
         {
 
             metArgument();
-            TELREVEXRoomInfo r = new TELREVEXRoomInfo();
+            TVTRoomInfo r = new TVTRoomInfo();
             r.calendarId = this.calendarId;
             r.id = this.id;
             r.idBElt = idBElt;
@@ -585,11 +585,11 @@ namespace QuaviZo.sources
         /// Returns null when tvtr is null, otherwise a new list built from each event's copie().
         /// Changes made to the returned list do not change tvtr.
         /// </summary>
-        public List<TELREVEXRoomEvent> copyTvtr()
+        public List<TVTRoomEvent> copyTvtr()
         {
             if (tvtr == null)
                 return null;
-            List<TELREVEXRoomEvent> rt = new List<TELREVEXRoomEvent>();
+            List<TVTRoomEvent> rt = new List<TVTRoomEvent>();
             if (tvtr.Count > 0)
             {
                 for (int i = 0; i < tvtr.Count; i++)

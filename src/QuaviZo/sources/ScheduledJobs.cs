@@ -1,5 +1,4 @@
 using QuaviZo.sources;
-using DorvoMex.sources;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -18,7 +18,7 @@ namespace QuaviZo.sources  {
         public int roomID2 = 0;
         public string name = "";
         public int special = 0;
-        public List<TELREVEXRoomEvent> TELREVEXRoomEvents = new List<TELREVEXRoomEvent>();
+        public List<TVTRoomEvent> TELREVEXRoomEvents = new List<TVTRoomEvent>();
 
         [System.Xml.Serialization.XmlIgnore]
         public int count1 = 0;

@@ -15,7 +15,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Xml.Serialization;
 using System.Drawing.Printing;
 using System.Windows.Forms;
-using static QuaviZo.Controllers.TELREVEXController;
 using System.Net.NetworkInformation;
 using System.Security;
 
@@ -37,7 +36,7 @@ namespace QuaviZo.sources
         public bool modeDebug = false;
         public bool modeSpecialPost = false;
         public bool canTask = false;
-        public List < TELREVEXBookingElt > TELREVEXBookingElts = new List< TELREVEXBookingElt >();
+        public List < TVTBookingElt > TELREVEXBookingElts = new List< TVTBookingElt >();
         public List < int > deletedBookingElts = new List<int>();
 
         /// <summary>
@@ -185,7 +184,7 @@ namespace QuaviZo.sources
         }
 
         /// <summary>
-        /// Builds rlu from TELREVEXKeyRoomListG on each booking element, where pairs are separated
+        /// Builds rlu from TVTKeyRoomListG on each booking element, where pairs are separated
         /// by ';' and the two parts of a pair by ','. For example "A,1;B,2;A,3" adds RoomLU
         /// {rl="A", ug="1"} and {rl="B", ug="2"}. The later "A,3" is dropped because a key already
         /// in rlu is never added again or overwritten.
@@ -198,10 +197,10 @@ namespace QuaviZo.sources
             {
                 for (int i=0;i<TELREVEXBookingElts.Count;i++)
                 {
-                    TELREVEXBookingElt be = TELREVEXBookingElts[i];
-                    if (be!=null && be.TELREVEXKeyRoomListG!="")
+                    TVTBookingElt be = TELREVEXBookingElts[i];
+                    if (be!=null && be.TVTKeyRoomListG!="")
                     {
-                        List <string> lls= be.TELREVEXKeyRoomListG.Split(';').ToList<string>();
+                        List <string> lls= be.TVTKeyRoomListG.Split(';').ToList<string>();
                         if (lls != null && lls.Count>0)
                         {
                             for (int j = 0; j < lls.Count; j++)

@@ -82,4 +82,5 @@ namespace QuaviZo.sources
             return result;
         }
     }
+    public class TELREVEXPublishElt : TVTPublishElt { }
 }

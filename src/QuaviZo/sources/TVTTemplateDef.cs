@@ -47,14 +47,14 @@ namespace QuaviZo.sources
         /// </summary>
         [System.Xml.Serialization.XmlArray("Enregs")]
         [System.Xml.Serialization.XmlArrayItem("Enreg")]
-        public List<TVTTemplateEnreg> enregs;
+        public List<TELREVEXTemplateEnreg> enregs;
 
         /// <summary>
         /// Not saved. Filled by the template's clipboard copy with copies of the records being
         /// copied.
         /// </summary>
         [System.Xml.Serialization.XmlIgnore]
-        public List<TVTTemplateEnreg> copyEnregs;
+        public List<TELREVEXTemplateEnreg> copyEnregs;
 
         /// <summary>
         /// Not saved. Set by the template so every field points at the same record index and count.
@@ -292,7 +292,7 @@ namespace QuaviZo.sources
             templateNum = 0;
             title = "";
             source = "";
-            enregs = new List<TVTTemplateEnreg>();
+            enregs = new List<TELREVEXTemplateEnreg>();
             curEnreg = 0;
             nbreEnreg = 0;
             var1 = 0;
@@ -505,7 +505,7 @@ namespace QuaviZo.sources
         {
             for (int i = 0; i < fields.Count; i++)
             {
-                fields[i].copyEnregs = new List<TVTTemplateEnreg>();
+                fields[i].copyEnregs = new List<TELREVEXTemplateEnreg>();
             }
             clipboardCopy1(num);
         }
@@ -633,7 +633,7 @@ namespace QuaviZo.sources
                             }
                             for (int j = 0; j < fields[i].nbreEnreg; j++)
                             {
-                                TVTTemplateEnreg enreg = fields[i].enregs[j];
+                                TELREVEXTemplateEnreg enreg = fields[i].enregs[j];
                                 if (enreg != null && enreg.source != null && enreg.source != "")
                                 {
                                     enreg.source = translate(enreg.source);
@@ -673,7 +673,7 @@ namespace QuaviZo.sources
                             }
                             for (int j = 0; j < fields[i].nbreEnreg; j++)
                             {
-                                TVTTemplateEnreg enreg = fields[i].enregs[j];
+                                TELREVEXTemplateEnreg enreg = fields[i].enregs[j];
                                 if (enreg != null && enreg.source != null && enreg.source != "" && String.Compare(enreg.source, tvtfilename, StringComparison.OrdinalIgnoreCase) != 0)
                                 {
                                     enreg.source = translateInv(enreg.source);
@@ -688,7 +688,7 @@ namespace QuaviZo.sources
                         case 3:
                             for (int j = 0; j < fields[i].nbreEnreg; j++)
                             {
-                                TVTTemplateEnreg enreg = fields[i].enregs[j];
+                                TELREVEXTemplateEnreg enreg = fields[i].enregs[j];
                                 if (enreg != null && enreg.content != null && enreg.content != "")
                                 {
                                 }
@@ -717,7 +717,7 @@ namespace QuaviZo.sources
                 {
                     TVTTemplateDefField f = fields[i];
                     f.nbreEnreg = 1;
-                    TVTTemplateEnreg enreg = new TVTTemplateEnreg();
+                    TELREVEXTemplateEnreg enreg = new TELREVEXTemplateEnreg();
                     enreg.source = f.source;
                     f.enregs.Add(enreg);
                 }
@@ -733,7 +733,7 @@ namespace QuaviZo.sources
                 {
                     TVTTemplateDefField f = fields[i];
                     f.nbreEnreg++;
-                    TVTTemplateEnreg enreg = new TVTTemplateEnreg();
+                    TELREVEXTemplateEnreg enreg = new TELREVEXTemplateEnreg();
                     enreg.source = f.source;
                     f.enregs.Add(enreg);
                 }
@@ -755,7 +755,7 @@ namespace QuaviZo.sources
                 {
                     TVTTemplateDefField f = fields[i];
                     f.nbreEnreg++;
-                    TVTTemplateEnreg enreg = new TVTTemplateEnreg();
+                    TELREVEXTemplateEnreg enreg = new TELREVEXTemplateEnreg();
                     enreg.source = f.source;
                     f.enregs.Insert(curEnreg, enreg);
                 }

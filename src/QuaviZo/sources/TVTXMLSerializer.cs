@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using DevExpress.RichEdit.Export;
 using System.Drawing.Printing;
 using System.Linq;
-using DorvoMex.sources;
 
 
 //-------------------------- TELREVEX XMLChanges Structure Serializer ---------------------------

@@ -12,12 +12,8 @@ namespace QuaviZo.sources
   /// and writes open myConnectionString. Public methods catch every exception and keep only its
   /// message in error, so callers must check error rather than expect a throw.
   /// </summary>
-  public class TVToolsLocalDatabase
+  public partial class TVToolsLocalDatabase
   {
-    public string myConnectionString;
-    public string myConnectionStringRead;
-    public string error;
-    private masterTVTClass TVT;
 
     public List<ScheduledJobs> getScheduledJobsListCE(int company_ID)
     {

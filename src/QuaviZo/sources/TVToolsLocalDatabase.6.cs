@@ -9,7 +9,6 @@ namespace QuaviZo.sources
     using System.Net.Http;
     using System.Web;
     using System.Windows.Forms;
-    using WinProps;    
 
     public partial class TVToolsLocalDatabase
     {

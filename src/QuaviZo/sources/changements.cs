@@ -6,7 +6,6 @@ using System.Net.Http;
 using System.Reflection;
 using System.Security.Policy;
 using System.Xml.Serialization;
-using vtFonctions;
 
 namespace QuaviZo.sources
 {

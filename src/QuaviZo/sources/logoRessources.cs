@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 using System.Data.SqlClient;
 using System.Web.UI.HtmlControls;
 using System.Windows;
-using TVTSchedulerCore;
 
 namespace QuaviZo.sources
 {

@@ -5,16 +5,12 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Web;
-using utilsXMLRPC;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib;
 using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.BZip2;
 using System.Data.SqlServerCe;
 using System.Data;
-using UtilsEVW;
-using TVTEVW;
-using TCPClientHTTPInterface;
 using System.Web.Configuration;
 using System.Globalization;
 

@@ -1,0 +1,53 @@
+#!/usr/bin/env bash
+# Builds the site if needed, then serves src/DorvoMex with fastcgi-mono-server4 behind nginx on 127.0.0.1.
+# PORT (default 8080) is nginx's port; FASTCGI_PORT (default 9000) the FastCGI server's.
+set -e
+cd "$(dirname "$0")"
+ROOT="$PWD"
+PORT="${PORT:-8080}"
+FASTCGI_PORT="${FASTCGI_PORT:-9000}"
+RUN="$ROOT/.run"
+SITE="$ROOT/src/DorvoMex"
+export MONO_IOMAP=all
+
+if [ ! -f "$SITE/bin/DorvoMex.dll" ] || [ -n "$(find src stubs -name '*.cs' -newer "$SITE/bin/DorvoMex.dll" 2>/dev/null | head -1)" ]; then
+  dotnet build "$SITE/DorvoMex.csproj" -nologo -v:q
+fi
+
+mkdir -p "$RUN/nginx"
+cat > "$RUN/nginx.conf" <<CONF
+worker_processes 1;
+pid $RUN/nginx.pid;
+error_log $RUN/nginx-error.log;
+daemon off;
+events { worker_connections 64; }
+http {
+  access_log $RUN/nginx-access.log;
+  client_body_temp_path $RUN/nginx/body;
+  fastcgi_temp_path $RUN/nginx/fastcgi;
+  proxy_temp_path $RUN/nginx/proxy;
+  uwsgi_temp_path $RUN/nginx/uwsgi;
+  scgi_temp_path $RUN/nginx/scgi;
+  client_max_body_size 200m;
+  server {
+    listen 127.0.0.1:$PORT;
+    location / {
+      fastcgi_pass 127.0.0.1:$FASTCGI_PORT;
+      include /etc/nginx/fastcgi_params;
+      fastcgi_param PATH_INFO "";
+      fastcgi_param SCRIPT_FILENAME $SITE\$fastcgi_script_name;
+    }
+  }
+}
+CONF
+
+PIDS=()
+stop() { kill "${PIDS[@]}" 2>/dev/null || true; wait 2>/dev/null || true; }
+trap stop EXIT INT TERM
+
+fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$FASTCGI_PORT /printlog=False > "$RUN/fastcgi.log" 2>&1 &
+PIDS+=($!)
+nginx -c "$RUN/nginx.conf" -p "$RUN" &
+PIDS+=($!)
+echo "Back end at http://127.0.0.1:$PORT/api/PreparationApi/<action>"
+wait
