@@ -4,7 +4,7 @@ using Mono.Data.Sqlite;
 
 namespace System.Data.SqlServerCe
 {
-    public sealed class SqlCeDataAdapter : IDisposable
+    public sealed class SqlCeDataAdapter
     {
         readonly SqliteDataAdapter inner;
 
@@ -14,7 +14,5 @@ namespace System.Data.SqlServerCe
         }
 
         public int Fill(DataTable dataTable) => inner.Fill(dataTable);
-
-        public void Dispose() => inner.Dispose();
     }
 }
