@@ -6,7 +6,6 @@ using System.Collections.Generic;
 
 
 
-using DDay.iCal;
 
 
 

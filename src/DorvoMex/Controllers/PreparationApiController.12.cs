@@ -119,7 +119,7 @@ namespace DorvoMex.Controllers
                     bool fin = false;
 
 
-                    commandeDuMois cmd = verifieCommandeDuMois(myViewBag);
+                    commandeDuMois cmd = verifieCommandeDuMois(myViewBag, false);
                     if (cmd == null)
                     {
                         return null;
@@ -137,7 +137,7 @@ namespace DorvoMex.Controllers
                     {
                         return null;
                     }
-                    commandes[0].message = generePDFCommandes1(myViewBag, commandes, listProd, datec);
+                    commandes[0].message = generePDFCommandes1(myViewBag, commandes, listProd, datec, false);
                     return commandes;
 
                 }

@@ -169,7 +169,7 @@ namespace DorvoMex.Controllers
                         string destFile = v.MediasDir + "\\misc\\cache\\rss\\" + fp.Elts[cur].pageId + ".zip";
                         AjouteDebug("getFacebookDatas destFile=" + destFile);
                         creeTousDirectory(destFile);
-                        downloadFile(v, reques, destFile, false);
+                        downloadFile(v, reques, destFile);
                         if (File.Exists(destFile))
                         {
                             extractZip(v, destFile, v.MediasDir + "\\misc\\cache\\rss");
@@ -725,7 +725,7 @@ namespace DorvoMex.Controllers
                                 imageUrl = relT + "/pictures/dcfile" + slp.max + ext;
                                 string localPicture = locus + "\\pictures\\dcfile" + slp.max + ext;
                                 creeTousDirectory(localPicture);
-                                downloadFile(v, c.media_url, localPicture, false);
+                                downloadFile(v, c.media_url, localPicture);
                                 if (File.Exists(localPicture))
                                 {
                                     DorvoMex.Models.slFieldP slfp2 = new DorvoMex.Models.slFieldP();

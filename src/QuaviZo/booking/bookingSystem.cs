@@ -1,5 +1,3 @@
-using Google.Apis.Admin.Directory.directory_v1;
-using Google.Apis.Auth.OAuth2;
 using Microsoft.Exchange.WebServices.Data;
 using Newtonsoft.Json.Linq;
 using System;

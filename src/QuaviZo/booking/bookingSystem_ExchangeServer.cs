@@ -8,8 +8,6 @@ using System.IO;
 using QuaviZo.Helper;
 using System.Xml.Serialization;
 
-using DDay.iCal;
-using DDay.iCal.Serialization.iCalendar;
 
 namespace QuaviZo.booking
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using System.IO;
-using DDay.iCal;
 using Microsoft.Exchange.WebServices.Data;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;

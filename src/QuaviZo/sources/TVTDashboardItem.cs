@@ -894,4 +894,29 @@ namespace QuaviZo.sources
 		}
 		public List<reportCp1> items = new List<reportCp1>();
 	}
+	/// <summary>
+	/// One row of table ApplicationItems: compteur, dashboard (the TVTDashboard's compteur), type,
+	/// mid, order, name, Param1 to Param5. An item keeps its values in its Param columns as they
+	/// are, so putArgument has nothing to unpack.
+	/// </summary>
+	[System.Reflection.Obfuscation(Exclude = true)]
+	public class TVTDashboardItem : basicParametersClass, IComparable {
+		public int compteur = 0;
+		public int dashboard = 0;
+		public int type = 0;
+		public int mid = 0;
+		public int order = 0;
+		public string name = "";
+		public string Param1 = "";
+		public string Param2 = "";
+		public string Param3 = "";
+		public string Param4 = "";
+		public string Param5 = "";
+		public void putArgument() {
+		}
+		int IComparable.CompareTo(object obj) {
+			TVTDashboardItem p = (TVTDashboardItem)obj;
+			return String.Compare(this.name, p.name);
+		}
+	}
 }

@@ -332,8 +332,8 @@ namespace QuaviZo.sources
                     createFieldSQL(ref myConnection, "bookingElt", "logoID", "INT");
                     createFieldSQL(ref myConnection, "bookingElt", "logo", "NVARCHAR(255)");
                     createFieldSQL(ref myConnection, "bookingElt", "calendarNum", "INT");
-                    createFieldSQL(ref myConnection, "bookingElt", "TELREVEXKeyID", "NVARCHAR(255)");
-                    createFieldSQL(ref myConnection, "bookingElt", "TELREVEXKeyRoomListG", "NVARCHAR(255)");
+                    createFieldSQL(ref myConnection, "bookingElt", "TVTKeyID", "NVARCHAR(255)");
+                    createFieldSQL(ref myConnection, "bookingElt", "TVTKeyRoomListG", "NVARCHAR(255)");
                     createFieldSQL(ref myConnection, "bookingElt", "Flags1", "INT");
                     createFieldSQL(ref myConnection, "bookingElt", "Flags2", "INT");
                     createFieldSQL(ref myConnection, "bookingElt", "Param1", "NVARCHAR(4000)");

@@ -17,7 +17,7 @@ using System.Globalization;
 
 namespace QuaviZo.sources
 {   
-    public class masterTVTClass
+    public partial class masterTVTClass
     {
         public int myCompanyID;
         public tvtClass tvt;

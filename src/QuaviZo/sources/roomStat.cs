@@ -6,8 +6,6 @@ using System.Web.UI.WebControls;
 using System.Data.SqlClient;
 using System.Web.UI.HtmlControls;
 using System.Windows;
-using Ical.Net;
-using Ical.Net.DataTypes;
 
 namespace QuaviZo.sources
 {
@@ -106,6 +104,19 @@ namespace QuaviZo.sources
         [System.Xml.Serialization.XmlIgnore]
         public List<detailRoomStat> drs = new List<detailRoomStat>();
 
+    }
+
+    /// <summary>
+    /// One booking of a room for the statistics: its day (DayOfWeek number, 0 is Sunday), start,
+    /// and start and end hours in minutes since midnight, like roomStatsParam.
+    /// </summary>
+    [System.Reflection.ObfuscationAttribute(Exclude = true)]
+    public class RoomStat
+    {
+        public int jour = 0;
+        public DateTime startDate = new DateTime(1900, 1, 1);
+        public int hdeb = 0;
+        public int hfin = 0;
     }
 
     [System.Reflection.ObfuscationAttribute(Exclude = true)]

@@ -1,0 +1,8 @@
+namespace DorvoMex.Models
+{
+    /// <summary>Result of PreparationApiController.configureNVS.</summary>
+    public class NVSConnection
+    {
+        public bool status;
+    }
+}

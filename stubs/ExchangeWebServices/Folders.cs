@@ -1,0 +1,136 @@
+// Stand-in for the Exchange Web Services managed API: folder and item ids, folders and calendar
+// views. Binding a folder or searching it needs the server, so those calls throw
+// ServiceRequestException.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Microsoft.Exchange.WebServices.Data
+{
+    public enum WellKnownFolderName
+    {
+        Calendar,
+        MsgFolderRoot,
+        PublicFoldersRoot,
+    }
+
+    public class FolderId
+    {
+        public FolderId(string uniqueId)
+        {
+            UniqueId = uniqueId;
+        }
+
+        public FolderId(WellKnownFolderName folderName, string mailbox)
+        {
+            FolderName = folderName;
+            Mailbox = mailbox;
+        }
+
+        public string UniqueId { get; }
+        public WellKnownFolderName? FolderName { get; }
+        public string Mailbox { get; }
+
+        public static implicit operator FolderId(string uniqueId) => new FolderId(uniqueId);
+
+        public override string ToString() => UniqueId ?? (FolderName + (string.IsNullOrEmpty(Mailbox) ? "" : " (" + Mailbox + ")"));
+    }
+
+    public class ItemId
+    {
+        public ItemId(string uniqueId)
+        {
+            UniqueId = uniqueId;
+        }
+
+        public string UniqueId { get; }
+
+        public override string ToString() => UniqueId;
+    }
+
+    public class Folder
+    {
+        public FolderId Id { get; protected set; }
+        public string DisplayName { get; set; }
+
+        public static Folder Bind(ExchangeService service, WellKnownFolderName name)
+        {
+            ExchangeService.Request(service, "GetFolder");
+            return null;
+        }
+
+        public static Folder Bind(ExchangeService service, FolderId id)
+        {
+            ExchangeService.Request(service, "GetFolder");
+            return null;
+        }
+
+        public FindFoldersResults FindFolders(FolderView view)
+        {
+            ExchangeService.Request(null, "FindFolder");
+            return null;
+        }
+    }
+
+    public class FolderView
+    {
+        public FolderView(int pageSize)
+        {
+            PageSize = pageSize;
+        }
+
+        public int PageSize { get; }
+    }
+
+    public class FindFoldersResults : IEnumerable<Folder>
+    {
+        public List<Folder> Folders { get; } = new List<Folder>();
+
+        public IEnumerator<Folder> GetEnumerator() => Folders.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public class CalendarFolder : Folder
+    {
+        public static new CalendarFolder Bind(ExchangeService service, FolderId id)
+        {
+            ExchangeService.Request(service, "GetFolder");
+            return null;
+        }
+
+        public static CalendarFolder Bind(ExchangeService service, WellKnownFolderName name, PropertySet propertySet)
+        {
+            ExchangeService.Request(service, "GetFolder");
+            return null;
+        }
+
+        public FindItemsResults<Appointment> FindAppointments(CalendarView view)
+        {
+            ExchangeService.Request(null, "FindItem");
+            return null;
+        }
+    }
+
+    public class CalendarView
+    {
+        public CalendarView(DateTime startDate, DateTime endDate, int maxItemsReturned)
+        {
+            StartDate = startDate;
+            EndDate = endDate;
+            MaxItemsReturned = maxItemsReturned;
+        }
+
+        public DateTime StartDate { get; set; }
+        public DateTime EndDate { get; set; }
+        public int MaxItemsReturned { get; set; }
+        public PropertySet PropertySet { get; set; }
+    }
+
+    public class FindItemsResults<T> : IEnumerable<T> where T : Item
+    {
+        public List<T> Items { get; } = new List<T>();
+
+        public IEnumerator<T> GetEnumerator() => Items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}

@@ -1,0 +1,209 @@
+// Stand-in for the Exchange Web Services managed API: items and appointments. Their properties
+// are kept on this side; binding, saving, updating, deleting and answering need the server, so
+// those calls throw ServiceRequestException.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Microsoft.Exchange.WebServices.Data
+{
+    public enum Sensitivity
+    {
+        Normal,
+        Personal,
+        Private,
+        Confidential,
+    }
+
+    public enum AppointmentType
+    {
+        Single,
+        Occurrence,
+        Exception,
+        RecurringMaster,
+    }
+
+    public enum MeetingResponseType
+    {
+        Unknown,
+        Organizer,
+        Tentative,
+        Accept,
+        Decline,
+        NoResponseReceived,
+    }
+
+    public enum SendInvitationsMode
+    {
+        SendToNone,
+        SendOnlyToAll,
+        SendToAllAndSaveCopy,
+    }
+
+    public enum SendInvitationsOrCancellationsMode
+    {
+        SendToNone,
+        SendOnlyToAll,
+        SendOnlyToChanged,
+        SendToAllAndSaveCopy,
+        SendToChangedAndSaveCopy,
+    }
+
+    public enum ConflictResolutionMode
+    {
+        NeverOverwrite,
+        AutoResolve,
+        AlwaysOverwrite,
+    }
+
+    public enum DeleteMode
+    {
+        HardDelete,
+        SoftDelete,
+        MoveToDeletedItems,
+    }
+
+    public class MessageBody
+    {
+        public MessageBody(BodyType bodyType, string text)
+        {
+            BodyType = bodyType;
+            Text = text;
+        }
+
+        public BodyType BodyType { get; set; }
+        public string Text { get; set; }
+
+        public static implicit operator MessageBody(string textBody) => new MessageBody(BodyType.HTML, textBody);
+
+        public override string ToString() => Text;
+    }
+
+    public class EmailAddress
+    {
+        public EmailAddress() { }
+
+        public EmailAddress(string name, string address)
+        {
+            Name = name;
+            Address = address;
+        }
+
+        public string Name { get; set; }
+        public string Address { get; set; }
+    }
+
+    public class Attendee : EmailAddress
+    {
+        public MeetingResponseType? ResponseType { get; set; }
+    }
+
+    public class AttendeeCollection : List<Attendee>
+    {
+    }
+
+    public class StringList : List<string>
+    {
+    }
+
+    public abstract class Attachment
+    {
+        public string Name { get; set; }
+    }
+
+    public class FileAttachment : Attachment
+    {
+        public string FileName { get; set; }
+    }
+
+    public class AttachmentCollection : List<Attachment>
+    {
+        public FileAttachment AddFileAttachment(string name, string fileName)
+        {
+            var a = new FileAttachment { Name = name, FileName = fileName };
+            Add(a);
+            return a;
+        }
+    }
+
+    public class ExtendedProperty
+    {
+        public ExtendedPropertyDefinition PropertyDefinition { get; set; }
+        public object Value { get; set; }
+    }
+
+    public class ExtendedPropertyCollection : List<ExtendedProperty>
+    {
+    }
+
+    public abstract class Item
+    {
+        protected Item(ExchangeService service)
+        {
+            Service = service;
+        }
+
+        public ExchangeService Service { get; }
+        public ItemId Id { get; protected set; }
+        public string Subject { get; set; }
+        public MessageBody Body { get; set; }
+        public StringList Categories { get; set; } = new StringList();
+        public Sensitivity Sensitivity { get; set; }
+        public AttachmentCollection Attachments { get; } = new AttachmentCollection();
+        public bool HasAttachments => Attachments.Count > 0;
+        public ExtendedPropertyCollection ExtendedProperties { get; } = new ExtendedPropertyCollection();
+        public DateTime LastModifiedTime { get; protected set; }
+
+        public void SetExtendedProperty(ExtendedPropertyDefinition extendedPropertyDefinition, object value)
+        {
+            ExtendedProperty p = ExtendedProperties.FirstOrDefault(e => e.PropertyDefinition == extendedPropertyDefinition);
+            if (p == null)
+                ExtendedProperties.Add(p = new ExtendedProperty { PropertyDefinition = extendedPropertyDefinition });
+            p.Value = value;
+        }
+    }
+
+    public class Appointment : Item
+    {
+        public Appointment(ExchangeService service) : base(service) { }
+
+        public DateTime Start { get; set; }
+        public DateTime End { get; set; }
+        public string Location { get; set; }
+        public Recurrence Recurrence { get; set; }
+        public EmailAddress Organizer { get; protected set; }
+        public AttendeeCollection RequiredAttendees { get; } = new AttendeeCollection();
+        public AttendeeCollection OptionalAttendees { get; } = new AttendeeCollection();
+        public AttendeeCollection Resources { get; } = new AttendeeCollection();
+        public bool IsMeeting => RequiredAttendees.Count + OptionalAttendees.Count + Resources.Count > 0;
+        public AppointmentType AppointmentType => Recurrence != null ? AppointmentType.RecurringMaster : AppointmentType.Single;
+        public int AppointmentState { get; protected set; }
+        public MeetingResponseType MyResponseType { get; protected set; }
+
+        public static Appointment Bind(ExchangeService service, ItemId id, PropertySet propertySet)
+        {
+            ExchangeService.Request(service, "GetItem");
+            return null;
+        }
+
+        public void Save(FolderId destinationFolderId, SendInvitationsMode sendInvitationsMode)
+        {
+            ExchangeService.Request(Service, "CreateItem");
+        }
+
+        public void Update(ConflictResolutionMode conflictResolutionMode, SendInvitationsOrCancellationsMode sendInvitationsOrCancellationsMode)
+        {
+            ExchangeService.Request(Service, "UpdateItem");
+        }
+
+        public void Delete(DeleteMode deleteMode)
+        {
+            ExchangeService.Request(Service, "DeleteItem");
+        }
+
+        public void Accept(bool sendResponse)
+        {
+            ExchangeService.Request(Service, "CreateItem (AcceptItem)");
+        }
+    }
+}
