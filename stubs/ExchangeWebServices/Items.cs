@@ -108,12 +108,18 @@ namespace Microsoft.Exchange.WebServices.Data
 
     public abstract class Attachment
     {
+        public string Id { get; set; }
         public string Name { get; set; }
     }
 
     public class FileAttachment : Attachment
     {
         public string FileName { get; set; }
+
+        public void Load(string fileName)
+        {
+            ExchangeService.Request(null, "GetAttachment");
+        }
     }
 
     public class AttachmentCollection : List<Attachment>

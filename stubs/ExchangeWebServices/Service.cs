@@ -72,6 +72,12 @@ namespace Microsoft.Exchange.WebServices.Data
             Request("GetItem");
         }
 
+        public FindFoldersResults FindFolders(FolderId parentFolderId, FolderView view)
+        {
+            Request("FindFolder");
+            return null;
+        }
+
         public NameResolutionCollection ResolveName(string nameToResolve, ResolveNameSearchLocation searchScope, bool returnContactDetails)
         {
             Request("ResolveNames");

@@ -1,5 +1,4 @@
 using System;
-using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -56,15 +55,11 @@ namespace DorvoMex.Tests
             string errors = "";
             bool success = false;
             helper h = new helper(Config.applicationDir, Config.TVToolsDir, "tests", ref errors, ref success);
-            using (SqlConnection c = new SqlConnection(conn))
-            {
-                c.Open();
-                SqlCommand cmd = new SqlCommand("INSERT INTO users([Name],[Password],[email],[company_ID],[rightString]) VALUES (@name,@password,@email,1,'')", c);
-                cmd.Parameters.AddWithValue("@name", "user");
-                cmd.Parameters.AddWithValue("@password", h.passwordHash(Password));
-                cmd.Parameters.AddWithValue("@email", Email);
-                cmd.ExecuteNonQuery();
-            }
+            TVTUser u = new TVTUser();
+            u.Name = "user";
+            u.email = Email;
+            u.Password = h.passwordHash(Password);
+            tvt.tvtEVW.TVTUserAddSQL(u, 1);
         }
 
         /// <summary>HttpContext.Current is per thread: set on the thread that sends the requests.</summary>

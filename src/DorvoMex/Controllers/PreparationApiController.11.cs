@@ -16,15 +16,6 @@ using System.Text;
 using System.Data;
 using System.Security.Cryptography;
 using System.Drawing.Imaging;
-using DevExpress.XtraPrinting.Native;
-using DevExpress.Office.History;
-using DevExpress.XtraRichEdit.API.Native;
-using DevExpress.XtraRichEdit.Model;
-using DevExpress.XtraRichEdit.Fields;
-using DevExpress.XtraRichEdit.Layout;
-using DevExpress.XtraPrinting.Drawing;
-using DevExpress.XtraRichEdit.Import.OpenXml;
-using DevExpress.Spreadsheet;
 using System.Web.UI;
 
 namespace DorvoMex.Controllers{

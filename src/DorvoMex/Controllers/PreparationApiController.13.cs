@@ -16,10 +16,6 @@ using DorvoMex.Models;
 using System.Web.UI;
 using HttpGetAttribute = System.Web.Http.HttpGetAttribute;
 using RouteAttribute = System.Web.Http.RouteAttribute;
-using Google.Apis.Auth;
-using Google.Authenticator;
-using Google.Apis.Auth.OAuth2.Responses;
-using Google.Apis.Admin.Directory.directory_v1;
 using System.Xml.Serialization;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Http;
@@ -28,11 +24,7 @@ using System.Net.Http.Headers;
 using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using libphonenumber;
-using Microsoft.Graph;
 using Microsoft.Identity.Client;
-using Azure.Core;
-using Azure.Identity;
 using System.Security.Policy;
 
 namespace DorvoMex.Controllers

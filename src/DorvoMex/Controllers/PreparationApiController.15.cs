@@ -14,9 +14,6 @@ using QuaviZo.sources;
 using System.Xml.Serialization;
 using DorvoMex.Models;
 using Newtonsoft.Json.Linq;
-using ImageProcessor;
-using ImageProcessor.Imaging.Formats;
-using ImageProcessor.Imaging;
 using System.Net.Http.Headers;
 
 namespace DorvoMex.Controllers

@@ -9,11 +9,9 @@ using Newtonsoft.Json.Linq;
 using System.Globalization;
 using System.Linq;
 using DorvoMex.Controllers;
-using Google.Apis.Util;
 using System.Linq.Expressions;
 using System.Security.Cryptography;
 using System.Text;
-using QRCoder;
 
 namespace DorvoMex.Controllers
 {

@@ -1,9 +1,6 @@
-using DevExpress.Office.Utils;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraRichEdit;
 using DevExpress.XtraRichEdit.API.Native;
-using DevExpress.XtraRichEdit.Layout;
-using LinqToTwitter;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

@@ -3,14 +3,12 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Web.Http;
-using Microsoft.Owin.Security.OAuth;
 using System.Web;
 using System.IO;
 using System.Threading;
 using DorvoMex.Models;
 using System.Xml;
 using System.Globalization;
-using ImageProcessor;
 using Newtonsoft.Json;
 
 namespace DorvoMex.Controllers

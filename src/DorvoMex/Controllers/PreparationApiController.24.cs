@@ -10,13 +10,7 @@ using System.Text;
 using QuaviZo.sources;
 using DorvoMex.Models;
 using DorvoMex.nvService;
-using DevExpress.Spreadsheet;
-using DevExpress.XtraPrinting;
-using DevExpress.XtraPrinting.Native;
-using DevExpress.Utils;
 using System.Drawing.Drawing2D;
-using ImageProcessor;
-using ImageProcessor.Imaging.Formats;
 using System.Windows.Forms;
 using System.Xml;
 

@@ -6,9 +6,7 @@ using System.Web.Hosting;
 using System.Linq;
 using DorvoMex.Models;
 using QuaviZo.sources;
-using Ical.Net;
 using DorvoMex.Classes;
-using Ical.Net.Serialization.iCalendar.Serializers;
 
 using Newtonsoft.Json;
 //DorvoMex.Controllers.PreparationApiController

@@ -5,7 +5,6 @@ using System.Web.Http.Description;
 using DorvoMex.Models;
 
 using QuaviZo.sources;
-using Google.Authenticator;
 
 namespace DorvoMex.Controllers
 {

@@ -1,7 +1,3 @@
-using Microsoft.AspNet.Identity.Owin;
-using Microsoft.Exchange.WebServices.Data;
-using Microsoft.Owin.Security;
-using QRCoder;
 
 using System;
 using System.Collections.Generic;
@@ -20,24 +16,15 @@ using System.Linq.Expressions;
 using System.Web.Services;
 using System.Web.UI;
 using System.Web.Http;
-using Microsoft.Owin.Security.OAuth;
-using ImageProcessor;
-using ImageProcessor.Imaging.Formats;
-using Owin;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using DorvoMex.Models;
 using QuaviZo.sources;
-using Google.Apis.Auth.OAuth2;
 using System.Threading;
-using Google.Apis.Calendar.v3;
-using Google.Apis.Calendar.v3.Data;
 using System.Web.UI.WebControls;
-using LinqToTwitter;
 
 using System.Windows.Forms;
 
-using Google.Apis.Admin.Directory.directory_v1;
 
 namespace DorvoMex.Controllers
 {

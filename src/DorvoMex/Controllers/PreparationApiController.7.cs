@@ -1,5 +1,3 @@
-using DDay.iCal;
-using ImageProcessor.Imaging;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -12,7 +10,6 @@ using System.Xml.Serialization;
 using System.Net.Mail;
 using DorvoMex.Models;
 using QuaviZo.sources;
-using libphonenumber;
 
 namespace DorvoMex.Controllers
 {

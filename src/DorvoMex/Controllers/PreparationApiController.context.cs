@@ -88,12 +88,13 @@ namespace DorvoMex.Controllers
             return v;
         }
 
-        /// <summary>The e-mail claim of the principal set by BearerTokenHandler, or "".</summary>
+        /// <summary>
+        /// The e-mail claim of the principal BearerTokenHandler set: the request's, or, called
+        /// outside a request, the context's or the thread's. "" when nobody is signed in.
+        /// </summary>
         private string signedInEmail()
         {
-            IPrincipal p = RequestContext == null ? null : RequestContext.Principal;
-            if (p == null && HttpContext.Current != null) p = HttpContext.Current.User;
-            if (p == null) p = Thread.CurrentPrincipal;
+            IPrincipal p = Request != null ? RequestContext.Principal : HttpContext.Current != null ? HttpContext.Current.User : Thread.CurrentPrincipal;
             ClaimsPrincipal cp = p as ClaimsPrincipal;
             if (cp == null || cp.Identity == null || !cp.Identity.IsAuthenticated) return "";
             Claim email = cp.FindFirst(ClaimTypes.Email);

@@ -18,7 +18,6 @@ using System.Data.SqlClient;
 using QuaviZo.sources;
 using Boolean = System.Boolean;
 using String = System.String;
-using Google.Apis.Auth;
 using Microsoft.IdentityModel.Tokens;
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;

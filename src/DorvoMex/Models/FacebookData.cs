@@ -1,5 +1,4 @@
 using System.Web;
-using LinqToTwitter;
 
 namespace DorvoMex.Models
 {

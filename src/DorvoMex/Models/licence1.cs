@@ -1,6 +1,5 @@
 using System;
 using System.Web;
-using LinqToTwitter;
 using QuaviZo.sources;
 using System.Xml.Serialization;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Web;
-using LinqToTwitter;
 
 namespace DorvoMex.Models
 {

@@ -59,7 +59,7 @@ namespace QuaviZo.booking
         /// <summary>The folder named name directly under parentId, or null.</summary>
         public FolderId FindPublicFolder(ExchangeService service, FolderId parentId, string name)
         {
-            FindFoldersResults res = service.FindFolders(parentId, new FolderView(100));
+            FindFoldersResults res = Folder.Bind(service, parentId).FindFolders(new FolderView(100));
             foreach (Folder f in res.Folders)
             {
                 if (f.DisplayName == name) return f.Id;

@@ -1,4 +1,3 @@
-using Microsoft.Exchange.WebServices.Data;
 using System;
 using System.DirectoryServices;
 using System.IO;

@@ -5,7 +5,6 @@ using System.ServiceProcess;
 using System.Xml.XPath;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using LinqToTwitter;
 using System.Net.Http;
 using System.Linq;
 using System.Linq.Expressions;

@@ -10,7 +10,6 @@ using System.Text;
 using System.IO;
 using System.Reflection;
 using System.Web.Configuration;
-using Microsoft.Exchange.WebServices.Data;
 using System.Security.Cryptography.X509Certificates;
 using System.Xml.Serialization;
 using System.Drawing.Printing;

@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using System.IO;
 using System.IO.Compression;
 using System.Windows.Forms;
-using DevExpress.RichEdit.Export;
 using System.Drawing.Printing;
 using System.Linq;
 

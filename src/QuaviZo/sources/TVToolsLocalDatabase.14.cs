@@ -6,9 +6,6 @@ using System.Data; //to handle ConnectionState
 using System.Data.SqlServerCe;
 
 
-using Microsoft.AspNet.Identity;
-using Microsoft.Owin.Security;
-using Microsoft.Owin.Security.OAuth;
 
 namespace QuaviZo.sources {
     public partial class TVToolsLocalDatabase {

@@ -370,18 +370,32 @@ namespace QuaviZo.sources
         /// </summary>
         private int writeSQL(string who, string request, bool identity, params object[] nv)
         {
+            int n = 0;
+            runSQL(who, (ref SqlConnection c) => n = execSQL(c, request, identity, nv));
+            return n;
+        }
+
+        private delegate void connectionStepsSQL(ref SqlConnection myConnection);
+
+        /// <summary>
+        /// Runs steps on one write connection. The first failure stops them: the message goes to
+        /// error and the log, and false is returned.
+        /// </summary>
+        private bool runSQL(string who, connectionStepsSQL steps)
+        {
             SqlConnection myConnection = null;
             try
             {
                 myConnection = new SqlConnection(myConnectionString);
                 myConnection.Open();
-                return execSQL(myConnection, request, identity, nv);
+                steps(ref myConnection);
+                return true;
             }
             catch (Exception e)
             {
                 error = e.Message;
                 AjouteDebugSQL(who + " error:" + error);
-                return 0;
+                return false;
             }
             finally
             {

@@ -11,16 +11,11 @@ using System.Web.UI;
 
 using System.Net.Http.Formatting;
 
-using Microsoft.Graph;
 
 
 using QuaviZo.sources;
 
 
-using Microsoft.Owin;
-using Microsoft.Owin.Security;
-using Microsoft.Owin.Security.OpenIdConnect;
-using Owin;
 using System.IO;
 using System.Web.Hosting;
 
