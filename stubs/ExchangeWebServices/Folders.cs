@@ -64,6 +64,12 @@ namespace Microsoft.Exchange.WebServices.Data
             ExchangeService.Request(service, "GetFolder");
             return null;
         }
+
+        public FindFoldersResults FindFolders(FolderView view)
+        {
+            ExchangeService.Request(null, "FindFolder");
+            return null;
+        }
     }
 
     public class FolderView

@@ -72,12 +72,6 @@ namespace Microsoft.Exchange.WebServices.Data
             Request("GetItem");
         }
 
-        public FindFoldersResults FindFolders(FolderId parentFolderId, FolderView view)
-        {
-            Request("FindFolder");
-            return null;
-        }
-
         public NameResolutionCollection ResolveName(string nameToResolve, ResolveNameSearchLocation searchScope, bool returnContactDetails)
         {
             Request("ResolveNames");

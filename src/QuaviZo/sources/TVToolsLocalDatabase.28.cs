@@ -100,7 +100,8 @@ namespace QuaviZo.sources
             return readSQL("getTVTUserListSQL", request + ") ORDER BY users.Name;", readTVTUserSQL, "@company_ID", company_ID, "@Admin", id, "@Name", "%" + name + "%");
         }
 
-        // The values of the users columns that TVTUserAddCE and TVTUserUpdateCE write.
+        // The values of the users columns written by TVTUserAddSQL and TVTUserUpdateSQL: those
+        // TVTUserUpdateCE writes, plus the SQL Server columns param7 and userType.
         private static object[] userValuesSQL(TVTUser user)
         {
             return new object[] { "@Name", user.Name, "@Password", user.Password, "@Groupe", user.Groupe, "@email", user.email, "@info", user.info,
