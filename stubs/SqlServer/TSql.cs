@@ -11,15 +11,22 @@ namespace SqlServerStandIn
   {
     const RegexOptions I = RegexOptions.IgnoreCase;
 
-    /// Splits a batch at the semicolons that stand outside quotes and brackets.
+    /// Splits a batch at the semicolons that stand outside quotes and brackets; drops -- comments.
     public static List<string> Split(string sql)
     {
       var statements = new List<string>();
       var current = new StringBuilder();
       char close = '\0';
-      foreach (char c in sql)
+      for (int i = 0; i < sql.Length; i++)
       {
+        char c = sql[i];
         if (close != '\0') { if (c == close) close = '\0'; }
+        else if (c == '-' && i + 1 < sql.Length && sql[i + 1] == '-')
+        {
+          while (i < sql.Length && sql[i] != '\n') i++;
+          current.Append('\n');
+          continue;
+        }
         else if (c == '\'') close = '\'';
         else if (c == '[') close = ']';
         else if (c == ';')

@@ -17,77 +17,8 @@ using Xunit;
 
 namespace DorvoMex.Tests
 {
-    /// <summary>
-    /// What the start holds once past its gates: the settings in Application["Configuration"] and
-    /// the process-wide singletonForTVT connected to the SQL Server stand-in (stubs/SqlServer),
-    /// with the project's schema and one user whose password is "secret".
-    /// </summary>
-    public class BehindTheGates : IDisposable
-    {
-        public const string Email = "user@example.com";
-        public const string Password = "secret";
-        public configuration Config;
-        private Process sqlServer;
-
-        public BehindTheGates()
-        {
-            string root = Path.GetDirectoryName(Path.GetDirectoryName(StartTests.SiteRoot()));
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            string data = Path.Combine(Path.GetTempPath(), "backend-tests-" + port + ".db");
-            sqlServer = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(root, "stubs", "SqlServer", "bin", "SqlServer.exe") + "\" " + port + " \"" + data + "\"") { UseShellExecute = false });
-            for (int i = 0; i < 50 && !accepts(port); i++) Thread.Sleep(100);
-
-            Config = WebApiApplication.loadConfiguration(StartTests.SiteRoot());
-            setContext();
-            string conn = "Data Source=127.0.0.1," + port + ";Initial Catalog=BackEnd;User ID=sa;Password=sa";
-            masterTVTClass tvt = new masterTVTClass(Config.TVToolsDir, 0, true);
-            tvt.tvtEVW = new TVToolsLocalDatabase(tvt, conn, "SCAN");
-            tvt.tvtEVW.updateDatabaseDefinitionSQL();
-            tvt.myCompanyID = 1;
-            singletonForTVT s = singletonForTVT.Instance;
-            s.TVT = tvt;
-            s.TVToolsDir = Config.TVToolsDir;
-            s.init = true;
-
-            string errors = "";
-            bool success = false;
-            helper h = new helper(Config.applicationDir, Config.TVToolsDir, "tests", ref errors, ref success);
-            TVTUser u = new TVTUser();
-            u.Name = "user";
-            u.email = Email;
-            u.Password = h.passwordHash(Password);
-            tvt.tvtEVW.TVTUserAddSQL(u, 1);
-        }
-
-        /// <summary>HttpContext.Current is per thread: set on the thread that sends the requests.</summary>
-        public void setContext()
-        {
-            HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(TextWriter.Null));
-            HttpContext.Current.Application["Configuration"] = Config;
-        }
-
-        private static bool accepts(int port)
-        {
-            try
-            {
-                using (TcpClient t = new TcpClient("127.0.0.1", port)) return true;
-            }
-            catch (SocketException)
-            {
-                return false;
-            }
-        }
-
-        public void Dispose()
-        {
-            if (!sqlServer.HasExited) sqlServer.Kill();
-        }
-    }
-
-    public class AuthTests : IClassFixture<BehindTheGates>
+    [Collection("Behind the gates")]
+    public class AuthTests
     {
         private readonly BehindTheGates gates;
         private readonly HttpClient client;

@@ -1,7 +1,7 @@
 -- Base tables of the SQL Server database: the tables the code expects to exist and creates nowhere.
 -- Run once on an empty database. Then updateDatabaseDefinitionSQL of TVToolsLocalDatabase and of
 -- TVToolsEveryWhereDatabase creates the other tables and adds the later columns after these.
--- Columns stand in the order the positional readers (SELECT *) read them;
+-- Columns stand in the order the positional readers (SELECT *) read them.
 
 CREATE TABLE [databaseVersion] ([compteur] INTEGER IDENTITY(1,1) PRIMARY KEY, [version] INT);
 

@@ -6,7 +6,7 @@ using System.Web.Hosting;
 using System.Linq;
 using DorvoMex.Models;
 using QuaviZo.sources;
-using DorvoMex.Classes;
+
 
 using Newtonsoft.Json;
 //DorvoMex.Controllers.PreparationApiController

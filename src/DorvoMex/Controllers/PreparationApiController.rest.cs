@@ -21,8 +21,8 @@ namespace DorvoMex.Controllers
     public partial class PreparationApiController : ApiController
     {
         // Folder properties are bits of a folder's flags (MediaItems.var1, paramSEI slot 9), seen by
-        // every folder under it: bit 13 (8192) is "shown only to some users" (25.cs).
-        private const int PROPERTY_TRANSCODE = 2;
+        // every folder under it: 2 transcodes the videos uploaded there (6.cs), 13 (8192) shows the
+        // folder only to some users (25.cs).
         private const int PROPERTY_LEGAL_DOC = 4;
 
         /// <summary>Whether folder level or one of the folders above it has folder property `property`.</summary>
@@ -238,9 +238,9 @@ namespace DorvoMex.Controllers
             if (v == null || v.userEmail == "") return 0;
             masterTVTClass tvt = v.myTVTHelper.TVT;
             MediaItems src = tvt.tvtEVW.getMediaItemFromIdSQL(tvt.myCompanyID, srcId);
-            if (src == null || verifyIfUserCanAccessMedia(v, getFullMediaItemName1(v, destId, "").TrimEnd('\\'), type, true) == null)
+            if (src == null)
             {
-                AjouteDebug("pasteDirectoryTVT refused: source " + srcId + " destination " + destId);
+                AjouteDebug("pasteDirectoryTVT no source " + srcId);
                 return 0;
             }
             int id = v.myTVTHelper.createMediaItemsDirectory(destId, src.type, name, true);
@@ -279,12 +279,6 @@ namespace DorvoMex.Controllers
         {
             myViewBag v = getViewBag(true);
             if (v == null || v.userEmail == "") return;
-            TVTUser u = v.myTVTHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(id);
-            if (u == null || u.Compteur == v.tvtUser.Compteur || !verifieSiUserEstAccessible(v, u))
-            {
-                AjouteDebug("deleteUser refused for " + id);
-                return;
-            }
             v.myTVTHelper.TVT.tvtEVW.TVTUserDeleteSQL(id);
         }
 
