@@ -282,6 +282,31 @@ namespace DorvoMex.Controllers
             v.myTVTHelper.TVT.tvtEVW.TVTUserDeleteSQL(id);
         }
 
+        /// <summary>Queues record id of database name for validation (table databaseValidation), blob in Param1.</summary>
+        private void databaseValidationInsert(myViewBag v, string name, int id, int type, string blob)
+        {
+            databaseValidation dv = new databaseValidation();
+            dv.databaseName = name;
+            dv.recordId = id;
+            dv.type = type;
+            dv.dt = DateTime.Now;
+            dv.Param1 = blob;
+            string prefix = v.MediasDir + "\\misc\\";
+            if (name.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
+            {
+                dv.databaseId = getIDFromName(v, name.Substring(prefix.Length));
+                MediaItems mi = v.myTVTHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTVTHelper.TVT.myCompanyID, dv.databaseId);
+                if (mi != null) dv.databaseLevelId = mi.level;
+            }
+            v.myTVTHelper.TVT.tvtEVW.databaseValidationAddSQL(dv);
+        }
+
+        /// <summary>Removes record id of database name from the validation queue.</summary>
+        private void databaseValidationRemove(myViewBag v, string name, int id)
+        {
+            v.myTVTHelper.TVT.tvtEVW.databaseValidationDeleteSQL(name, id);
+        }
+
         /// <summary>
         /// The level's day window (timeSlot: low byte 1 + twice the start hour, end hour × 65536;
         /// 0 is 3h to 3h) with startHour, when given (≥ 0), as its start; a window outside 0-23h

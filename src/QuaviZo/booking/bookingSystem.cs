@@ -668,7 +668,7 @@ namespace QuaviZo.booking
         /// events, covering from today at midnight onward. force=true writes the file even when it
         /// matches the saved one. Errors are logged and swallowed.
         /// </summary>
-        private void genereBookingFile(TVTBookingElt t, Batiment bat, Room r, bool force)
+        internal void genereBookingFile(TVTBookingElt t, Batiment bat, Room r, bool force)
         {
             try
             {

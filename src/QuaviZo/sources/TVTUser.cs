@@ -71,7 +71,7 @@ namespace QuaviZo.sources
         public TVTUserRights R = new TVTUserRights();
 
         // packed into param1 by faitArgument, slot numbers in brackets
-        [XmlIgnore] public int startingLevelmz = 0; // 1
+        [XmlIgnore] public string startingLevelmz = ""; // 1
         [XmlIgnore] public int webAccessRights = 0; // 2
         [XmlIgnore] public int webAccessRights2 = 0; // 3
         [XmlIgnore] public int webAccessval1 = 0; // 4
@@ -130,7 +130,7 @@ namespace QuaviZo.sources
         /// </summary>
         public void putArgument()
         {
-            startingLevelmz = intArgument(param1, 1);
+            startingLevelmz = getArgument(param1, 1);
             webAccessRights = intArgument(param1, 2);
             webAccessRights2 = intArgument(param1, 3);
             webAccessval1 = intArgument(param1, 4);
@@ -170,7 +170,7 @@ namespace QuaviZo.sources
         public void faitArgument()
         {
             string p = "";
-            if (startingLevelmz != 0) p = addArgument(p, 1, startingLevelmz.ToString());
+            p = addArgument(p, 1, startingLevelmz);
             if (webAccessRights != 0) p = addArgument(p, 2, webAccessRights.ToString());
             if (webAccessRights2 != 0) p = addArgument(p, 3, webAccessRights2.ToString());
             if (webAccessval1 != 0) p = addArgument(p, 4, webAccessval1.ToString());

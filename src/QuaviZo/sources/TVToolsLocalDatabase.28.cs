@@ -14,6 +14,26 @@ namespace QuaviZo.sources
     {
         //************************************** users *******************************************
 
+        /// <summary>Deletes user id (SQL Server form of TVTUserDeleteCE).</summary>
+        public void TVTUserDeleteSQL(int id)
+        {
+            writeSQL("TVTUserDeleteSQL", "DELETE FROM users WHERE (users.Compteur=@Compteur);", false, "@Compteur", id);
+        }
+
+        /// <summary>Queues a record for validation (table databaseValidation); returns its key.</summary>
+        public int databaseValidationAddSQL(databaseValidation dv)
+        {
+            dv.id = writeSQL("databaseValidationAddSQL", "INSERT INTO databaseValidation([databaseId],[databaseLevelId],[type],[databaseName],[dt],[Param1],[Param2],[recordId]) VALUES (@databaseId,@databaseLevelId,@type,@databaseName,@dt,@Param1,@Param2,@recordId);", true,
+                "@databaseId", dv.databaseId, "@databaseLevelId", dv.databaseLevelId, "@type", dv.type, "@databaseName", dv.databaseName, "@dt", dv.dt, "@Param1", dv.Param1, "@Param2", dv.Param2, "@recordId", dv.recordId);
+            return dv.id;
+        }
+
+        /// <summary>Removes record recordId of database databaseName from the validation queue.</summary>
+        public void databaseValidationDeleteSQL(string databaseName, int recordId)
+        {
+            writeSQL("databaseValidationDeleteSQL", "DELETE FROM databaseValidation WHERE ([databaseName]=@databaseName AND [recordId]=@recordId);", false, "@databaseName", databaseName, "@recordId", recordId);
+        }
+
         /// <summary>
         /// Same positional read as getTVTUserListCE, then the SQL Server columns param7 and
         /// userType by name; rights loaded from rightString.
