@@ -44,10 +44,14 @@ namespace DorvoMex.Tests
             sqlServer = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(root, "stubs", "SqlServer", "bin", "SqlServer.exe") + "\" " + port + " \"" + data + "\"") { UseShellExecute = false });
             for (int i = 0; i < 50 && !accepts(port); i++) Thread.Sleep(100);
 
+            // The site's root, as ASP.NET's host gives it: System.Web's configuration reads it.
+            AppDomain.CurrentDomain.SetData(".appPath", StartTests.SiteRoot());
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
             Config = WebApiApplication.loadConfiguration(StartTests.SiteRoot());
             setContext();
             string conn = "Data Source=127.0.0.1," + port + ";Initial Catalog=BackEnd;User ID=sa;Password=sa";
             masterTVTClass tvt = new masterTVTClass(Config.TVToolsDir, 0, true);
+            tvt.typeDB = masterTVTClass.TYPEDB_SQL;
             tvt.tvtEVW = new TVToolsLocalDatabase(tvt, conn, "SCAN");
             using (SqlConnection c = new SqlConnection(conn))
             {
