@@ -51,6 +51,8 @@ namespace SqlServerStandIn
 
       if (Regex.IsMatch(s, @"^\s*SET\s", I)) return null;
       s = Regex.Replace(s, @"@@IDENTITY\b", "last_insert_rowid()", I);
+      // A number ends where a keyword starts ("roomId=5AND (..."): SQLite wants a space there.
+      s = Regex.Replace(s, @"(?<![\w.@])(\d+)(?=(AND|OR)\b)", "$1 ", I);
       // CONVERT(date, x) is the day of x, compared as a datetime at midnight.
       s = Regex.Replace(s, @"\bCONVERT\s*\(\s*date\s*,", "strftime('%Y-%m-%d 00:00:00.000',", I);
       Match top = Regex.Match(s, @"^(\s*SELECT\s+(?:DISTINCT\s+)?)TOP\s*\(?\s*(\d+)\s*\)?\s+", I);

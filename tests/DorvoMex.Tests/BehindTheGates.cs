@@ -58,11 +58,23 @@ namespace DorvoMex.Tests
                 c.Open();
                 new SqlCommand(File.ReadAllText(Path.Combine(StartTests.SiteRoot(), "App_Data", "schema.sql")), c).ExecuteNonQuery();
             }
-            tvt.tvtEVW.updateDatabaseDefinitionSQL();
-            tvt.myCompanyID = 1;
+            tvt.tvtEVW.updateDatabaseDefinition();
+            // Past the gates, as helper.connectToDatabases goes on: the company of the options
+            // file signs in, its data is loaded, the folders are set.
+            using (SqlConnection c = new SqlConnection(conn))
+            {
+                c.Open();
+                new SqlCommand("INSERT INTO Companies([Name],[password],[level]) VALUES ('BackEnd','secret',0)", c).ExecuteNonQuery();
+            }
+            string key = "";
+            int modePlus = 0;
+            tvt.myCompanyID = int.Parse(tvt.tvtEVW.Connect("secret", "BackEnd", ref tvt.IDMachine, null, ref key, ref modePlus));
+            tvt.loadDatas(0, 2, null);
+            tvt.TVToolsDir = Config.TVToolsDir;
+            tvt.VideosDir = Config.TVToolsDir + "\\videos";
             singletonForTVT s = singletonForTVT.Instance;
             s.TVT = tvt;
-            s.TVToolsDir = Config.TVToolsDir;
+            s.TVToolsDir = tvt.TVToolsDir;
             s.init = true;
 
             string errors = "";
@@ -72,7 +84,7 @@ namespace DorvoMex.Tests
             u.Name = "user";
             u.email = Email;
             u.Password = h.passwordHash(Password);
-            tvt.tvtEVW.TVTUserAddSQL(u, 1);
+            tvt.tvtEVW.TVTUserAddSQL(u, tvt.myCompanyID);
         }
 
         /// <summary>HttpContext.Current is per thread: set on the thread that sends the requests.</summary>

@@ -605,7 +605,7 @@ namespace DorvoMex.Controllers
                                         {
                                             cellIndex = "A" + i.ToString();
                                             cell = worksheet.Cells[cellIndex];
-                                            cell.Value = ("Niveau (id=" + cll[z].types + "): " + cll[z].types);
+                                            cell.Value = ("Niveau (id=" + cll[z].type + "): " + cll[z].types);
                                             i++;
                                             List<ScheduleLevels> sl3 = v.myTVTHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTVTHelper.TVT.myCompanyID, v.tvtUser, cll[z].type, 0, "");
                                             if (sl3 != null && sl3.Count > 0)

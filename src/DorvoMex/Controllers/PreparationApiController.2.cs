@@ -17,7 +17,7 @@ namespace DorvoMex.Controllers
     {
         [System.Web.Http.Authorize]
         [System.Web.Http.HttpPost]
-        public string getFacebookDatas(string pageId, FacebookParamsAng fbparams = null,  bool doNotSave = false)
+        public string getFacebookDatas(string pageId, FacebookParamsAng fbparams,  bool doNotSave = false)
         {
             try
             {
@@ -443,10 +443,10 @@ namespace DorvoMex.Controllers
                     System.IO.File.Copy(cmd7zaSource, cmd7za);
                 }
                 System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo();
-                start.FileName = "7za.exe";
+                start.FileName = cmd7za;
                 if (dirMode)
                 {
-                    start.Arguments = "a -tzip " + dest + " " + source + "\\";
+                    start.Arguments = "a -tzip " + dest + " " + source + Path.DirectorySeparatorChar;
                 }
                 else
                 {

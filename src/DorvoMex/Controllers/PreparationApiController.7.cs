@@ -264,7 +264,7 @@ namespace DorvoMex.Controllers
                                 int type = rev.recurrenceType;
                                 rev.myRecurBooking = resa.RecurBooking;
                                 rev.recurrenceType = EVENT_TYPE_RFC5545;
-                                createRfc5545Events(v, rev, false);
+                                recurEvents = createRfc5545Events(v, rev, false);
                                 rev.myRecurBooking = rec;
                                 rev.recurrenceType = type;
                             }
@@ -447,7 +447,7 @@ namespace DorvoMex.Controllers
                                     AjouteDebug(("bookingCreateEvent K2 " + rev.authorId));
                                     TVTRoomEventBDD rev2 = createTVTRoomEventBDDFromTVToolsEvent(v, bat, r, rev);
                                     await prepareMailForConsent(v, r, rev2, STATUS_CREATE_EVENT_ERASED, false);
-                                    v.myTVTHelper.TVT.tvtEVW.TVTRoomEventDeleteSQL(0, rev.eventId, 2);
+                                    v.myTVTHelper.TVT.tvtEVW.TVTRoomEventDeleteSQL(0, rev2.eventId, 2);
                                 }
                                 else
                                 {

@@ -207,8 +207,9 @@ namespace DorvoMex.Controllers
             }
             else
             {
-                to = ev.authorEmail;
-                string decision = status == 0 ? "acceptée" : status == STATUS_CREATE_EVENT_ERASED ? "refusée" : "modifiée";
+                // A request as read (reject paths) still holds its author's address packed in Param1.
+                to = ev.authorEmail != "" ? ev.authorEmail : basicParametersClass.getArgument(ev.Param1, 14);
+                string decision = status == 0 ? "acceptée" : status == 2 ? "refusée" : "modifiée";
                 subject = "Réservation salle " + roomName + " " + decision;
                 body += "Votre réservation pour la salle " + roomName + "<br/>du " + when + ",<br/>Titre: " + ev.title + ",<br/>a été " + decision + ".<br/>";
             }
@@ -242,7 +243,8 @@ namespace DorvoMex.Controllers
         }
 
         /// <summary>
-        /// Removes a booking: in the in-database calendar the event and its occurrences; an
+        /// Removes a booking: in the in-database calendar the event and its occurrences, then the
+        /// room's and site's marks and the room's display file, as the booking service does; an
         /// outside calendar can't be reached here (myBookingModel), so that answers an error.
         /// </summary>
         private Task<TVTAwesomiumParams> deleteBookingEvent(myViewBag v, int roomId, string eventId, string reason, bool b1, bool b2)
@@ -254,6 +256,12 @@ namespace DorvoMex.Controllers
                 v.myTVTHelper.TVT.tvtEVW.TVTRoomTVToolsEventRecurDeleteSQL(id, 1);
                 v.myTVTHelper.TVT.tvtEVW.TVTRoomTVToolsEventDeleteSQL(id, "", 0);
                 v.myTVTHelper.TVT.tvtEVW.RoomUpdateLastModifiedEventSQL(roomId);
+                Batiment bat = getBatimentFromRoom(v, roomId);
+                if (bat != null)
+                {
+                    v.myTVTHelper.TVT.tvtEVW.BatimentUpdateLastModifiedEventSQL(bat.id);
+                    genereBookingFile(v, v.tvtBookingElt, bat, bat.Rooms.Find(r => r.id == roomId), true);
+                }
                 p.command1 = "OK";
             }
             else
@@ -292,6 +300,7 @@ namespace DorvoMex.Controllers
             {
                 ro.metArgument();
                 if (ro.floorID != f.id && (ro.floorIDrf == null || !ro.floorIDrf.Exists(rf => rf.id == f.id))) continue;
+                t.b = null;
                 bs.genereBookingFile(t, bat, ro, false);
                 booking.TVTRoomInfos.Add(ro.copieRI(0));
                 if (t.b != null)

@@ -29,9 +29,11 @@ namespace DorvoMex.Controllers
         private string BraraLinDir = "";
 
         private const int MODE_TVTOOLS_BDD = 6;
-        // status of a booking event (booking.status): 0 accepted, 1 waiting for consent (7.cs:366, 8.cs).
+        // status of a booking event (booking.status): 0 accepted, 1 waiting for consent (7.cs:366, 8.cs); the
+        // consent mails (prepareMailForConsent) pass 0 for an approval (8.cs), which 7.cs names ERASED: the
+        // waiting status erased by a moderator; 8.cs passes 2 for a rejection.
         private const int STATUS_CREATE_EVENT_WAITING = 1;
-        private const int STATUS_CREATE_EVENT_ERASED = 2;
+        private const int STATUS_CREATE_EVENT_ERASED = 0;
         private const int STATUS_CREATE_EVENT_MODIFIED = 3;
         // passed as the day count of the event readers (TLD.21.cs:106, 611), unused by the modes called with them
         private const int EVENT_STATUS_SUCCESS = 1;

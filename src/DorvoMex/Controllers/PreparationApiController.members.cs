@@ -129,7 +129,7 @@ namespace DorvoMex.Controllers
                 string lines = "";
                 foreach (TVTLicenceItem l in lics)
                 {
-                    lines += convertToLicenceWithMinus(l.name) + "  " + (l.types != "" ? l.types : getTypeSFromType(lp, l.type)) + "  " + l.dtStart.ToString("dd/MM/yyyy") + " - " + l.dtEnd.ToString("dd/MM/yyyy") + "  " + l.nbreDiffs + "\n";
+                    lines += convertToLicenceWithMinus(l.name) + "  " + (l.type == 0 ? "TVTLA1Vs" : l.types != "" ? l.types : getTypeSFromType(lp, l.type)) + "  " + l.dtStart.ToString("dd/MM/yyyy") + " - " + l.dtEnd.ToString("dd/MM/yyyy") + "  " + l.nbreDiffs + "\n";
                 }
                 using (DevExpress.XtraRichEdit.RichEditDocumentServer srv = new DevExpress.XtraRichEdit.RichEditDocumentServer())
                 {

@@ -234,16 +234,19 @@ namespace QuaviZo.sources
         //************************************** unique ids *******************************************
 
         /// <summary>
-        /// A new id, unique in the database: the key of a new uniqueIDs row of userId, also stored
-        /// as its uniqueId. 0 on failure.
+        /// A new id, unique in the database (UniqueID: a row key and its uniqueId): a random
+        /// positive number no uniqueIDs row holds yet, stored in a new row of userId. The booking
+        /// code mails it as a confirmation code. 0 on failure.
         /// </summary>
         public int createUniqueIDSQL(int userId)
         {
             int id = 0;
+            Random r = new Random(Guid.NewGuid().GetHashCode());
             bool ok = runSQL("createUniqueIDSQL", (ref SqlConnection c) =>
             {
-                id = execSQL(c, "INSERT INTO uniqueIDs([uniqueId],[userId]) VALUES (0,@userId);", true, "@userId", userId);
-                execSQL(c, "UPDATE uniqueIDs SET uniqueIDs.[uniqueId]=@id WHERE (uniqueIDs.compteur=@id);", false, "@id", id);
+                do id = r.Next(1, int.MaxValue);
+                while (readIdsSQL(c, "SELECT compteur FROM uniqueIDs WHERE (uniqueIDs.uniqueId=@id);", "@id", id).Count > 0);
+                execSQL(c, "INSERT INTO uniqueIDs([uniqueId],[userId]) VALUES (@id,@userId);", false, "@id", id, "@userId", userId);
             });
             if (ok) return id;
             return 0;

@@ -181,10 +181,12 @@ namespace QuaviZo.sources
 
         /// <summary>
         /// Updates the request of the same eventId (its compteur is written into ev), or inserts
-        /// ev as a new one with TVTRoomEventAddSQL.
+        /// ev as a new one with TVTRoomEventAddSQL. Param1 is rebuilt first (faitArgument): the
+        /// readers take status, author and consent from it (putArgument).
         /// </summary>
         public void updateOrCreateTVTRoomEventsSQL(TVTRoomEventBDD ev)
         {
+            ev.faitArgument();
             List<TVTRoomEventBDD> l = getTELREVEXRoomEventsSQL(0, ev.eventId, 2);
             if (l.Count == 0)
             {

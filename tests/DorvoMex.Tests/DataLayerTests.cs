@@ -1,0 +1,140 @@
+using System;
+using System.Data.SqlClient;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using everyWhereDatabase;
+using Newtonsoft.Json;
+using QuaviZo.Helper;
+using QuaviZo.sources;
+using Xunit;
+
+namespace DorvoMex.Tests
+{
+    [Collection("Behind the gates")]
+    public class DataLayerTests
+    {
+        private readonly TVToolsLocalDatabase db;
+
+        public DataLayerTests(BehindTheGates gates)
+        {
+            db = singletonForTVT.Instance.TVT.tvtEVW;
+        }
+
+        /// <summary>
+        /// A media item saved as the media jobs save it (createMediaItems, then its fields packed by
+        /// faitArgument and written by updateModifsMediaItemsSQL) reads back equal by its id.
+        /// </summary>
+        [Fact]
+        public void AMediaItemRoundTripsThroughTheLocalDatabase()
+        {
+            MediaItems mi = db.createMediaItems(0, 0, MediaItems.FILE, 1, "Round trip", "roundtrip.mp4", 12, 1, "datalayer@example.com");
+            Assert.NotEqual(0, mi.compteur);
+            mi.description = "a description";
+            mi.subtype = "video";
+            mi.sizex = 1920;
+            mi.sizey = 1080;
+            mi.condSEI = "cond";
+            mi.descriptionRTF = "rtf";
+            mi._typeIDRens = 3;
+            mi.realName = "real.mp4";
+            mi.canvaId = "canva";
+            mi.author = "datalayer@example.com";
+            mi._forbidModify = true;
+            mi._slRightL.Add(new SElementRights { _userID = 5, _right = 2 });
+            mi.var1 = 0x2000;
+            mi.faitArgument();
+            db.updateModifsMediaItemsSQL(mi, 0, 0);
+
+            MediaItems back = db.getMediaItemFromIdSQL(1, mi.compteur);
+            back.putArgument();
+            Assert.True(Math.Abs((back.created - mi.created).TotalSeconds) < 1);
+            back.created = mi.created;
+            back.lastModified = mi.lastModified; // the update stamps its own time
+            Assert.Equal(JsonConvert.SerializeObject(mi), JsonConvert.SerializeObject(back));
+        }
+
+        /// <summary>
+        /// A user with every stored field set (each column its own value, the packed ones through
+        /// faitArgument into param1) reads back equal, rights included.
+        /// </summary>
+        [Fact]
+        public void AUserRoundTripsThroughTheLocalDatabase()
+        {
+            TVTUser u = new TVTUser();
+            int n = 0;
+            foreach (FieldInfo f in typeof(TVTUser).GetFields())
+            {
+                if (f.Name.EndsWith("Herited")) continue; // computed from the parent users, never stored
+                if (f.FieldType == typeof(int)) f.SetValue(u, ++n);
+                else if (f.FieldType == typeof(string)) f.SetValue(u, "v" + ++n);
+            }
+            u.email = "roundtrip@example.com";
+            u.rightString = "41:1,465:71731";
+            u.R.chargeRights(u.rightString);
+            u.lastModified = new DateTime(2026, 3, 2, 10, 30, 0);
+            u.faitArgument();
+            db.TVTUserAddSQL(u, u.company_ID);
+
+            TVTUser back = db.getTVTUserFromIdSQL(u.Compteur);
+            back.putArgument();
+            Assert.Equal(JsonConvert.SerializeObject(u), JsonConvert.SerializeObject(back));
+        }
+
+        /// <summary>
+        /// TVToolsEveryWhereDatabase creates its own tables on a database of its own (its schema
+        /// runs only while databaseVersion is below 19, and the local schema stores 202 in the same
+        /// row), and a media row it writes there reads back equal.
+        /// </summary>
+        [Fact]
+        public void TheEveryWhereDatabaseCreatesItsSchemaAndAMediaRowRoundTrips()
+        {
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            string root = Path.GetDirectoryName(Path.GetDirectoryName(StartTests.SiteRoot()));
+            string data = Path.Combine(Path.GetTempPath(), "backend-evw-" + port + ".db");
+            Process server = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(root, "stubs", "SqlServer", "bin", "SqlServer.exe") + "\" " + port + " \"" + data + "\"") { UseShellExecute = false });
+            try
+            {
+                string conn = "Data Source=127.0.0.1," + port + ";Initial Catalog=EveryWhere;User ID=sa;Password=sa";
+                for (int i = 0; i < 50; i++)
+                {
+                    try
+                    {
+                        using (SqlConnection c = new SqlConnection(conn))
+                        {
+                            c.Open();
+                            new SqlCommand(File.ReadAllText(Path.Combine(StartTests.SiteRoot(), "App_Data", "schema.sql")), c).ExecuteNonQuery();
+                        }
+                        break;
+                    }
+                    catch (SqlException)
+                    {
+                        Thread.Sleep(100);
+                    }
+                }
+                string error = "";
+                TVToolsEveryWhereDatabase evw = new TVToolsEveryWhereDatabase(conn, 2, "", "", ref error);
+                evw.ok = 1;
+                evw.updateDatabaseDefinitionSQL(ref error);
+                Assert.Equal("", error);
+
+                TVToolsResponseMediasIEVW m = new TVToolsResponseMediasIEVW { idTVT = 7, Title = "Spot", filename = "spot.mp4", maxCount = 3, param1 = "p1", param4 = "p4" };
+                m.startD = new DateTime(2026, 3, 2, 10, 0, 0);
+                m.compteur = evw.insertMediasISQL(m, ref error);
+                Assert.NotEqual(0, m.compteur);
+                Assert.Equal(JsonConvert.SerializeObject(new[] { m }), JsonConvert.SerializeObject(evw.getMediasIListSQL(0, ref error)));
+            }
+            finally
+            {
+                if (!server.HasExited) server.Kill();
+                File.Delete(data);
+            }
+        }
+    }
+}
