@@ -291,30 +291,7 @@ namespace DorvoMex.Controllers
         /// </summary>
         private void refaitEvenementsFloor(myViewBag v, TVTBookingElt t, Batiment bat, Floor f)
         {
-            bookingSystem bs = bookingService(v);
-            TVTBooking booking = new TVTBooking();
-            booking.logo = t.logo;
-            booking.flags = t.flags;
-            booking.calendarNum = t.calendarNum;
-            foreach (Room ro in bat.Rooms)
-            {
-                ro.metArgument();
-                if (ro.floorID != f.id && (ro.floorIDrf == null || !ro.floorIDrf.Exists(rf => rf.id == f.id))) continue;
-                t.b = null;
-                bs.genereBookingFile(t, bat, ro, false);
-                booking.TVTRoomInfos.Add(ro.copieRI(0));
-                if (t.b != null)
-                {
-                    booking.startDate = t.b.startDate;
-                    booking.endDate = t.b.endDate;
-                    booking.TVTRoomEvents.AddRange(t.b.TVTRoomEvents);
-                }
-            }
-            string floorFile = v.myTVTHelper.TVT.TVToolsDir + "\\misc\\booking\\floor_" + f.id + ".xml";
-            creeTousDirectory(floorFile);
-            booking.write(floorFile);
-            f.lastModified = DateTime.Now;
-            f.lastSaved = f.lastModified;
+            bookingService(v).refaitEvenementsFloor(t, bat, f);
         }
 
         private bookingSystem bookingService(myViewBag v)

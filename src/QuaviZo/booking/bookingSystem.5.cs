@@ -122,35 +122,41 @@ namespace QuaviZo.booking
                 {
                     if (!estSurEtage(r, f.id)) continue;
                     AjouteDebug("refaitEvenementsFloorsTVTools floor=" + f.name + " room=" + r.name);
-                    TVTBooking booking = new TVTBooking();
-                    booking.logo = t.logo;
-                    booking.flags = t.flags;
-                    booking.calendarNum = t.calendarNum;
-                    foreach (Room ro in bat.Rooms)
-                    {
-                        ro.metArgument();
-                        if (!estSurEtage(ro, f.id)) continue;
-                        t.b = null;
-                        genereBookingFile(t, bat, ro, false);
-                        booking.TVTRoomInfos.Add(ro.copieRI(0));
-                        if (t.b != null)
-                        {
-                            booking.startDate = t.b.startDate;
-                            booking.endDate = t.b.endDate;
-                            booking.TVTRoomEvents.AddRange(t.b.TVTRoomEvents);
-                        }
-                    }
-                    string floorFile = myTVTHelper.TVT.TVToolsDir + "\\misc\\booking\\floor_" + f.id + ".xml";
-                    myTVTHelper.TVT.creeTousDirectory(floorFile);
-                    booking.write(floorFile);
-                    f.lastModified = DateTime.Now;
-                    f.lastSaved = f.lastModified;
+                    refaitEvenementsFloor(t, bat, f);
                 }
             }
             catch (Exception e)
             {
                 AjouteDebug("refaitEvenementsFloorsTVTools Exception: " + e.Message);
             }
+        }
+
+        /// <summary>Rebuilds floor f's display file from the rooms on it.</summary>
+        internal void refaitEvenementsFloor(TVTBookingElt t, Batiment bat, Floor f)
+        {
+            TVTBooking booking = new TVTBooking();
+            booking.logo = t.logo;
+            booking.flags = t.flags;
+            booking.calendarNum = t.calendarNum;
+            foreach (Room ro in bat.Rooms)
+            {
+                ro.metArgument();
+                if (!estSurEtage(ro, f.id)) continue;
+                t.b = null;
+                genereBookingFile(t, bat, ro, false);
+                booking.TVTRoomInfos.Add(ro.copieRI(0));
+                if (t.b != null)
+                {
+                    booking.startDate = t.b.startDate;
+                    booking.endDate = t.b.endDate;
+                    booking.TVTRoomEvents.AddRange(t.b.TVTRoomEvents);
+                }
+            }
+            string floorFile = myTVTHelper.TVT.TVToolsDir + "\\misc\\booking\\floor_" + f.id + ".xml";
+            myTVTHelper.TVT.creeTousDirectory(floorFile);
+            booking.write(floorFile);
+            f.lastModified = DateTime.Now;
+            f.lastSaved = f.lastModified;
         }
 
         private bool estSurEtage(Room r, int floorId)
