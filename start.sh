@@ -1,13 +1,16 @@
 #!/usr/bin/env bash
 # Builds the site if needed, then serves src/DorvoMex with fastcgi-mono-server4 behind nginx on 127.0.0.1.
 # PORT (default 8080) is nginx's port; FASTCGI_PORT (default 9000) the FastCGI server's;
-# SQL_PORT (default 14330) the SQL Server stand-in's (stubs/SqlServer, data in .run/sqlserver.db).
+# SQL_PORT (default 14330) the SQL Server stand-in's (stubs/SqlServer, data in .run/sqlserver.db);
+# LICENCE_PORT (default 8099) the licence servers' stand-in's (stubs/LicenceServer): the proxy Web.config
+# names for the code's outside calls, so a change of port goes into Web.config too.
 set -e
 cd "$(dirname "$0")"
 ROOT="$PWD"
 PORT="${PORT:-8080}"
 FASTCGI_PORT="${FASTCGI_PORT:-9000}"
 SQL_PORT="${SQL_PORT:-14330}"
+LICENCE_PORT="${LICENCE_PORT:-8099}"
 RUN="$ROOT/.run"
 SITE="$ROOT/src/DorvoMex"
 export MONO_IOMAP=all
@@ -16,6 +19,7 @@ if [ ! -f "$SITE/bin/DorvoMex.dll" ] || [ -n "$(find src stubs -name '*.cs' -new
   dotnet build "$SITE/DorvoMex.csproj" -nologo -v:q
 fi
 [ -f stubs/SqlServer/bin/SqlServer.exe ] || dotnet build stubs/SqlServer/SqlServer.csproj -nologo -v:q
+[ -f stubs/LicenceServer/bin/LicenceServer.exe ] || dotnet build stubs/LicenceServer/LicenceServer.csproj -nologo -v:q
 
 mkdir -p "$RUN/nginx"
 cat > "$RUN/nginx.conf" <<CONF
@@ -49,6 +53,8 @@ stop() { kill "${PIDS[@]}" 2>/dev/null || true; wait 2>/dev/null || true; }
 trap stop EXIT INT TERM
 
 mono stubs/SqlServer/bin/SqlServer.exe "$SQL_PORT" "$RUN/sqlserver.db" > "$RUN/sqlserver.log" 2>&1 &
+PIDS+=($!)
+mono stubs/LicenceServer/bin/LicenceServer.exe "$LICENCE_PORT" > "$RUN/licenceserver.log" 2>&1 &
 PIDS+=($!)
 fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$FASTCGI_PORT /printlog=False > "$RUN/fastcgi.log" 2>&1 &
 PIDS+=($!)

@@ -32,6 +32,7 @@ namespace DorvoMex.Tests
         public const string Password = "secret";
         public configuration Config;
         private Process sqlServer;
+        private Process licenceServer;
 
         public BehindTheGates()
         {
@@ -43,6 +44,10 @@ namespace DorvoMex.Tests
             string data = Path.Combine(Path.GetTempPath(), "backend-tests-" + port + ".db");
             sqlServer = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(root, "stubs", "SqlServer", "bin", "SqlServer.exe") + "\" " + port + " \"" + data + "\"") { UseShellExecute = false });
             for (int i = 0; i < 50 && !accepts(port); i++) Thread.Sleep(100);
+            // The licence servers' stand-in (stubs/LicenceServer), at the proxy App.config names for the code's outside calls.
+            int proxy = WebRequest.DefaultWebProxy.GetProxy(new Uri("http://ns1.hosting.example/")).Port;
+            licenceServer = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(root, "stubs", "LicenceServer", "bin", "LicenceServer.exe") + "\" " + proxy) { UseShellExecute = false });
+            for (int i = 0; i < 50 && !accepts(proxy); i++) Thread.Sleep(100);
 
             // The site's root, as ASP.NET's host gives it: System.Web's configuration reads it.
             AppDomain.CurrentDomain.SetData(".appPath", StartTests.SiteRoot());
@@ -127,6 +132,7 @@ namespace DorvoMex.Tests
         public void Dispose()
         {
             if (!sqlServer.HasExited) sqlServer.Kill();
+            if (!licenceServer.HasExited) licenceServer.Kill();
         }
     }
 

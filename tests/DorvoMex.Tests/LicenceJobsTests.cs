@@ -14,8 +14,9 @@ namespace DorvoMex.Tests
 {
     /// <summary>
     /// The licence and order back office: getLCommandes and getLicences, and the checks they rest
-    /// on. Their licence servers can't be had here: chercheLicenses' stand-in refuses and the
-    /// literal ns1.*.example hosts don't answer, so only the local work is done.
+    /// on. Their licence servers can't be had here: chercheLicenses finds no products and the
+    /// literal ns1.*.example hosts are answered by their stand-in (stubs/LicenceServer, the proxy
+    /// App.config names), which refuses, so only the local work is done.
     /// </summary>
     [Collection("Behind the gates")]
     public class LicenceJobsTests : IDisposable
@@ -119,6 +120,20 @@ namespace DorvoMex.Tests
             db.TVTLicenceItemsUpdateAllSQL(l);
             Assert.Null(commandes(27, l.ldi[0].compteur));
             Assert.Single(db.getTVTLicenceItemListSQL(level));
+        }
+
+        [Fact]
+        public void LastMonthsBillingHasNoLicencesTheServerRefuses()
+        {
+            // last month's order is billed: the server is asked for its licences and finds none
+            orderOfTheMonth();
+            File.WriteAllText(Path.Combine(prive, "previousCommand.txt"), "2020,1,11");
+            List<LCommande> res = commandes(16);
+
+            Assert.Single(res);
+            Assert.Empty(res[0].lics);
+            Assert.StartsWith(OrdersURL + "bis/exportPourFacture_", res[0].message);
+            File.Delete(Path.Combine(bis, res[0].message.Substring((OrdersURL + "bis/").Length)));
         }
 
         [Fact]
