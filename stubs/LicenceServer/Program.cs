@@ -4,8 +4,9 @@
 // (<system.net><defaultProxy> of Web.config and of the tests' App.config), listening on 127.0.0.1
 // at the port given on the command line. Every request gets a refusal in the form its caller reads:
 // the Lit... pages an empty list (nothing found), LitCommandes and the Enreg.../Supp... pages the
-// status "echec"; a CONNECT (https) is answered 403.
-// Usage: mono LicenceServer.exe PORT
+// status "echec"; a CONNECT (https) is answered 403, but for the social network's hosts
+// (graph.instagram.com, *.cdninstagram.com), tunnelled to their stand-in (stubs/SocialFeed) at SOCIALPORT.
+// Usage: mono LicenceServer.exe PORT [SOCIALPORT]
 using System;
 using System.IO;
 using System.Net;
@@ -17,13 +18,16 @@ namespace LicenceServerStandIn
 {
   static class Program
   {
+    static int socialPort;
+
     static int Main(string[] args)
     {
-      if (args.Length != 1)
+      if (args.Length != 1 && args.Length != 2)
       {
-        Console.Error.WriteLine("usage: mono LicenceServer.exe PORT");
+        Console.Error.WriteLine("usage: mono LicenceServer.exe PORT [SOCIALPORT]");
         return 2;
       }
+      if (args.Length == 2) socialPort = int.Parse(args[1]);
       var listener = new TcpListener(IPAddress.Loopback, int.Parse(args[0]));
       listener.Start();
       Console.WriteLine("Licence server stand-in (proxy) on 127.0.0.1:" + args[0] + ", refusing every request");
@@ -74,6 +78,18 @@ namespace LicenceServerStandIn
             string name = h.Substring(0, colon).Trim().ToLowerInvariant(), value = h.Substring(colon + 1).Trim();
             if (name == "content-length") length = int.Parse(value);
             if (name == "expect" && value.ToLowerInvariant() == "100-continue") expectContinue = true;
+          }
+          string host = request.Length < 2 ? "" : request[1].Split(':')[0].ToLowerInvariant();
+          if (request[0] == "CONNECT" && socialPort != 0 && (host == "graph.instagram.com" || host.EndsWith(".cdninstagram.com")))
+          {
+            using (TcpClient social = new TcpClient("127.0.0.1", socialPort))
+            {
+              Write(s, "HTTP/1.1 200 Connection established\r\n\r\n");
+              NetworkStream t = social.GetStream();
+              new Thread(() => { try { t.CopyTo(s); } catch (Exception) { } client.Close(); }) { IsBackground = true }.Start();
+              s.CopyTo(t);
+            }
+            return;
           }
           if (request.Length < 2 || request[0] == "CONNECT")
           {

@@ -31,8 +31,11 @@ namespace DorvoMex.Tests
         public const string Email = "user@example.com";
         public const string Password = "secret";
         public configuration Config;
+        /// <summary>Where the social network's stand-in (stubs/SocialFeed) reads its answers: &lt;host&gt;/&lt;path&gt;.</summary>
+        public string SocialData;
         private Process sqlServer;
         private Process licenceServer;
+        private Process socialFeed;
 
         public BehindTheGates()
         {
@@ -44,9 +47,20 @@ namespace DorvoMex.Tests
             string data = Path.Combine(Path.GetTempPath(), "backend-tests-" + port + ".db");
             sqlServer = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(root, "stubs", "SqlServer", "bin", "SqlServer.exe") + "\" " + port + " \"" + data + "\"") { UseShellExecute = false });
             for (int i = 0; i < 50 && !accepts(port); i++) Thread.Sleep(100);
-            // The licence servers' stand-in (stubs/LicenceServer), at the proxy App.config names for the code's outside calls.
+            // The social network's stand-in (stubs/SocialFeed), with the certificate .ci/run makes (stubs/SocialFeed/make-cert.sh).
+            l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int social = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            SocialData = Path.Combine(Path.GetTempPath(), "backend-social-" + social);
+            Directory.CreateDirectory(SocialData);
+            socialFeed = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(root, "stubs", "SocialFeed", "bin", "SocialFeed.exe") + "\" " + social + " \"" + SocialData + "\" \"" + Path.Combine(root, ".run", "certs", "socialfeed.pfx") + "\"") { UseShellExecute = false });
+            // The licence servers' stand-in (stubs/LicenceServer), at the proxy App.config names for the code's outside calls,
+            // tunnelling the social network's hosts to their stand-in; the system proxy too (Mono reads http_proxy), as start.sh sets it.
             int proxy = WebRequest.DefaultWebProxy.GetProxy(new Uri("http://ns1.hosting.example/")).Port;
-            licenceServer = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(root, "stubs", "LicenceServer", "bin", "LicenceServer.exe") + "\" " + proxy) { UseShellExecute = false });
+            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + proxy);
+            licenceServer = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(root, "stubs", "LicenceServer", "bin", "LicenceServer.exe") + "\" " + proxy + " " + social) { UseShellExecute = false });
+            for (int i = 0; i < 50 && !accepts(social); i++) Thread.Sleep(100);
             for (int i = 0; i < 50 && !accepts(proxy); i++) Thread.Sleep(100);
 
             // The site's root, as ASP.NET's host gives it: System.Web's configuration reads it.
@@ -133,6 +147,7 @@ namespace DorvoMex.Tests
         {
             if (!sqlServer.HasExited) sqlServer.Kill();
             if (!licenceServer.HasExited) licenceServer.Kill();
+            if (!socialFeed.HasExited) socialFeed.Kill();
         }
     }
 

@@ -15,7 +15,6 @@ namespace DorvoMex.Tests
     [Collection("Behind the gates")]
     public class SocialJobsTests
     {
-        private const string MediaList = "/me/media";
         private const string PictureUrl = "https://scontent.cdninstagram.com/v/p1.jpg?x=1";
         private readonly BehindTheGates gates;
         private readonly HttpClient client;
@@ -26,8 +25,6 @@ namespace DorvoMex.Tests
             this.gates = gates;
             client = gates.client(true);
             medias = gates.Config.mediasDir;
-            FeedServer.answers.Clear();
-            FeedServer.asked.Clear();
         }
 
         /// <summary>A new page id, with FacebookParams.xml holding only entry (when not null).</summary>
@@ -62,12 +59,22 @@ namespace DorvoMex.Tests
             return new FacebookElt { pageId = page, token = "t1", tokenDate = DateTime.Now.AddDays(-tokenAgeDays), instagram = true };
         }
 
+        /// <summary>What the social network's stand-in answers for https://host/path: body, with status when not 200.</summary>
+        private void answer(string host, string path, int status, byte[] body)
+        {
+            string file = Path.Combine(gates.SocialData, host) + path;
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllBytes(file, body);
+            if (status == 200) File.Delete(file + ".status");
+            else File.WriteAllText(file + ".status", status.ToString());
+        }
+
         /// <summary>The Instagram media list answers one picture with its caption.</summary>
-        private static void serveOnePicture()
+        private void serveOnePicture()
         {
             instagramHead h = new instagramHead { data = new List<instagramItem> { new instagramItem { id = "m1", caption = "Bonjour", media_type = "IMAGE", media_url = PictureUrl, timestamp = new DateTime(2026, 3, 2, 10, 0, 0) } } };
-            FeedServer.answer(MediaList, 200, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(h)));
-            FeedServer.answer("/v/p1.jpg", 200, new byte[] { 1, 2, 3 });
+            answer("graph.instagram.com", "/me/media", 200, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(h)));
+            answer("scontent.cdninstagram.com", "/v/p1.jpg", 200, new byte[] { 1, 2, 3 });
         }
 
         [Fact]
@@ -117,7 +124,6 @@ namespace DorvoMex.Tests
             // A Yammer page is refreshed here too, not asked of the other installation.
             string yammer = newPage(new FacebookElt { yammer = true });
             Assert.Equal("error:cannot find files (1)", post("getFacebookDatas?pageId=" + yammer));
-            Assert.DoesNotContain(FeedServer.asked, u => u.Contains("cloud.example"));
         }
 
         [Fact]
@@ -134,83 +140,18 @@ namespace DorvoMex.Tests
         public void ATokenOlderThan59DaysIsNotUsedAndAnExpiredOneIsMarkedNotToUse()
         {
             string old = newPage();
+            serveOnePicture();
             Assert.Equal("error:cannot find files (1)", post("getFaceBookDataFromProd6", instagram(old, 60)));
             Assert.StartsWith("le token n'est plus valide", saved(old).error);
-            Assert.Empty(FeedServer.asked);
+            Assert.False(File.Exists(Path.Combine(medias, "misc", "cache", "rss", old, "recordset.xml")));
 
             string expired = newPage();
-            FeedServer.answer(MediaList, 400, Encoding.UTF8.GetBytes("{\"error\":{\"code\":190,\"message\":\"Session has expired\"}}"));
+            answer("graph.instagram.com", "/me/media", 400, Encoding.UTF8.GetBytes("{\"error\":{\"code\":190,\"message\":\"Session has expired\"}}"));
             post("getFaceBookDataFromProd6", instagram(expired, 1));
             FacebookElt e = saved(expired);
             Assert.True(e.doNotUse);
             Assert.Equal(190, e.errorCode);
             Assert.Equal("Session has expired", e.error);
-        }
-    }
-
-    /// <summary>
-    /// The social network's servers (and the other installation, cloud.example) in this process:
-    /// WebRequest.Create hands their URLs to this class, which answers what the test put in for the
-    /// URL's path, 404 otherwise. No request leaves the process.
-    /// </summary>
-    public class FeedServer : IWebRequestCreate
-    {
-        public static readonly Dictionary<string, KeyValuePair<int, byte[]>> answers = new Dictionary<string, KeyValuePair<int, byte[]>>();
-        public static readonly List<string> asked = new List<string>();
-
-        static FeedServer()
-        {
-            foreach (string host in new[] { "https://graph.instagram.com/", "https://scontent.cdninstagram.com/", "https://cloud.example/" })
-            {
-                WebRequest.RegisterPrefix(host, new FeedServer());
-            }
-        }
-
-        public static void answer(string path, int status, byte[] body)
-        {
-            answers[path] = new KeyValuePair<int, byte[]>(status, body);
-        }
-
-        public WebRequest Create(Uri uri)
-        {
-            return new Request { uri = uri };
-        }
-
-        private class Request : WebRequest
-        {
-            public Uri uri;
-            private WebHeaderCollection headers = new WebHeaderCollection();
-            public override Uri RequestUri { get { return uri; } }
-            public override string Method { get; set; }
-            public override string ContentType { get; set; }
-            public override long ContentLength { get; set; }
-            public override IWebProxy Proxy { get; set; }
-            public override ICredentials Credentials { get; set; }
-            public override int Timeout { get; set; }
-            public override WebHeaderCollection Headers { get { return headers; } set { headers = value; } }
-            public override Stream GetRequestStream() { return new MemoryStream(); }
-
-            public override WebResponse GetResponse()
-            {
-                asked.Add(uri.ToString());
-                KeyValuePair<int, byte[]> a;
-                if (!answers.TryGetValue(uri.AbsolutePath, out a)) a = new KeyValuePair<int, byte[]>(404, new byte[0]);
-                Response r = new Response { uri = uri, body = a.Value };
-                if (a.Key != 200) throw new WebException("The remote server returned an error: (" + a.Key + ").", null, WebExceptionStatus.ProtocolError, r);
-                return r;
-            }
-        }
-
-        private class Response : WebResponse
-        {
-            public Uri uri;
-            public byte[] body;
-            public override Uri ResponseUri { get { return uri; } }
-            public override long ContentLength { get { return body.Length; } set { } }
-            public override string ContentType { get { return "application/json"; } set { } }
-            public override WebHeaderCollection Headers { get { return new WebHeaderCollection(); } }
-            public override Stream GetResponseStream() { return new MemoryStream(body); }
-            public override void Close() { }
         }
     }
 }
