@@ -657,7 +657,7 @@ namespace DorvoMex.Controllers
                 else if (telrevexParams.com == 29) //ajouter l'abonnement MPTV pour l'AD
                 {
                     AjouteDebug("getLCommandes29 user=" + telrevexParams.var1);
-                    QuaviZo.sources.TVTUser user = myViewBag.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(telrevexParams.var1);
+                    QuaviZo.sources.TVTUser user = myViewBag.myTELREVEXHelper.TVT.tvtEVW.getTVTUserFromIdSQL(telrevexParams.var1);
                     if (user == null)
                     {
                         AjouteDebug("getLCommandes no User");
@@ -674,13 +674,13 @@ namespace DorvoMex.Controllers
                         AjouteDebug("getLCommandes user no accessible");
                         return null;
                     }
-                    QuaviZo.sources.TVTUser adminUser = myViewBag.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(user.Admin);
+                    QuaviZo.sources.TVTUser adminUser = myViewBag.myTELREVEXHelper.TVT.tvtEVW.getTVTUserFromIdSQL(user.Admin);
                     if (adminUser == null)
                     {
                         AjouteDebug("getLCommandes cannot admin user");
                         return null;
                     }
-                    QuaviZo.sources.TVTUser headMasterUser = myViewBag.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(adminUser.Admin);
+                    QuaviZo.sources.TVTUser headMasterUser = myViewBag.myTELREVEXHelper.TVT.tvtEVW.getTVTUserFromIdSQL(adminUser.Admin);
                     if (headMasterUser == null)
                     {
                         AjouteDebug("getLCommandes cannot headMasterUser");

@@ -118,7 +118,7 @@ namespace DorvoMex.Controllers
                     int userLevel = telrevexParams.var1;
                     AjouteDebug("handleZenbetecLicence level=" + userLevel);
 
-                    TVTUser userToDelete = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(userLevel);
+                    TVTUser userToDelete = v.myTELREVEXHelper.TVT.tvtEVW.getTVTUserFromIdSQL(userLevel);
                     if (userToDelete == null)
                     {
                         telrevexParams.command1 = "error1a";
@@ -135,7 +135,7 @@ namespace DorvoMex.Controllers
                         return telrevexParams;
                     }
 
-                    TVTUser masterUser = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(userToDelete.Admin);
+                    TVTUser masterUser = v.myTELREVEXHelper.TVT.tvtEVW.getTVTUserFromIdSQL(userToDelete.Admin);
                     if (masterUser == null)
                     {
                         telrevexParams.command1 = "error1c";

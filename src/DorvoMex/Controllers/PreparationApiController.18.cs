@@ -140,7 +140,7 @@ namespace DorvoMex.Controllers
 
                             ug.startingLevelMD = v.telrevexUser.startingLevelMD;
 
-                            v.myTELREVEXHelper.TVT.tvtEVW.TELREVEXUserAdd(ug, v.myTELREVEXHelper.TVT.myCompanyID);
+                            v.myTELREVEXHelper.TVT.tvtEVW.TVTUserAdd(ug, v.myTELREVEXHelper.TVT.myCompanyID);
                             // Added to userl so that a later call for another num with the same dD
                             // finds it instead of creating a duplicate.
                             dD.userl.Add(ug);
@@ -154,7 +154,7 @@ namespace DorvoMex.Controllers
                     {
                         // Garage accounts are looked up only among users under this distributor
                         // account, so two distributors may each have a garage with the same name.
-                        List<TVTUser> utl = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserListSQL(v.myTELREVEXHelper.TVT.myCompanyID, false, ug.Compteur, 1, "");
+                        List<TVTUser> utl = v.myTELREVEXHelper.TVT.tvtEVW.getTVTUserListSQL(v.myTELREVEXHelper.TVT.myCompanyID, false, ug.Compteur, 1, "");
                         if (d.garages != null && d.garages.Count > 0)
                         {
                             for (int i2 = 0; i2 < d.garages.Count; i2++)
@@ -236,7 +236,7 @@ namespace DorvoMex.Controllers
                                         + "on " + dt.ToShortDateString() + " " + dt.ToShortTimeString();
 
 
-                                    v.myTELREVEXHelper.TVT.tvtEVW.TELREVEXUserAdd(ugb, v.myTELREVEXHelper.TVT.myCompanyID);
+                                    v.myTELREVEXHelper.TVT.tvtEVW.TVTUserAdd(ugb, v.myTELREVEXHelper.TVT.myCompanyID);
                                     // Added to utl so that a garage listed twice in d.garages is
                                     // not created twice.
                                     utl.Add(ugb);

@@ -246,7 +246,7 @@ namespace DorvoMex.Controllers
 						break;
 
 					case 3: //Read Garages List from distributor
-						TVTUser selDistrib = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(telrevexParams.var2);
+						TVTUser selDistrib = v.myTELREVEXHelper.TVT.tvtEVW.getTVTUserFromIdSQL(telrevexParams.var2);
 						if (selDistrib == null)
 						{
 							AjouteDebug("ADGetDistributors selDistrib=null");
@@ -589,8 +589,8 @@ namespace DorvoMex.Controllers
 						dD.mil = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, dD.headMediaId);
 						dD.pll = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, dD.headPlaylistId);
 						dD.sll = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, dD.headScheduleLevelId, 1);
-						dD.userl = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserListSQL(v.myTELREVEXHelper.TVT.myCompanyID, false, dD.headUserId, 1);
-						dD.refUser = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(dD.refUserId);
+						dD.userl = v.myTELREVEXHelper.TVT.tvtEVW.getTVTUserListSQL(v.myTELREVEXHelper.TVT.myCompanyID, false, dD.headUserId, 1);
+						dD.refUser = v.myTELREVEXHelper.TVT.tvtEVW.getTVTUserFromIdSQL(dD.refUserId);
 						return dD;
 					}
 					else
@@ -685,8 +685,8 @@ namespace DorvoMex.Controllers
 									dD.mil = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, dD.headMediaId);
 									dD.pll = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromLevelSQL(v.myTELREVEXHelper.TVT.myCompanyID, dD.headPlaylistId);
 									dD.sll = v.myTELREVEXHelper.TVT.tvtEVW.getScheduleLevelsListSQL(v.myTELREVEXHelper.TVT.myCompanyID, v.telrevexUser, dD.headScheduleLevelId, 1);
-									dD.userl = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserListSQL(v.myTELREVEXHelper.TVT.myCompanyID, false, dD.headUserId, 1);
-									dD.refUser = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(dD.refUserId);
+									dD.userl = v.myTELREVEXHelper.TVT.tvtEVW.getTVTUserListSQL(v.myTELREVEXHelper.TVT.myCompanyID, false, dD.headUserId, 1);
+									dD.refUser = v.myTELREVEXHelper.TVT.tvtEVW.getTVTUserFromIdSQL(dD.refUserId);
 									AjouteDebug("ADImportBaseGarages res=" + SerializeObject(dD));
 									for (int i = 0; i < dD.distribs.Count; i++)
 										ADImportBaseGaragesSeul(v, dD, i);

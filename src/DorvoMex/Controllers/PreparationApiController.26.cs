@@ -186,7 +186,7 @@ namespace DorvoMex.Controllers
                     AjouteDebug("verifieADUser cannot get dD");
                     return;
                 }
-                List<TVTUser> ls = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserListSQL(v.myTELREVEXHelper.TVT.myCompanyID, false, 0, 0, "");
+                List<TVTUser> ls = v.myTELREVEXHelper.TVT.tvtEVW.getTVTUserListSQL(v.myTELREVEXHelper.TVT.myCompanyID, false, 0, 0, "");
                 if(ls != null && ls.Count > 0)
                 {
                     TVTUser headUser = null;
@@ -259,7 +259,7 @@ namespace DorvoMex.Controllers
                                 childLs[i1].putArgument();
                                 childLs[i1].lastModified = System.DateTime.Now;
                                 childLs[i1].faitArgument();
-                                v.myTELREVEXHelper.TVT.tvtEVW.TELREVEXUserUpdate(childLs[i1]);
+                                v.myTELREVEXHelper.TVT.tvtEVW.TVTUserUpdate(childLs[i1]);
                             }
                         }
                     }
@@ -566,7 +566,7 @@ namespace DorvoMex.Controllers
                         v.telrevexUser.lastModified = System.DateTime.Now;
                         v.telrevexUser.redmineUser = telrevexParams.command1;
                         v.telrevexUser.faitArgument();
-                        v.myTELREVEXHelper.TVT.tvtEVW.TELREVEXUserUpdate(v.telrevexUser);
+                        v.myTELREVEXHelper.TVT.tvtEVW.TVTUserUpdate(v.telrevexUser);
                     }
                     return "OK: "+v.telrevexUser.redmineUser;
                 }
@@ -640,7 +640,7 @@ namespace DorvoMex.Controllers
                         v.telrevexUser.lastModified = System.DateTime.Now;
                         v.telrevexUser.redmineUser = telrevexParams.command1;
                         v.telrevexUser.faitArgument();
-                        v.myTELREVEXHelper.TVT.tvtEVW.TELREVEXUserUpdate(v.telrevexUser);
+                        v.myTELREVEXHelper.TVT.tvtEVW.TVTUserUpdate(v.telrevexUser);
                     }
                     return "OK: " + v.telrevexUser.redmineUser;
                 }

@@ -736,7 +736,7 @@ namespace DorvoMex.Controllers
                 while (adminNum != 0 && max < 20)
                 {
                     max++;
-                    TVTUser admin = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(adminNum);
+                    TVTUser admin = v.myTELREVEXHelper.TVT.tvtEVW.getTVTUserFromIdSQL(adminNum);
                     if (admin != null)
                     {
                         admin.putArgument();

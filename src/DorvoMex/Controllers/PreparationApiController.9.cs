@@ -82,7 +82,7 @@ namespace DorvoMex.Controllers
                 }
 
                 AjouteDebug("getLicences level=" + userID);
-                QuaviZo.sources.TVTUser userToDelete = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(userID);
+                QuaviZo.sources.TVTUser userToDelete = v.myTELREVEXHelper.TVT.tvtEVW.getTVTUserFromIdSQL(userID);
                 if (userToDelete == null)
                 {
                     AjouteDebug("getLicences no User");
@@ -96,7 +96,7 @@ namespace DorvoMex.Controllers
                     return null;
                 }
 
-                QuaviZo.sources.TVTUser masterUser = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(userToDelete.Admin);
+                QuaviZo.sources.TVTUser masterUser = v.myTELREVEXHelper.TVT.tvtEVW.getTVTUserFromIdSQL(userToDelete.Admin);
                 if (masterUser == null)
                 {
                     AjouteDebug("getLicences cannot admin user");
@@ -104,7 +104,7 @@ namespace DorvoMex.Controllers
                 }
                 // This can be null when masterUser.Admin points to no user. Mode 1 never reads it;
                 // modes 2 and 0 reject the request in that case.
-                QuaviZo.sources.TVTUser headMasterUser = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(masterUser.Admin);
+                QuaviZo.sources.TVTUser headMasterUser = v.myTELREVEXHelper.TVT.tvtEVW.getTVTUserFromIdSQL(masterUser.Admin);
 
 
                 // The mode chosen from the cloud URL decides which hierarchy check applies. Mode 1

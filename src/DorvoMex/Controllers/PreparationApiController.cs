@@ -257,7 +257,7 @@ namespace DorvoMex.Controllers
                     while (cur != 0 && pcok < 20)
                     {
                         pcok++;
-                        TVTUser curU = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(cur);
+                        TVTUser curU = v.myTELREVEXHelper.TVT.tvtEVW.getTVTUserFromIdSQL(cur);
                         if (curU != null)
                         {
                             curU.putArgument();
@@ -529,7 +529,7 @@ namespace DorvoMex.Controllers
                 }
                 else
                 {
-                    u = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(level);
+                    u = v.myTELREVEXHelper.TVT.tvtEVW.getTVTUserFromIdSQL(level);
                 }
                 if (u == null)
                 {
@@ -553,7 +553,7 @@ namespace DorvoMex.Controllers
                 DateTime dt = DateTime.Now;
                 string ins = level.ToString();
                 Dictionary<int, TVTUser> users = new Dictionary<int, TVTUser>();
-                List<TVTUser> TVTu = v.myTELREVEXHelper.TVT.tvtEVW.getTELREVEXUserListSQL(v.myTELREVEXHelper.TVT.myCompanyID,false, 0, 0, "");
+                List<TVTUser> TVTu = v.myTELREVEXHelper.TVT.tvtEVW.getTVTUserListSQL(v.myTELREVEXHelper.TVT.myCompanyID,false, 0, 0, "");
                 if (TVTu != null && TVTu.Count > 0)
                 {
                     List<TVTUser> curusers = this.getAllChildUsers(u, null, TVTu);

@@ -46,7 +46,7 @@ namespace DorvoMex.Controllers
             {
                 if (id == v.tvtUser.Compteur) return true;
                 if (admin == 0 || admin == id) return false;
-                TVTUser parent = v.myTVTHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(admin);
+                TVTUser parent = v.myTVTHelper.TVT.tvtEVW.getTVTUserFromIdSQL(admin);
                 if (parent == null) return false;
                 id = parent.Compteur;
                 admin = parent.Admin;
@@ -193,7 +193,7 @@ namespace DorvoMex.Controllers
             for (int max = 0; max < 20 && userId != 0; max++)
             {
                 if (userId == adminId) return true;
-                TVTUser u = v.myTVTHelper.TVT.tvtEVW.getTELREVEXUserFromIdSQL(userId);
+                TVTUser u = v.myTVTHelper.TVT.tvtEVW.getTVTUserFromIdSQL(userId);
                 if (u == null || u.Admin == userId) return false;
                 userId = u.Admin;
             }

@@ -337,12 +337,6 @@ namespace QuaviZo.sources
             return l;
         }
 
-        // The same members under the other spelling of the code base.
-        public TVTUser getTELREVEXUserFromIdSQL(int id) { return getTVTUserFromIdSQL(id); }
-        public List<TVTUser> getTELREVEXUserListSQL(int company_ID, bool allCompanies, int id, int mode, string name = "") { return getTVTUserListSQL(company_ID, allCompanies, id, mode, name); }
-        public void TELREVEXUserAdd(TVTUser user, int company_ID) { TVTUserAdd(user, company_ID); }
-        public void TELREVEXUserUpdate(TVTUser user) { TVTUserUpdate(user); }
-
         //************************************** SQL Server helpers *******************************************
 
         /// <summary>
