@@ -354,7 +354,7 @@ namespace DorvoMex.Controllers
                     System.IO.File.Copy(cmd7zaSource, cmd7za);
                 }
                 System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo();
-                start.FileName = "7za.exe";
+                start.FileName = cmd7za;
                 start.Arguments = "x \"" +source + "\" -y";
                 start.WorkingDirectory = dest;
 
