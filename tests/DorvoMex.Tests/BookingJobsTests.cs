@@ -180,6 +180,20 @@ namespace DorvoMex.Tests
         }
 
         [Fact]
+        public void AnOutsideCalendarBookingAnswersTheExchangeRefusalAndQueuesNoJobForTheBookingService()
+        {
+            TVTBookingElt e = new TVTBookingElt { filename = "exchange" + tag + ".xml", mode = 1, office365TenantId = "tenant" + tag };
+            e.faitArgument();
+            int config = insert("INSERT INTO bookingElt([company_ID],[filename],[mode],[nbreJours],[Param1]) VALUES (1,@a,@b,2,@c);", e.filename, e.mode, e.Param1);
+            int room = insert("INSERT INTO Room([site],[name]) VALUES (@a,@b);", insert("INSERT INTO Site([bookingElt],[name]) VALUES (@a,@b);", config, "Site E" + tag), "Salle E" + tag);
+            TVTUser u = user("exchange", 1, 0, "42:1", config, 0);
+
+            Assert.Equal("Error: creeEventE error:CreateItem failed: this stand-in for Exchange Web Services reaches no Exchange server.", book(u, 14, 15, "Outside " + tag, room: room));
+            string jobs = Path.Combine(gates.Config.TVToolsDir, "prive", "dotNET", "TELREVEXBooking", "jobsV2");
+            Assert.False(Directory.Exists(jobs) && Directory.GetFiles(jobs, "config_" + room + "_*").Length > 0);
+        }
+
+        [Fact]
         public void UsersWithoutTheRightsOrTheRoomAreRefused()
         {
             Assert.Equal("Error: not authorized", book(user("nowebaccess", 0, 0), 10, 11, "No web access"));

@@ -1,8 +1,14 @@
-// Plain stand-in for the client of the outside calendars (Exchange, Office 365, Google, ... as a
-// booking configuration's mode names them): those servers can't be had here, so verifieEvent
-// answers an error and never an "ID:". The in-database calendar (mode 6) does not come here.
+// Client of the outside calendars, for the booking configuration named bookingFilename (the
+// company's bookingElt whose filename, without its extension, it is). Exchange and Office 365
+// go through the booking service's own Exchange code (bookingSystem.creeEvent), over the
+// Exchange Web Services stand-in here, whose refusal comes back as the error. A configuration
+// of Google, Requea or GRR (googleKey, requeaURL, grrURL) has no client in this code: an error
+// says so. The in-database calendar (mode 6) does not come here.
 using System;
+using System.IO;
 using System.Threading.Tasks;
+using QuaviZo.booking;
+using QuaviZo.Helper;
 using QuaviZo.sources;
 
 namespace DorvoMex.Models
@@ -13,6 +19,8 @@ namespace DorvoMex.Models
         public string bookingFilename;
         public string localDir;
         public string userEmail;
+        private bookingSystem bs = new bookingSystem();
+        private TVTBookingElt be = null;
 
         public myBookingModel(DateTime dt, string bookingFilename, string localDir, int v1, int v2, int v3, string userEmail)
         {
@@ -20,6 +28,14 @@ namespace DorvoMex.Models
             this.bookingFilename = bookingFilename;
             this.localDir = localDir;
             this.userEmail = userEmail;
+            string errors = "";
+            bool success = false;
+            bs.myTVTHelper = new helper(localDir, "", "TELREVEXBooking", ref errors, ref success);
+            if (!success) return;
+            be = bs.myTVTHelper.TVT.tvtEVW.getTELREVEXRoomBookingElts(bs.myTVTHelper.TVT.myCompanyID, 0).Find(b => Path.GetFileNameWithoutExtension(b.filename) == bookingFilename);
+            if (be == null) return;
+            be.metArgument();
+            be.Batiments = bs.myTVTHelper.TVT.tvtEVW.getBatimentSQL(be.idBElt, 0);
         }
 
         public myBookingModel(DateTime dt, string bookingFilename, string localDir, int v1, int v2, int v3, string userEmail, int v4, bool b1, bool b2, string s1)
@@ -27,10 +43,18 @@ namespace DorvoMex.Models
         {
         }
 
-        /// <summary>Creates or changes the event in the outside calendar: "ID:&lt;id&gt;" on success.</summary>
-        public Task<string> verifieEvent(TVTRoomEventBDD e)
+        /// <summary>Creates or changes the event in the outside calendar: "ID:&lt;id&gt;" on success, else the error.</summary>
+        public async Task<string> verifieEvent(TVTRoomEventBDD e)
         {
-            return Task.FromResult("Error: the outside calendar of " + bookingFilename + " can't be reached");
+            if (be == null) return "Error: no booking configuration " + bookingFilename;
+            if (be.googleKey != "" || be.requeaURL != "" || be.grrURL != "") return "Error: no client for the outside calendar of " + bookingFilename + " (mode " + be.mode + ")";
+            Batiment bat = be.Batiments.Find(b => b.Rooms != null && b.Rooms.Exists(r => r.id == e.roomId));
+            if (bat == null) return "Error: no room " + e.roomId + " in " + bookingFilename;
+            Room room = bat.Rooms.Find(r => r.id == e.roomId);
+            room.metArgument();
+            bs.error = "";
+            string id = await bs.creeEvent(be, bat, room, e);
+            return id != "" ? "ID:" + id : "Error: " + (bs.error != "" ? bs.error : e.reason);
         }
     }
 }

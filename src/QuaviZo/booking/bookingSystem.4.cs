@@ -677,6 +677,7 @@ namespace QuaviZo.booking
             catch (Exception ex)
             {
                 AjouteDebug("getAppointmentsForRoom Exceptionappoint: " + ex.Message);
+                error = "creeEventE error:" + ex.Message;
                 debugMess += "getAppointmentsForRoom Exception: " + ex.Message + "\r\n"; // Trace the Exception Message
             }
             return "";
