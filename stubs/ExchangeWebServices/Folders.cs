@@ -1,9 +1,10 @@
 // Stand-in for the Exchange Web Services managed API: folder and item ids, folders and calendar
-// views. Binding a folder or searching it needs the server, so those calls throw
-// ServiceRequestException.
+// views. Any folder the code addresses on a server binds; a calendar finds the appointments kept
+// in it (Items.cs). No named sub-folders are kept, so FindFolders finds none.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Microsoft.Exchange.WebServices.Data
 {
@@ -52,23 +53,22 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         public FolderId Id { get; protected set; }
         public string DisplayName { get; set; }
+        internal ExchangeService Service;
 
         public static Folder Bind(ExchangeService service, WellKnownFolderName name)
         {
-            ExchangeService.Request(service, "GetFolder");
-            return null;
+            return Bind(service, new FolderId(name, service?.User));
         }
 
         public static Folder Bind(ExchangeService service, FolderId id)
         {
-            ExchangeService.Request(service, "GetFolder");
-            return null;
+            ExchangeService.FolderKey(service, id);
+            return new Folder { Service = service, Id = id };
         }
 
         public FindFoldersResults FindFolders(FolderView view)
         {
-            ExchangeService.Request(null, "FindFolder");
-            return null;
+            return new FindFoldersResults();
         }
     }
 
@@ -94,20 +94,20 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         public static new CalendarFolder Bind(ExchangeService service, FolderId id)
         {
-            ExchangeService.Request(service, "GetFolder");
-            return null;
+            ExchangeService.FolderKey(service, id);
+            return new CalendarFolder { Service = service, Id = id };
         }
 
         public static CalendarFolder Bind(ExchangeService service, WellKnownFolderName name, PropertySet propertySet)
         {
-            ExchangeService.Request(service, "GetFolder");
-            return null;
+            return Bind(service, new FolderId(name, service?.User));
         }
 
         public FindItemsResults<Appointment> FindAppointments(CalendarView view)
         {
-            ExchangeService.Request(null, "FindItem");
-            return null;
+            FindItemsResults<Appointment> res = new FindItemsResults<Appointment>();
+            res.Items.AddRange(Appointment.Find(ExchangeService.FolderKey(Service, Id), view.StartDate, view.EndDate).Take(view.MaxItemsReturned));
+            return res;
         }
     }
 

@@ -1,8 +1,9 @@
-// Stand-in for the Exchange Web Services managed API: items and appointments. Their properties
-// are kept on this side; binding, saving, updating, deleting and answering need the server, so
-// those calls throw ServiceRequestException.
+// Stand-in for the Exchange Web Services managed API: items and appointments. The appointments
+// saved are kept in memory for the process, a copy each, in the folder of the server they were
+// saved to, with an id given on Save; Bind, FindAppointments, Update, Accept and Delete work on them.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace Microsoft.Exchange.WebServices.Data
@@ -118,7 +119,7 @@ namespace Microsoft.Exchange.WebServices.Data
 
         public void Load(string fileName)
         {
-            ExchangeService.Request(null, "GetAttachment");
+            File.Copy(FileName, fileName, true);
         }
     }
 
@@ -126,7 +127,7 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         public FileAttachment AddFileAttachment(string name, string fileName)
         {
-            var a = new FileAttachment { Name = name, FileName = fileName };
+            var a = new FileAttachment { Id = Guid.NewGuid().ToString("N"), Name = name, FileName = fileName };
             Add(a);
             return a;
         }
@@ -186,30 +187,59 @@ namespace Microsoft.Exchange.WebServices.Data
         public int AppointmentState { get; protected set; }
         public MeetingResponseType MyResponseType { get; protected set; }
 
+        // The calendars of the process: each item with the key of its folder (ExchangeService.FolderKey).
+        static readonly List<Appointment> store = new List<Appointment>();
+        string folder;
+
+        Appointment Copy() => (Appointment)MemberwiseClone();
+
+        // The appointments of a folder that overlap start..end, earliest first.
+        internal static List<Appointment> Find(string folder, DateTime start, DateTime end)
+        {
+            lock (store) return store.Where(a => a.folder == folder && a.Start < end && a.End > start).OrderBy(a => a.Start).Select(a => a.Copy()).ToList();
+        }
+
+        // The item of that id on the service's server, or null.
         public static Appointment Bind(ExchangeService service, ItemId id, PropertySet propertySet)
         {
-            ExchangeService.Request(service, "GetItem");
-            return null;
+            lock (store) return store.FirstOrDefault(a => a.Id.UniqueId == id.UniqueId && a.folder.StartsWith(service?.Url + "|"))?.Copy();
         }
 
         public void Save(FolderId destinationFolderId, SendInvitationsMode sendInvitationsMode)
         {
-            ExchangeService.Request(Service, "CreateItem");
+            folder = ExchangeService.FolderKey(Service, destinationFolderId);
+            Id = new ItemId(Guid.NewGuid().ToString("N"));
+            Organizer = new EmailAddress(Service.User, Service.User);
+            Keep(true);
         }
 
         public void Update(ConflictResolutionMode conflictResolutionMode, SendInvitationsOrCancellationsMode sendInvitationsOrCancellationsMode)
         {
-            ExchangeService.Request(Service, "UpdateItem");
+            Keep(false);
         }
 
         public void Delete(DeleteMode deleteMode)
         {
-            ExchangeService.Request(Service, "DeleteItem");
+            lock (store) if (store.RemoveAll(a => a.Id.UniqueId == Id?.UniqueId) == 0) throw new ServiceRequestException("The item " + Id + " is not in the calendar.");
         }
 
         public void Accept(bool sendResponse)
         {
-            ExchangeService.Request(Service, "CreateItem (AcceptItem)");
+            MyResponseType = MeetingResponseType.Accept;
+            Keep(false);
+        }
+
+        // Keeps a copy of this item in place of the kept one of the same id, which must be there unless saved.
+        void Keep(bool save)
+        {
+            LastModifiedTime = DateTime.Now;
+            lock (store)
+            {
+                int i = store.FindIndex(a => a.Id.UniqueId == Id?.UniqueId);
+                if (i < 0 && !save) throw new ServiceRequestException("The item " + Id + " is not in the calendar.");
+                if (i >= 0) store.RemoveAt(i);
+                store.Add(Copy());
+            }
         }
     }
 }

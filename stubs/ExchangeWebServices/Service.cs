@@ -1,6 +1,7 @@
 // Stand-in for the Exchange Web Services managed API: the service object, its credentials and
-// tracing, and the error every server call ends in. No Exchange server can be had here, so what
-// would reach one throws ServiceRequestException; what stays on this side works.
+// tracing, and the folders it addresses. No Exchange server can be had here: the calendar items
+// are kept in memory for the process (Items.cs), per server url and folder; name resolution and
+// user configuration need the server and throw ServiceRequestException.
 using System;
 using System.Collections.Generic;
 
@@ -67,9 +68,18 @@ namespace Microsoft.Exchange.WebServices.Data
         public ITraceListener TraceListener { get; set; }
         public bool TraceEnabled { get; set; }
 
+        // The kept items hold all their properties already.
         public void LoadPropertiesForItems(IEnumerable<Item> items, PropertySet propertySet)
         {
-            Request("GetItem");
+        }
+
+        internal string User => (Credentials as WebCredentials)?.Username;
+
+        // A folder as the code addresses it, on the service's server: no folder is the account's own calendar.
+        internal static string FolderKey(ExchangeService service, FolderId id)
+        {
+            if (service?.Url == null) throw new ServiceRequestException("no Exchange server url");
+            return service.Url + "|" + (id ?? new FolderId(WellKnownFolderName.Calendar, service.User));
         }
 
         public NameResolutionCollection ResolveName(string nameToResolve, ResolveNameSearchLocation searchScope, bool returnContactDetails)

@@ -180,17 +180,19 @@ namespace DorvoMex.Tests
         }
 
         [Fact]
-        public void AnOutsideCalendarBookingAnswersTheExchangeRefusalAndQueuesNoJobForTheBookingService()
+        public void AnOutsideCalendarBookingIsCreatedInTheExchangeCalendarAndQueuedForTheBookingService()
         {
-            TVTBookingElt e = new TVTBookingElt { filename = "exchange" + tag + ".xml", mode = 1, office365TenantId = "tenant" + tag };
+            TVTBookingElt e = new TVTBookingElt { filename = "exchange" + tag + ".xml", mode = 1 };
             e.faitArgument();
-            int config = insert("INSERT INTO bookingElt([company_ID],[filename],[mode],[nbreJours],[Param1]) VALUES (1,@a,@b,2,@c);", e.filename, e.mode, e.Param1);
+            int config = insert("INSERT INTO bookingElt([company_ID],[filename],[mode],[nbreJours],[url],[user],[Param1]) VALUES (1,@a,@b,2,@c,@d,@e);", e.filename, e.mode, "https://exchange" + tag + ".example/EWS/Exchange.asmx", "rooms" + tag + "@example.com", e.Param1);
             int room = insert("INSERT INTO Room([site],[name]) VALUES (@a,@b);", insert("INSERT INTO Site([bookingElt],[name]) VALUES (@a,@b);", config, "Site E" + tag), "Salle E" + tag);
             TVTUser u = user("exchange", 1, 0, "42:1", config, 0);
 
-            Assert.Equal("Error: creeEventE error:CreateItem failed: this stand-in for Exchange Web Services reaches no Exchange server.", book(u, 14, 15, "Outside " + tag, room: room));
+            Assert.StartsWith("ID:", book(u, 14, 15, "Outside " + tag, room: room));
+            // The outside calendar's own conflict check finds the first booking again.
+            Assert.StartsWith("Error: conflitDetected¤Outside " + tag + "¤rooms" + tag, book(u, 14.5, 15.5, "Overlap " + tag, room: room));
             string jobs = Path.Combine(gates.Config.TVToolsDir, "prive", "dotNET", "TELREVEXBooking", "jobsV2");
-            Assert.False(Directory.Exists(jobs) && Directory.GetFiles(jobs, "config_" + room + "_*").Length > 0);
+            Assert.Equal(1, new GeneralParams().load(Assert.Single(Directory.GetFiles(jobs, "config_" + room + "_*"))).var1);
         }
 
         [Fact]

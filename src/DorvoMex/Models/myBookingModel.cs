@@ -1,7 +1,8 @@
 // Client of the outside calendars, for the booking configuration named bookingFilename (the
 // company's bookingElt whose filename, without its extension, it is). Exchange and Office 365
 // go through the booking service's own Exchange code (bookingSystem.creeEvent), over the
-// Exchange Web Services stand-in here, whose refusal comes back as the error. A configuration
+// Exchange Web Services stand-in here, with the booking service's default settings; its
+// errors come back as the error. A configuration
 // of Google, Requea or GRR (googleKey, requeaURL, grrURL) has no client in this code: an error
 // says so. The in-database calendar (mode 6) does not come here.
 using System;
@@ -19,7 +20,7 @@ namespace DorvoMex.Models
         public string bookingFilename;
         public string localDir;
         public string userEmail;
-        private bookingSystem bs = new bookingSystem();
+        private bookingSystem bs = new bookingSystem { p = new TELREVEXBookingParam() };
         private TVTBookingElt be = null;
 
         public myBookingModel(DateTime dt, string bookingFilename, string localDir, int v1, int v2, int v3, string userEmail)

@@ -22,7 +22,7 @@ namespace QuaviZo.booking
         /// <summary>
         /// Connects room r to its Exchange server and keeps the service in r.myService: the
         /// room's account, else the configuration's (a crypted password is decrypted by the
-        /// helper), on the room's url, else the configuration's Exchange 2007 or 2010 one.
+        /// helper), on the room's url, else the configuration's Exchange 2007 one, or 2010 one, else its url.
         /// </summary>
         public Task<ExchangeService> GetExchangeService(TVTBookingElt Be, Room r)
         {
@@ -42,7 +42,7 @@ namespace QuaviZo.booking
                 if (password == "" && crypted != "") password = myTVTHelper.decryptString(crypted);
                 service.Credentials = new WebCredentials(user, password);
                 string url = r.url;
-                if (url == null || url == "") url = e2007 ? Be.exchange2007URL : Be.exchange2010URL;
+                if (url == null || url == "") url = e2007 ? Be.exchange2007URL : (Be.exchange2010URL != "" ? Be.exchange2010URL : Be.url);
                 service.Url = new Uri(url);
                 r.traceListener = new EWSTraceListener();
                 service.TraceListener = r.traceListener;
