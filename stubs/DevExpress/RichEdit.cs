@@ -1,13 +1,14 @@
 // Stand-in for DevExpress's rich-text document server (DevExpress.XtraRichEdit): a Word document
-// (.docx) is read as its paragraphs' text, searched and replaced in, and exported to PDF as plain
-// text. Layout, styles and images are not kept: a document renderer is not rebuilt here.
+// (.docx) is read as its paragraphs' text through DocumentFormat.OpenXml, searched and replaced in,
+// and exported to PDF as plain text (Pdf.cs, through PDFsharp). Layout, styles and images are not
+// kept: a document renderer is not rebuilt here.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Text;
-using System.Xml.Linq;
+using DocumentFormat.OpenXml.Packaging;
+using W = DocumentFormat.OpenXml.Wordprocessing;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraRichEdit.API.Native;
 
@@ -32,7 +33,7 @@ namespace DevExpress.XtraRichEdit
                 Document = new Document(ReadParagraphs(fileName));
                 return true;
             }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is InvalidDataException || ex is System.Xml.XmlException)
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is InvalidDataException || ex is FormatException || ex is OpenXmlPackageException || ex is System.Xml.XmlException)
             {
                 return false;
             }
@@ -45,30 +46,16 @@ namespace DevExpress.XtraRichEdit
 
         public void Dispose() { }
 
+        // Each paragraph's own runs (not those of a paragraph nested in it), tabs and breaks kept.
         static List<StringBuilder> ReadParagraphs(string fileName)
         {
-            XNamespace w = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
-            XDocument xml;
-            using (ZipArchive zip = ZipFile.OpenRead(fileName))
+            using (WordprocessingDocument doc = WordprocessingDocument.Open(fileName, false))
             {
-                ZipArchiveEntry entry = zip.GetEntry("word/document.xml") ?? throw new InvalidDataException(fileName + " is not a Word document");
-                using (Stream s = entry.Open())
-                    xml = XDocument.Load(s);
+                W.Body body = doc.MainDocumentPart?.Document.Body ?? throw new InvalidDataException(fileName + " is not a Word document");
+                return body.Descendants<W.Paragraph>().Select(p => new StringBuilder(string.Concat(p.Descendants()
+                    .Where(e => e.Ancestors<W.Paragraph>().First() == p)
+                    .Select(e => e is W.Text ? e.InnerText : e is W.TabChar ? "\t" : e is W.Break || e is W.CarriageReturn ? "\n" : "")))).ToList();
             }
-            var paragraphs = new List<StringBuilder>();
-            foreach (XElement p in xml.Descendants(w + "p"))
-            {
-                var text = new StringBuilder();
-                // Only the runs of this paragraph, not those of a paragraph nested in it.
-                foreach (XElement e in p.Descendants().Where(e => e.Ancestors(w + "p").First() == p))
-                {
-                    if (e.Name == w + "t") text.Append(e.Value);
-                    else if (e.Name == w + "tab") text.Append('\t');
-                    else if (e.Name == w + "br" || e.Name == w + "cr") text.Append('\n');
-                }
-                paragraphs.Add(text);
-            }
-            return paragraphs;
         }
     }
 }

@@ -186,7 +186,7 @@ namespace DorvoMex.Tests
             string message = res.Select(x => x.message).Single(m => m != "");
             Assert.StartsWith(LicencesURL + "bis/licences_", message);
             string file = Path.Combine(bis, message.Substring((LicencesURL + "bis/").Length));
-            string pdf = File.ReadAllText(file);
+            string pdf = string.Concat(UglyToad.PdfPig.PdfDocument.Open(File.ReadAllBytes(file)).GetPages().Select(p => p.Text));
             File.Delete(file);
             Assert.Contains("ABCD-EFGH-IJKL  TVTLA1Vs  01/01/2025 - 31/01/2026  3", pdf);
             Assert.Contains(u.Name, pdf);
