@@ -1,9 +1,9 @@
 #!/usr/bin/env bash
 # Certificate of the social network's stand-in (stubs/SocialFeed): a local CA, a server certificate
 # for the social hosts it stands in for, OUTDIR/socialfeed.pfx (no password) for it, and the CA made
-# trusted for Mono on this machine, for the current user: cert-sync --user (from mono-devel) fills the
-# user's store of Mono's older TLS code, and Mono's default TLS code (btls) reads the user's
-# ~/.config/.mono/new-certs/Trust, named by the CA's hash. The PFX uses the older algorithms Mono can read.
+# trusted for Mono on this machine, for the current user: Mono's default TLS code (btls) reads the
+# user's ~/.config/.mono/new-certs/Trust, where each CA file is named by its subject's hash. The PFX
+# uses the older algorithms Mono can read.
 # Usage: stubs/SocialFeed/make-cert.sh OUTDIR
 set -e
 OUT="${1:?usage: make-cert.sh OUTDIR}"
@@ -16,6 +16,5 @@ openssl req -newkey rsa:2048 -nodes -subj "/CN=graph.instagram.com" -keyout soci
 printf 'subjectAltName=DNS:graph.instagram.com,DNS:scontent.cdninstagram.com,DNS:*.cdninstagram.com\nextendedKeyUsage=serverAuth\nbasicConstraints=CA:FALSE\n' > socialfeed.ext
 openssl x509 -req -in socialfeed.csr -CA ca.crt -CAkey ca.key -CAcreateserial -days 3650 -extfile socialfeed.ext -out socialfeed.crt 2>/dev/null
 openssl pkcs12 -export -passout pass: -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 -inkey socialfeed.key -in socialfeed.crt -certfile ca.crt -out socialfeed.pfx
-cert-sync --quiet --user ca.crt
 mkdir -p ~/.config/.mono/new-certs/Trust
 cp ca.crt ~/.config/.mono/new-certs/Trust/"$(openssl x509 -hash -noout -in ca.crt)".0

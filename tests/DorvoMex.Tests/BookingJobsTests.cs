@@ -188,10 +188,11 @@ namespace DorvoMex.Tests
             int room = insert("INSERT INTO Room([site],[name]) VALUES (@a,@b);", insert("INSERT INTO Site([bookingElt],[name]) VALUES (@a,@b);", config, "Site E" + tag), "Salle E" + tag);
             TVTUser u = user("exchange", 1, 0, "42:1", config, 0);
 
+            string jobs = Path.Combine(gates.Config.TVToolsDir, "prive", "dotNET", "TELREVEXBooking", "jobsV2");
+            if (Directory.Exists(jobs)) foreach (string f in Directory.GetFiles(jobs, "config_" + room + "_*")) File.Delete(f);
             Assert.StartsWith("ID:", book(u, 14, 15, "Outside " + tag, room: room));
             // The outside calendar's own conflict check finds the first booking again.
             Assert.StartsWith("Error: conflitDetected¤Outside " + tag + "¤rooms" + tag, book(u, 14.5, 15.5, "Overlap " + tag, room: room));
-            string jobs = Path.Combine(gates.Config.TVToolsDir, "prive", "dotNET", "TELREVEXBooking", "jobsV2");
             Assert.Equal(1, new GeneralParams().load(Assert.Single(Directory.GetFiles(jobs, "config_" + room + "_*"))).var1);
         }
 
