@@ -339,15 +339,22 @@ namespace QuaviZo.sources
 
         //************************************** SQL Server helpers *******************************************
 
+        // A command on an open connection with the name/value pairs nv as parameters (a null value
+        // is sent as an empty string).
+        private static SqlCommand commandSQL(SqlConnection myConnection, string request, object[] nv)
+        {
+            SqlCommand command = new SqlCommand(request, myConnection);
+            for (int i = 0; i + 1 < nv.Length; i += 2) command.Parameters.AddWithValue((string)nv[i], nv[i + 1] ?? "");
+            return command;
+        }
+
         /// <summary>
-        /// Runs one statement on an open connection, with the name/value pairs nv as parameters (a
-        /// null value is sent as an empty string). With identity, returns the key of the row just
+        /// Runs one statement of commandSQL. With identity, returns the key of the row just
         /// inserted (Select @@Identity on the same connection), else the number of rows changed.
         /// </summary>
         private int execSQL(SqlConnection myConnection, string request, bool identity, params object[] nv)
         {
-            SqlCommand command = new SqlCommand(request, myConnection);
-            for (int i = 0; i + 1 < nv.Length; i += 2) command.Parameters.AddWithValue((string)nv[i], nv[i + 1] ?? "");
+            SqlCommand command = commandSQL(myConnection, request, nv);
             int n = command.ExecuteNonQuery();
             if (identity)
             {
@@ -372,15 +379,15 @@ namespace QuaviZo.sources
         private delegate void connectionStepsSQL(ref SqlConnection myConnection);
 
         /// <summary>
-        /// Runs steps on one write connection. The first failure stops them: the message goes to
-        /// error and the log, and false is returned.
+        /// Runs steps on one write connection (with read, one of the read connection string). The
+        /// first failure stops them: the message goes to error and the log, and false is returned.
         /// </summary>
-        private bool runSQL(string who, connectionStepsSQL steps)
+        private bool runSQL(string who, connectionStepsSQL steps, bool read = false)
         {
             SqlConnection myConnection = null;
             try
             {
-                myConnection = new SqlConnection(myConnectionString);
+                myConnection = new SqlConnection(read ? myConnectionStringRead : myConnectionString);
                 myConnection.Open();
                 steps(ref myConnection);
                 return true;
@@ -401,6 +408,17 @@ namespace QuaviZo.sources
             }
         }
 
+        // Adds every row of a query on an open connection to list, each row turned into a T by read.
+        private static void readRowsSQL<T>(SqlConnection myConnection, List<T> list, string request, Func<SqlDataReader, T> read, object[] nv)
+        {
+            SqlCommand command = commandSQL(myConnection, request, nv);
+            SqlDataReader reader = command.ExecuteReader();
+            while (reader.Read()) list.Add(read(reader));
+            reader.Close();
+            reader.Dispose();
+            command.Dispose();
+        }
+
         /// <summary>
         /// Reads every row of a query through the read connection string, each row turned into a
         /// T by read. On failure the rows read so far are returned and the message is in error.
@@ -408,32 +426,7 @@ namespace QuaviZo.sources
         private List<T> readSQL<T>(string who, string request, Func<SqlDataReader, T> read, params object[] nv)
         {
             List<T> list = new List<T>();
-            SqlConnection myConnection = null;
-            try
-            {
-                myConnection = new SqlConnection(myConnectionStringRead);
-                myConnection.Open();
-                SqlCommand command = new SqlCommand(request, myConnection);
-                for (int i = 0; i + 1 < nv.Length; i += 2) command.Parameters.AddWithValue((string)nv[i], nv[i + 1] ?? "");
-                SqlDataReader reader = command.ExecuteReader();
-                while (reader.Read()) list.Add(read(reader));
-                reader.Close();
-                reader.Dispose();
-                command.Dispose();
-            }
-            catch (Exception e)
-            {
-                error = e.Message;
-                AjouteDebugSQL(who + " error:" + error);
-            }
-            finally
-            {
-                if (myConnection != null)
-                {
-                    if (myConnection.State == ConnectionState.Open) myConnection.Close();
-                    myConnection.Dispose();
-                }
-            }
+            runSQL(who, (ref SqlConnection c) => readRowsSQL(c, list, request, read, nv), true);
             return list;
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
 
 namespace QuaviZo.sources
 {
@@ -45,13 +46,6 @@ namespace QuaviZo.sources
             return _ret;
         }
 
-        private MediaItems firstMediaItemSQL(string who, string request, params object[] nv)
-        {
-            List<MediaItems> l = readSQL(who, request, readMediaItemSQL, nv);
-            if (l.Count > 0) return l[0];
-            return null;
-        }
-
         /// <summary>
         /// A company_ID of 0 returns the items of every company.
         /// </summary>
@@ -66,7 +60,7 @@ namespace QuaviZo.sources
         /// </summary>
         public MediaItems getMediaItemSQL(int numID)
         {
-            return firstMediaItemSQL(fromWho + " getMediaItemSQL", "SELECT * FROM MediaItems WHERE MediaItems.compteur=@compteur;", "@compteur", numID);
+            return readSQL(fromWho + " getMediaItemSQL", "SELECT * FROM MediaItems WHERE MediaItems.compteur=@compteur;", readMediaItemSQL, "@compteur", numID).FirstOrDefault();
         }
 
         /// <summary>
@@ -75,7 +69,7 @@ namespace QuaviZo.sources
         public MediaItems getMediaItemFromIdSQL(int company_ID, int id)
         {
             if (company_ID == 0) return getMediaItemSQL(id);
-            return firstMediaItemSQL("getMediaItemFromIdSQL", "SELECT * FROM MediaItems WHERE (MediaItems.compteur=@compteur AND MediaItems.company_ID=@company_ID);", "@compteur", id, "@company_ID", company_ID);
+            return readSQL("getMediaItemFromIdSQL", "SELECT * FROM MediaItems WHERE (MediaItems.compteur=@compteur AND MediaItems.company_ID=@company_ID);", readMediaItemSQL, "@compteur", id, "@company_ID", company_ID).FirstOrDefault();
         }
 
         /// <summary>
@@ -99,7 +93,7 @@ namespace QuaviZo.sources
         /// </summary>
         public MediaItems findIfMediasIsAllreadyHereSQL(int company_ID, int level, string name, int type)
         {
-            return firstMediaItemSQL("findIfMediasIsAllreadyHereSQL", "SELECT * FROM MediaItems WHERE (MediaItems.company_ID=@company_ID AND MediaItems.level=@level AND MediaItems.name=@name AND MediaItems.type=@type) ORDER BY MediaItems.compteur;", "@company_ID", company_ID, "@level", level, "@name", name, "@type", type);
+            return readSQL("findIfMediasIsAllreadyHereSQL", "SELECT * FROM MediaItems WHERE (MediaItems.company_ID=@company_ID AND MediaItems.level=@level AND MediaItems.name=@name AND MediaItems.type=@type) ORDER BY MediaItems.compteur;", readMediaItemSQL, "@company_ID", company_ID, "@level", level, "@name", name, "@type", type).FirstOrDefault();
         }
 
         /// <summary>
@@ -107,7 +101,7 @@ namespace QuaviZo.sources
         /// </summary>
         public MediaItems chercheMediaItemFromNameSQL(string name, int level, int type)
         {
-            return firstMediaItemSQL("chercheMediaItemFromNameSQL", "SELECT * FROM MediaItems WHERE (MediaItems.level=@level AND MediaItems.name=@name AND MediaItems.type=@type) ORDER BY MediaItems.compteur;", "@level", level, "@name", name, "@type", type);
+            return readSQL("chercheMediaItemFromNameSQL", "SELECT * FROM MediaItems WHERE (MediaItems.level=@level AND MediaItems.name=@name AND MediaItems.type=@type) ORDER BY MediaItems.compteur;", readMediaItemSQL, "@level", level, "@name", name, "@type", type).FirstOrDefault();
         }
 
         /// <summary>
@@ -125,7 +119,7 @@ namespace QuaviZo.sources
         /// </summary>
         public int getRootMediaItemIDSQL(int company_ID, int type)
         {
-            MediaItems mi = firstMediaItemSQL("getRootMediaItemIDSQL", "SELECT * FROM MediaItems WHERE (MediaItems.company_ID=@company_ID AND MediaItems.level=0 AND MediaItems.type=@type) ORDER BY MediaItems.compteur;", "@company_ID", company_ID, "@type", type);
+            MediaItems mi = readSQL("getRootMediaItemIDSQL", "SELECT * FROM MediaItems WHERE (MediaItems.company_ID=@company_ID AND MediaItems.level=0 AND MediaItems.type=@type) ORDER BY MediaItems.compteur;", readMediaItemSQL, "@company_ID", company_ID, "@type", type).FirstOrDefault();
             if (mi == null) return 0;
             return mi.compteur;
         }
@@ -229,21 +223,7 @@ namespace QuaviZo.sources
         {
             if (dirType == 1)
             {
-                List<int> lret = new List<int>();
-                SqlCommand myCommand = new SqlCommand("SELECT * FROM MediaItems WHERE (MediaItems.level=@level);", myConnection);
-                myCommand.Parameters.AddWithValue("@level", id);
-                SqlDataReader myReader = myCommand.ExecuteReader();
-                while (myReader.Read())
-                {
-                    if (!myReader.IsDBNull(0) && myReader.GetInt32(0) != 0) lret.Add(myReader.GetInt32(0));
-                }
-                myReader.Close();
-                myReader.Dispose();
-                myCommand.Dispose();
-                for (int i = 0; i < lret.Count; i++)
-                {
-                    MediaItemsDelete1SQL(myConnection, lret[i], dirType);
-                }
+                foreach (int sub in readIdsSQL(myConnection, "SELECT * FROM MediaItems WHERE (MediaItems.level=@level);", "@level", id)) MediaItemsDelete1SQL(myConnection, sub, dirType);
             }
             execSQL(myConnection, "DELETE FROM MediaItems WHERE (MediaItems.compteur=@id);", false, "@id", id);
             execSQL(myConnection, "DELETE FROM RensDate WHERE (RensDate.numId=@id);", false, "@id", id);

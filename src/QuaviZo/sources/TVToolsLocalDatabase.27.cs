@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
 
 namespace QuaviZo.sources
 {
@@ -96,16 +97,8 @@ namespace QuaviZo.sources
         private List<int> readIdsSQL(SqlConnection myConnection, string request, params object[] nv)
         {
             List<int> list = new List<int>();
-            SqlCommand command = new SqlCommand(request, myConnection);
-            for (int i = 0; i + 1 < nv.Length; i += 2) command.Parameters.AddWithValue((string)nv[i], nv[i + 1]);
-            SqlDataReader reader = command.ExecuteReader();
-            while (reader.Read())
-            {
-                if (!reader.IsDBNull(0) && reader.GetInt32(0) != 0) list.Add(reader.GetInt32(0));
-            }
-            reader.Close();
-            reader.Dispose();
-            command.Dispose();
+            readRowsSQL(myConnection, list, request, r => r.IsDBNull(0) ? 0 : r.GetInt32(0), nv);
+            list.RemoveAll(i => i == 0);
             return list;
         }
 
@@ -151,9 +144,7 @@ namespace QuaviZo.sources
         {
             string request = "SELECT TOP 1 Schedules.* FROM Schedules WHERE (Schedules.SDay=@SDay AND Schedules.SLevel=@SLevel";
             if (numeroJour != -2) request += " AND Schedules.SType=@SType";
-            List<Schedule> l = readSQL("trouveExactScheduleSQL", request + ") ORDER BY Schedules.CompteurS;", readScheduleSQL, "@SDay", day, "@SLevel", levelID, "@SType", 2 + numeroJour);
-            if (l.Count > 0) return l[0];
-            return null;
+            return readSQL("trouveExactScheduleSQL", request + ") ORDER BY Schedules.CompteurS;", readScheduleSQL, "@SDay", day, "@SLevel", levelID, "@SType", 2 + numeroJour).FirstOrDefault();
         }
 
         /// <summary>
@@ -307,9 +298,7 @@ namespace QuaviZo.sources
         /// </summary>
         public ScheduleGroups getScheduleGroupsSQL(int ID)
         {
-            List<ScheduleGroups> l = readSQL("getScheduleGroupsSQL", "SELECT * FROM ScheduleGroups WHERE (ScheduleGroups.compteur=@compteur);", readScheduleGroupsSQL, "@compteur", ID);
-            if (l.Count > 0) return l[0];
-            return null;
+            return readSQL("getScheduleGroupsSQL", "SELECT * FROM ScheduleGroups WHERE (ScheduleGroups.compteur=@compteur);", readScheduleGroupsSQL, "@compteur", ID).FirstOrDefault();
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
 
 namespace QuaviZo.sources
 {
@@ -88,9 +89,7 @@ namespace QuaviZo.sources
         /// </summary>
         public TVTUser getTVTUserFromIdSQL(int id)
         {
-            List<TVTUser> l = readSQL("getTVTUserFromIdSQL", "SELECT * FROM users WHERE (users.Compteur=@Compteur);", readTVTUserSQL, "@Compteur", id);
-            if (l.Count > 0) return l[0];
-            return null;
+            return readSQL("getTVTUserFromIdSQL", "SELECT * FROM users WHERE (users.Compteur=@Compteur);", readTVTUserSQL, "@Compteur", id).FirstOrDefault();
         }
 
         /// <summary>
@@ -101,9 +100,7 @@ namespace QuaviZo.sources
         {
             string request = "SELECT * FROM users WHERE (users.email=@email";
             if (company_ID != 0) request += " AND users.company_ID=@company_ID";
-            List<TVTUser> l = readSQL("getTELREVEXUserSQL", request + ") ORDER BY users.Compteur;", readTVTUserSQL, "@email", email, "@company_ID", company_ID);
-            if (l.Count > 0) return l[0];
-            return null;
+            return readSQL("getTELREVEXUserSQL", request + ") ORDER BY users.Compteur;", readTVTUserSQL, "@email", email, "@company_ID", company_ID).FirstOrDefault();
         }
 
         /// <summary>
