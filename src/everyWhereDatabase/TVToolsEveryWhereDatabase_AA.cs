@@ -3,13 +3,14 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 using System.Collections.Generic;
+using sources = QuaviZo.sources;
 
 namespace everyWhereDatabase
 {
   public partial class TVToolsEveryWhereDatabase
   {
 
-    public List<QuaviZo.sources.TVToolsResponseSubMediasIEVW> chercheBesatLogsSQL(int idME, int idSEI, ref string errorT)
+    public List<sources.TVToolsResponseSubMediasIEVW> chercheBesatLogsSQL(int idME, int idSEI, ref string errorT)
     {
       SqlConnection myConnection = null;
       // The methods that need ok==1 do nothing until chargeOptionsSQL has found an options row,
@@ -17,7 +18,7 @@ namespace everyWhereDatabase
       // case.
       if (ok != 1) return null;
 
-      List<QuaviZo.sources.TVToolsResponseSubMediasIEVW> lstLogs = new List<QuaviZo.sources.TVToolsResponseSubMediasIEVW>();
+      List<sources.TVToolsResponseSubMediasIEVW> lstLogs = new List<sources.TVToolsResponseSubMediasIEVW>();
 
       try
       {
@@ -45,7 +46,7 @@ namespace everyWhereDatabase
           SqlDataReader myReader = myCommand.ExecuteReader();
           while (myReader.Read())
           {
-            QuaviZo.sources.TVToolsResponseSubMediasIEVW resTVTV = new QuaviZo.sources.TVToolsResponseSubMediasIEVW();
+            sources.TVToolsResponseSubMediasIEVW resTVTV = new sources.TVToolsResponseSubMediasIEVW();
             // Columns are read by position, so this code depends on the BesatLogs column order:
             // compteur, idMEI, idSEI, dateDiff, mode. The values land in fields named idMediasI,
             // idComputer, startD and maxCount.
@@ -258,11 +259,11 @@ namespace everyWhereDatabase
     /// screen lacks. Fields that fail to parse keep the value besatResult starts with, and the row
     /// is still added.
     /// </summary>
-    public List<QuaviZo.sources.besatResult> chercheBesatInfosFullSQL(int idSEI, List<int> ids, ref string errorT)
+    public List<sources.besatResult> chercheBesatInfosFullSQL(int idSEI, List<int> ids, ref string errorT)
     {
       SqlConnection myConnection = null;
       if (ok != 1) return null;
-      List<QuaviZo.sources.besatResult> lstResult = new List<QuaviZo.sources.besatResult>();
+      List<sources.besatResult> lstResult = new List<sources.besatResult>();
       try
       {
         myConnection = new SqlConnection(myConnectionString);
@@ -276,7 +277,7 @@ namespace everyWhereDatabase
 		  SqlDataReader myReader = myCommand.ExecuteReader();
           while (myReader.Read())
           {
-            QuaviZo.sources.besatResult eventLoc = new QuaviZo.sources.besatResult();
+            sources.besatResult eventLoc = new sources.besatResult();
             string str = myReader["nbreP"].ToString();
             try
             {
@@ -333,7 +334,7 @@ namespace everyWhereDatabase
           myReader = myCommand.ExecuteReader();
           while (myReader.Read())
           {
-            QuaviZo.sources.besatResult eventLoc = new QuaviZo.sources.besatResult();
+            sources.besatResult eventLoc = new sources.besatResult();
             string str = myReader["nbreP"].ToString();
             try
             {
@@ -471,9 +472,9 @@ namespace everyWhereDatabase
     /// On success this sets ok to 1, which enables the Besat and schedule methods. When the company
     /// has no row, the options keep their defaults and ok keeps its value.
     /// </summary>
-    public QuaviZo.sources.TVTOptionsEVW chargeOptionsSQL(int company_ID, ref string errorT)
+    public sources.TVTOptionsEVW chargeOptionsSQL(int company_ID, ref string errorT)
     {
-      QuaviZo.sources.TVTOptionsEVW tvto = new QuaviZo.sources.TVTOptionsEVW();
+      sources.TVTOptionsEVW tvto = new sources.TVTOptionsEVW();
 
       errorT = null;
       SqlConnection myConnection = null;
@@ -547,7 +548,7 @@ namespace everyWhereDatabase
     /// Writes only to an existing row; if the company has no mainOptions row, the UPDATE changes
     /// nothing and reports no error.
     /// </summary>
-    public void sauveOptionsSQL(QuaviZo.sources.TVTOptionsEVW tvto, int company_ID, ref string errorT)
+    public void sauveOptionsSQL(sources.TVTOptionsEVW tvto, int company_ID, ref string errorT)
     {
       errorT = null;
       SqlConnection myConnection = null;

@@ -50,6 +50,16 @@ namespace QuaviZo.sources
         }
 
         /// <summary>
+        /// True when the "slot,value" entry e is slot num.
+        /// </summary>
+        static bool estSlot(string e, int num)
+        {
+            int p = e.IndexOf(',');
+            int n;
+            return p > 0 && int.TryParse(e.Substring(0, p), out n) && n == num;
+        }
+
+        /// <summary>
         /// The value of slot num in a ";"-separated "slot,value" list, or "".
         /// </summary>
         static string litArgument(string source, int num)
@@ -57,9 +67,7 @@ namespace QuaviZo.sources
             if (string.IsNullOrEmpty(source)) return "";
             foreach (string e in source.Split(';'))
             {
-                int p = e.IndexOf(',');
-                int n;
-                if (p > 0 && int.TryParse(e.Substring(0, p), out n) && n == num) return e.Substring(p + 1);
+                if (estSlot(e, num)) return e.Substring(e.IndexOf(',') + 1);
             }
             return "";
         }
@@ -76,9 +84,7 @@ namespace QuaviZo.sources
             {
                 foreach (string e in source.Split(';'))
                 {
-                    int p = e.IndexOf(',');
-                    int n;
-                    if (p > 0 && int.TryParse(e.Substring(0, p), out n) && n == num)
+                    if (estSlot(e, num))
                     {
                         if (!done && !string.IsNullOrEmpty(val)) res.Add(num + "," + val);
                         done = true;
