@@ -166,33 +166,10 @@ namespace DorvoMex.Controllers
             }
         }
 
-        /// <summary>
-        /// Path of a media item (or of file inside the folder dirID) relative to its library root,
-        /// walking up the levels as helper's own getFullMediaItemName1 does.
-        /// </summary>
+        /// <summary>Path of a media item (or of file inside the folder dirID) relative to its library root.</summary>
         private string getFullMediaItemName1(myViewBag v, int dirID, string file)
         {
-            string res = "";
-            masterTVTClass tvt = v.myTVTHelper.TVT;
-            MediaItems mi = tvt.tvtEVW.getMediaItemFromIdSQL(tvt.myCompanyID, dirID);
-            if (mi == null)
-            {
-                AjouteDebug("getFullMediaItemName1 mi=null! for id=" + dirID + " file=" + file);
-                return res;
-            }
-            if (mi.dirType == 1 && mi.level == 0)
-            {
-                res = file;
-            }
-            else
-            {
-                res = mi.name != "" ? mi.name + "\\" + file : file;
-            }
-            if (mi.level != 0 && mi.level != dirID)
-            {
-                res = getFullMediaItemName1(v, mi.level, res);
-            }
-            return res;
+            return v.myTVTHelper.getFullMediaItemName1(dirID, file);
         }
 
         private int getIDFromName(myViewBag v, string name)

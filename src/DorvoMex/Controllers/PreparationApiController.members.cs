@@ -40,18 +40,7 @@ namespace DorvoMex.Controllers
         /// <summary>Whether u is the signed-in user or one of the users under it (Admin is the parent user).</summary>
         private bool verifieSiUserEstAccessible(myViewBag v, TVTUser u)
         {
-            int id = u.Compteur;
-            int admin = u.Admin;
-            for (int max = 0; max < 20; max++)
-            {
-                if (id == v.tvtUser.Compteur) return true;
-                if (admin == 0 || admin == id) return false;
-                TVTUser parent = v.myTVTHelper.TVT.tvtEVW.getTVTUserFromIdSQL(admin);
-                if (parent == null) return false;
-                id = parent.Compteur;
-                admin = parent.Admin;
-            }
-            return false;
+            return u.Compteur == v.tvtUser.Compteur || findIfUserIsAUserOfAdmin(v, u.Admin, v.tvtUser.Compteur);
         }
 
         /// <summary>Every user under u (children, their children, ...) among all.</summary>

@@ -2933,7 +2933,7 @@ namespace QuaviZo.Helper {
             return res;
         }
 
-        private string getFullMediaItemName1(int dirID, string file) {
+        internal string getFullMediaItemName1(int dirID, string file) {
             String res = "";
             AjouteDebug("getMediasFromUser1 dirID=" + dirID + " file =" + file);
             MediaItems mi = TVT.tvtEVW.getMediaItemFromIdSQL(TVT.myCompanyID, dirID);
