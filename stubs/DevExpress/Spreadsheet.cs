@@ -191,7 +191,7 @@ namespace DevExpress.Spreadsheet
             this.reference = reference;
         }
 
-        ExcelRange Range => ws.Cells[reference];
+        internal ExcelRange Range => ws.Cells[reference];
 
         public CellValue Value
         {
@@ -212,24 +212,22 @@ namespace DevExpress.Spreadsheet
             set { Range.Style.Numberformat.Format = value; }
         }
 
-        public SpreadsheetFont Font => new SpreadsheetFont(ws, reference);
+        public SpreadsheetFont Font => new SpreadsheetFont(this);
     }
 
     public class SpreadsheetFont
     {
-        readonly ExcelWorksheet ws;
-        readonly string reference;
+        readonly Cell cell;
 
-        internal SpreadsheetFont(ExcelWorksheet ws, string reference)
+        internal SpreadsheetFont(Cell cell)
         {
-            this.ws = ws;
-            this.reference = reference;
+            this.cell = cell;
         }
 
         public bool Bold
         {
-            get { return ws.Cells[reference].Style.Font.Bold; }
-            set { ws.Cells[reference].Style.Font.Bold = value; }
+            get { return cell.Range.Style.Font.Bold; }
+            set { cell.Range.Style.Font.Bold = value; }
         }
     }
 

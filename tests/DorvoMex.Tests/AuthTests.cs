@@ -1,17 +1,9 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Net.Sockets;
-using System.Threading;
-using System.Web;
-using System.Web.Http;
-using DorvoMex;
 using DorvoMex.Models;
 using Newtonsoft.Json;
-using QuaviZo.Helper;
 using QuaviZo.sources;
 using Xunit;
 
@@ -26,23 +18,19 @@ namespace DorvoMex.Tests
         public AuthTests(BehindTheGates gates)
         {
             this.gates = gates;
-            HttpConfiguration config = new HttpConfiguration();
-            WebApiConfig.Register(config);
-            client = new HttpClient(new HttpServer(config)) { BaseAddress = new Uri("http://127.0.0.1/api/PreparationApi/") };
+            client = gates.client(false);
         }
 
         private HttpResponseMessage loginS(string password)
         {
-            gates.setContext();
-            return client.PostAsync("LoginS?username=" + Uri.EscapeDataString(BehindTheGates.Email) + "&password=" + Uri.EscapeDataString(password), null).Result;
+            return gates.post(client, "LoginS?username=" + Uri.EscapeDataString(BehindTheGates.Email) + "&password=" + Uri.EscapeDataString(password));
         }
 
         private HttpResponseMessage feastOfTheDay(string token)
         {
-            gates.setContext();
-            HttpRequestMessage m = new HttpRequestMessage(HttpMethod.Post, "getFeastOfTheDay");
-            if (token != null) m.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
-            return client.SendAsync(m).Result;
+            HttpClient c = gates.client(false);
+            if (token != null) c.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            return gates.post(c, "getFeastOfTheDay");
         }
 
         [Fact]

@@ -4,10 +4,7 @@ using System.Data.SqlClient;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using DorvoMex.Models;
-using Newtonsoft.Json;
 using QuaviZo.Helper;
 using QuaviZo.sources;
 using Xunit;
@@ -69,11 +66,7 @@ namespace DorvoMex.Tests
 
         private T post<T>(TVTUser u, string action, object body = null)
         {
-            HttpClient c = gates.client(false);
-            c.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", BearerTokenHandler.createToken(gates.Config, u.email));
-            HttpResponseMessage r = gates.post(c, action, body);
-            Assert.True(r.IsSuccessStatusCode, r.StatusCode.ToString());
-            return JsonConvert.DeserializeObject<T>(r.Content.ReadAsStringAsync().Result);
+            return gates.postAs<T>(u.email, action, body);
         }
 
         /// <summary>Books the room from start to end (hours from today 00:00); consent: a moderator's yes to a waiting booking.</summary>

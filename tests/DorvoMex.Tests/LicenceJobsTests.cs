@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using DorvoMex.Models;
-using Newtonsoft.Json;
 using QuaviZo.sources;
 using Xunit;
 
@@ -65,11 +61,7 @@ namespace DorvoMex.Tests
             gates.Config.mediasURL = mediasURL;
             try
             {
-                HttpClient c = gates.client(false);
-                c.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", BearerTokenHandler.createToken(gates.Config, email));
-                HttpResponseMessage r = gates.post(c, action, body);
-                Assert.Equal(HttpStatusCode.OK, r.StatusCode);
-                return JsonConvert.DeserializeObject<T>(r.Content.ReadAsStringAsync().Result);
+                return gates.postAs<T>(email, action, body);
             }
             finally
             {

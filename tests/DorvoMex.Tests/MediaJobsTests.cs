@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using DorvoMex.Models;
-using Newtonsoft.Json;
 using QuaviZo.Helper;
 using QuaviZo.sources;
 using Xunit;
@@ -34,16 +30,6 @@ namespace DorvoMex.Tests
             return u;
         }
 
-        /// <summary>The action's JSON answer, signed in as email.</summary>
-        private T post<T>(string email, string action)
-        {
-            HttpClient c = gates.client(false);
-            c.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", BearerTokenHandler.createToken(gates.Config, email));
-            HttpResponseMessage r = gates.post(c, action);
-            Assert.Equal(HttpStatusCode.OK, r.StatusCode);
-            return JsonConvert.DeserializeObject<T>(r.Content.ReadAsStringAsync().Result);
-        }
-
         private int level(int master, int masterMode, int tvtcond = 0)
         {
             ScheduleLevels sl = new ScheduleLevels { masterMode = masterMode, tvtcond = tvtcond };
@@ -58,7 +44,7 @@ namespace DorvoMex.Tests
             myXML fetes = new myXML().loadMyXML(Path.Combine(gates.Config.mediasDir, "misc", "Databases", "_default", "Vars", "fetes.xml"));
             int row = new DateTime(2000, today.Month, today.Day).DayOfYear - 1;
             Assert.Equal(today.Day.ToString() + "/" + today.Month, fetes.fields[1].records[row].val + "/" + fetes.fields[2].records[row].val);
-            string name = post<string>(BehindTheGates.Email, "getFeastOfTheDay");
+            string name = gates.postAs<string>(BehindTheGates.Email, "getFeastOfTheDay");
             Assert.False(string.IsNullOrEmpty(name));
             Assert.Equal(fetes.fields[3].records[row].val, name);
         }
@@ -70,9 +56,9 @@ namespace DorvoMex.Tests
             TVTUser u = user(startingLevel: root);
             int fixedLevel = level(root, 1);
             int weekly = level(root, 2, 8 | 16); // Wednesday and Thursday ticked
-            Assert.Equal("OK", post<string>(u.email, "addSchedule?scheduleLevelId=" + fixedLevel + "&day=0"));
+            Assert.Equal("OK", gates.postAs<string>(u.email, "addSchedule?scheduleLevelId=" + fixedLevel + "&day=0"));
             Assert.NotNull(db.trouveExactScheduleSQL(new DateTime(1900, 1, 1), -2, fixedLevel));
-            Assert.Equal("OK", post<string>(u.email, "addSchedule?scheduleLevelId=" + weekly + "&day=0"));
+            Assert.Equal("OK", gates.postAs<string>(u.email, "addSchedule?scheduleLevelId=" + weekly + "&day=0"));
             Assert.Equal(1, db.trouveExactScheduleSQL(new DateTime(1900, 2, 3), -2, weekly).SType);
             Assert.Null(db.trouveExactScheduleSQL(new DateTime(1900, 2, 4), -2, weekly));
         }
@@ -83,9 +69,9 @@ namespace DorvoMex.Tests
             int root = level(0, 2);
             TVTUser u = user(startingLevel: root);
             int other = level(level(0, 2), 1);
-            Assert.Null(post<string>(u.email, "addSchedule?scheduleLevelId=" + other + "&day=0"));
+            Assert.Null(gates.postAs<string>(u.email, "addSchedule?scheduleLevelId=" + other + "&day=0"));
             Assert.Null(db.trouveExactScheduleSQL(new DateTime(1900, 1, 1), -2, other));
-            Assert.Equal("error", post<string>(u.email, "addSchedule?scheduleLevelId=" + level(root, 0) + "&day=0"));
+            Assert.Equal("error", gates.postAs<string>(u.email, "addSchedule?scheduleLevelId=" + level(root, 0) + "&day=0"));
         }
 
         [Fact]
@@ -93,13 +79,13 @@ namespace DorvoMex.Tests
         {
             MediaItems videos = db.createMediaItems(0, 1, 1, 1, "", "videos" + Guid.NewGuid().ToString("N"), 0, 0, "");
             TVTUser u = user(startingLevelVideos: videos.compteur);
-            int id = post<int>(u.email, "getFacebookDirectoryId");
+            int id = gates.postAs<int>(u.email, "getFacebookDirectoryId");
             MediaItems social = db.getMediaItemFromIdSQL(1, id);
             Assert.Equal("_social", social.name);
             Assert.Equal(videos.compteur, social.level);
             Assert.Equal(1, social.dirType);
-            Assert.Equal(id, post<int>(u.email, "getFacebookDirectoryId"));
-            Assert.Equal(0, post<int>(user().email, "getFacebookDirectoryId"));
+            Assert.Equal(id, gates.postAs<int>(u.email, "getFacebookDirectoryId"));
+            Assert.Equal(0, gates.postAs<int>(user().email, "getFacebookDirectoryId"));
         }
 
         [Fact]
@@ -110,7 +96,7 @@ namespace DorvoMex.Tests
             TVTUser admin = user(rights: "41:1", startingLevel: root);
             TVTUser sub = user(admin: admin.Compteur);
             db.addUserLogSQL(sub.Compteur, 0, 1, "date=01/01/1900,level=" + fixedLevel, "");
-            List<userLogs> logs = post<List<userLogs>>(admin.email, "getUserLogsDetails?level=" + admin.Compteur);
+            List<userLogs> logs = gates.postAs<List<userLogs>>(admin.email, "getUserLogsDetails?level=" + admin.Compteur);
             userLogs l = Assert.Single(logs);
             Assert.Equal(sub.Name, l.userName);
             Assert.Equal("create/update schedule", l.typeS);
@@ -127,16 +113,16 @@ namespace DorvoMex.Tests
             TVTUser subOfNotAdmin = user(admin: notAdmin.Compteur);
             db.addUserLogSQL(sub.Compteur, 0, 12, "", "");
             db.addUserLogSQL(subOfNotAdmin.Compteur, 0, 12, "", "");
-            Assert.Single(post<List<userLogs>>(admin.email, "getUserLogsDetails?level=" + sub.Compteur));
-            Assert.Null(post<List<userLogs>>(admin.email, "getUserLogsDetails?level=" + subOfNotAdmin.Compteur));
-            Assert.Null(post<List<userLogs>>(notAdmin.email, "getUserLogsDetails?level=" + subOfNotAdmin.Compteur));
+            Assert.Single(gates.postAs<List<userLogs>>(admin.email, "getUserLogsDetails?level=" + sub.Compteur));
+            Assert.Null(gates.postAs<List<userLogs>>(admin.email, "getUserLogsDetails?level=" + subOfNotAdmin.Compteur));
+            Assert.Null(gates.postAs<List<userLogs>>(notAdmin.email, "getUserLogsDetails?level=" + subOfNotAdmin.Compteur));
         }
 
         [Fact]
         public void EachCallGivesANewUniqueId()
         {
-            int a = post<int>(BehindTheGates.Email, "createUniqueIDSQL?userId=7");
-            int b = post<int>(BehindTheGates.Email, "createUniqueIDSQL?userId=7");
+            int a = gates.postAs<int>(BehindTheGates.Email, "createUniqueIDSQL?userId=7");
+            int b = gates.postAs<int>(BehindTheGates.Email, "createUniqueIDSQL?userId=7");
             Assert.NotEqual(0, a);
             Assert.NotEqual(0, b);
             Assert.NotEqual(a, b);
@@ -146,10 +132,10 @@ namespace DorvoMex.Tests
         public void ATokenOfNoKnownUserGetsTheFailureValues()
         {
             string nobody = "nobody" + Guid.NewGuid().ToString("N") + "@example.com";
-            Assert.Null(post<string>(nobody, "getFeastOfTheDay"));
-            Assert.Equal("error", post<string>(nobody, "addSchedule?scheduleLevelId=1&day=0"));
-            Assert.Equal(0, post<int>(nobody, "getFacebookDirectoryId"));
-            Assert.Null(post<List<userLogs>>(nobody, "getUserLogsDetails?level=1"));
+            Assert.Null(gates.postAs<string>(nobody, "getFeastOfTheDay"));
+            Assert.Equal("error", gates.postAs<string>(nobody, "addSchedule?scheduleLevelId=1&day=0"));
+            Assert.Equal(0, gates.postAs<int>(nobody, "getFacebookDirectoryId"));
+            Assert.Null(gates.postAs<List<userLogs>>(nobody, "getUserLogsDetails?level=1"));
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Http;
 using System.Text;
 using System.Xml;
 using Newtonsoft.Json;
@@ -17,13 +15,11 @@ namespace DorvoMex.Tests
     {
         private const string PictureUrl = "https://scontent.cdninstagram.com/v/p1.jpg?x=1";
         private readonly BehindTheGates gates;
-        private readonly HttpClient client;
         private readonly string medias;
 
         public SocialJobsTests(BehindTheGates gates)
         {
             this.gates = gates;
-            client = gates.client(true);
             medias = gates.Config.mediasDir;
         }
 
@@ -49,9 +45,7 @@ namespace DorvoMex.Tests
 
         private string post(string action, object body = null)
         {
-            HttpResponseMessage r = gates.post(client, action, body);
-            Assert.Equal(HttpStatusCode.OK, r.StatusCode);
-            return JsonConvert.DeserializeObject<string>(r.Content.ReadAsStringAsync().Result);
+            return gates.postAs<string>(BehindTheGates.Email, action, body);
         }
 
         private static FacebookElt instagram(string page, int tokenAgeDays)
