@@ -1,4 +1,4 @@
-// Stand-in for Chilkat's Crypt2: AES (CBC or ECB) through .NET's own Aes, and BCrypt hashing
+// Stand-in for Chilkat's Crypt2: AES in CBC mode through .NET's own Aes, and BCrypt hashing
 // handed on to BCrypt.Net-Next. A key or IV that cannot be decoded leaves the object without one,
 // and encryption then fails (null, with LastErrorText).
 using System;
@@ -83,19 +83,18 @@ namespace Chilkat
                 return Fail("no valid " + KeyLength + "-bit key set");
             if (PaddingScheme != 0)
                 return Fail("padding scheme not supported: " + PaddingScheme);
-            bool ecb = string.Equals(CipherMode, "ecb", StringComparison.OrdinalIgnoreCase);
-            if (!ecb && !string.Equals(CipherMode, "cbc", StringComparison.OrdinalIgnoreCase))
+            if (!string.Equals(CipherMode, "cbc", StringComparison.OrdinalIgnoreCase))
                 return Fail("cipher mode not supported: " + CipherMode);
-            if (!ecb && (iv == null || iv.Length != 16))
+            if (iv == null || iv.Length != 16)
                 return Fail("no valid 16-byte IV set");
             try
             {
                 using (var aes = Aes.Create())
                 {
-                    aes.Mode = ecb ? System.Security.Cryptography.CipherMode.ECB : System.Security.Cryptography.CipherMode.CBC;
+                    aes.Mode = System.Security.Cryptography.CipherMode.CBC;
                     aes.Padding = PaddingMode.PKCS7;
                     aes.Key = key;
-                    aes.IV = ecb ? new byte[16] : iv;
+                    aes.IV = iv;
                     using (var t = encrypt ? aes.CreateEncryptor() : aes.CreateDecryptor())
                         return t.TransformFinalBlock(data, 0, data.Length);
                 }

@@ -2,7 +2,6 @@
 // as the controller uses them, handed on to EPPlus. Cells are addressed "A1" style, worksheets
 // from 0. A cell with a date number format reads back as a date.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -81,7 +80,7 @@ namespace DevExpress.Spreadsheet
         }
     }
 
-    public class WorksheetCollection : IEnumerable<Worksheet>
+    public class WorksheetCollection
     {
         readonly ExcelWorkbook book;
 
@@ -104,9 +103,6 @@ namespace DevExpress.Spreadsheet
                 book.View.ActiveTab = index;
             }
         }
-
-        public IEnumerator<Worksheet> GetEnumerator() => book.Worksheets.Select(ws => new Worksheet(ws)).GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class Worksheet
@@ -120,7 +116,6 @@ namespace DevExpress.Spreadsheet
             Columns = new ColumnCollection(inner);
         }
 
-        public string Name => Inner.Name;
         public CellCollection Cells { get; }
         public ColumnCollection Columns { get; }
     }

@@ -74,12 +74,7 @@ namespace Microsoft.Exchange.WebServices.Data
 
     public class FolderView
     {
-        public FolderView(int pageSize)
-        {
-            PageSize = pageSize;
-        }
-
-        public int PageSize { get; }
+        public FolderView(int pageSize) { }
     }
 
     public class FindFoldersResults : IEnumerable<Folder>

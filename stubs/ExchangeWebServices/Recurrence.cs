@@ -1,5 +1,6 @@
 // Stand-in for the Exchange Web Services managed API: the recurrence patterns the booking code
-// sets on an appointment, kept as given.
+// sets on an appointment. A series keeps its start and its end; nothing reads the pattern's own
+// values back, so they are not kept.
 using System;
 
 namespace Microsoft.Exchange.WebServices.Data
@@ -77,12 +78,7 @@ namespace Microsoft.Exchange.WebServices.Data
 
         public abstract class IntervalPattern : Recurrence
         {
-            protected IntervalPattern(DateTime startDate, int interval) : base(startDate)
-            {
-                Interval = interval;
-            }
-
-            public int Interval { get; set; }
+            protected IntervalPattern(DateTime startDate, int interval) : base(startDate) { }
         }
 
         public class DailyPattern : IntervalPattern
@@ -92,60 +88,27 @@ namespace Microsoft.Exchange.WebServices.Data
 
         public class WeeklyPattern : IntervalPattern
         {
-            public WeeklyPattern(DateTime startDate, int interval, params DayOfTheWeek[] daysOfTheWeek) : base(startDate, interval)
-            {
-                DaysOfTheWeek = daysOfTheWeek;
-            }
-
-            public DayOfTheWeek[] DaysOfTheWeek { get; }
+            public WeeklyPattern(DateTime startDate, int interval, params DayOfTheWeek[] daysOfTheWeek) : base(startDate, interval) { }
         }
 
         public class MonthlyPattern : IntervalPattern
         {
-            public MonthlyPattern(DateTime startDate, int interval, int dayOfMonth) : base(startDate, interval)
-            {
-                DayOfMonth = dayOfMonth;
-            }
-
-            public int DayOfMonth { get; set; }
+            public MonthlyPattern(DateTime startDate, int interval, int dayOfMonth) : base(startDate, interval) { }
         }
 
         public class RelativeMonthlyPattern : IntervalPattern
         {
-            public RelativeMonthlyPattern(DateTime startDate, int interval, DayOfTheWeek dayOfTheWeek, DayOfTheWeekIndex dayOfTheWeekIndex) : base(startDate, interval)
-            {
-                DayOfTheWeek = dayOfTheWeek;
-                DayOfTheWeekIndex = dayOfTheWeekIndex;
-            }
-
-            public DayOfTheWeek DayOfTheWeek { get; set; }
-            public DayOfTheWeekIndex DayOfTheWeekIndex { get; set; }
+            public RelativeMonthlyPattern(DateTime startDate, int interval, DayOfTheWeek dayOfTheWeek, DayOfTheWeekIndex dayOfTheWeekIndex) : base(startDate, interval) { }
         }
 
         public class YearlyPattern : Recurrence
         {
-            public YearlyPattern(DateTime startDate, Month month, int dayOfMonth) : base(startDate)
-            {
-                Month = month;
-                DayOfMonth = dayOfMonth;
-            }
-
-            public Month Month { get; set; }
-            public int DayOfMonth { get; set; }
+            public YearlyPattern(DateTime startDate, Month month, int dayOfMonth) : base(startDate) { }
         }
 
         public class RelativeYearlyPattern : Recurrence
         {
-            public RelativeYearlyPattern(DateTime startDate, Month month, DayOfTheWeek dayOfTheWeek, DayOfTheWeekIndex dayOfTheWeekIndex) : base(startDate)
-            {
-                Month = month;
-                DayOfTheWeek = dayOfTheWeek;
-                DayOfTheWeekIndex = dayOfTheWeekIndex;
-            }
-
-            public Month Month { get; set; }
-            public DayOfTheWeek DayOfTheWeek { get; set; }
-            public DayOfTheWeekIndex DayOfTheWeekIndex { get; set; }
+            public RelativeYearlyPattern(DateTime startDate, Month month, DayOfTheWeek dayOfTheWeek, DayOfTheWeekIndex dayOfTheWeekIndex) : base(startDate) { }
         }
     }
 }

@@ -47,13 +47,9 @@ namespace Microsoft.Exchange.WebServices.Data
         public ExtendedPropertyDefinition(Guid propertySetId, string name, MapiPropertyType mapiType)
         {
             PropertySetId = propertySetId;
-            Name = name;
-            MapiType = mapiType;
         }
 
         public Guid? PropertySetId { get; }
-        public string Name { get; }
-        public MapiPropertyType MapiType { get; }
     }
 
     public class PropertySet

@@ -15,11 +15,7 @@ namespace Microsoft.Exchange.WebServices.Data
     public enum ExchangeVersion
     {
         Exchange2007_SP1,
-        Exchange2010,
         Exchange2010_SP1,
-        Exchange2010_SP2,
-        Exchange2013,
-        Exchange2013_SP1,
     }
 
     public abstract class ExchangeCredentials
@@ -28,16 +24,12 @@ namespace Microsoft.Exchange.WebServices.Data
 
     public class WebCredentials : ExchangeCredentials
     {
-        public WebCredentials(string username, string password) : this(username, password, "") { }
-
-        public WebCredentials(string username, string password, string domain)
+        public WebCredentials(string username, string password)
         {
             Username = username;
-            Domain = domain;
         }
 
         public string Username { get; }
-        public string Domain { get; }
     }
 
     public interface ITraceListener
@@ -55,14 +47,10 @@ namespace Microsoft.Exchange.WebServices.Data
 
     public class ExchangeService
     {
-        public ExchangeService() : this(ExchangeVersion.Exchange2013_SP1) { }
+        public ExchangeService() { }
 
-        public ExchangeService(ExchangeVersion requestedServerVersion)
-        {
-            RequestedServerVersion = requestedServerVersion;
-        }
+        public ExchangeService(ExchangeVersion requestedServerVersion) { }
 
-        public ExchangeVersion RequestedServerVersion { get; }
         public Uri Url { get; set; }
         public ExchangeCredentials Credentials { get; set; }
         public ITraceListener TraceListener { get; set; }

@@ -172,14 +172,22 @@ namespace DorvoMex.Tests
             Assert.Equal(new[] { direct.ToString(), accepted.ToString() }, shown.TVTRoomEvents.Select(ev => ev.idEvent));
         }
 
-        [Fact]
-        public void AnOutsideCalendarBookingIsCreatedInTheExchangeCalendarAndQueuedForTheBookingService()
+        /// <summary>An Exchange booking configuration (mode 1, the in-memory stand-in) with one room, and its head user.</summary>
+        private int outsideRoom(out TVTUser u)
         {
             TVTBookingElt e = new TVTBookingElt { filename = "exchange" + tag + ".xml", mode = 1 };
             e.faitArgument();
             int config = insert("INSERT INTO bookingElt([company_ID],[filename],[mode],[nbreJours],[url],[user],[Param1]) VALUES (1,@a,@b,2,@c,@d,@e);", e.filename, e.mode, "https://exchange" + tag + ".example/EWS/Exchange.asmx", "rooms" + tag + "@example.com", e.Param1);
             int room = insert("INSERT INTO Room([site],[name]) VALUES (@a,@b);", insert("INSERT INTO Site([bookingElt],[name]) VALUES (@a,@b);", config, "Site E" + tag), "Salle E" + tag);
-            TVTUser u = user("exchange", 1, 0, "42:1", config, 0);
+            u = user("exchange", 1, 0, "42:1", config, 0);
+            return room;
+        }
+
+        [Fact]
+        public void AnOutsideCalendarBookingIsCreatedInTheExchangeCalendarAndQueuedForTheBookingService()
+        {
+            TVTUser u;
+            int room = outsideRoom(out u);
 
             string jobs = Path.Combine(gates.Config.TVToolsDir, "prive", "dotNET", "TELREVEXBooking", "jobsV2");
             if (Directory.Exists(jobs)) foreach (string f in Directory.GetFiles(jobs, "config_" + room + "_*")) File.Delete(f);
@@ -187,6 +195,24 @@ namespace DorvoMex.Tests
             // The outside calendar's own conflict check finds the first booking again.
             Assert.StartsWith("Error: conflitDetected¤Outside " + tag + "¤rooms" + tag, book(u, 14.5, 15.5, "Overlap " + tag, room: room));
             Assert.Equal(1, new GeneralParams().load(Assert.Single(Directory.GetFiles(jobs, "config_" + room + "_*"))).var1);
+        }
+
+        [Fact]
+        public void AnOutsideCalendarRequestRejectedLeavesTheCalendarAndOneGivenConsentKeepsItsAuthor()
+        {
+            TVTUser head;
+            int room = outsideRoom(out head);
+            TVTUser visitor = user("visitor", 1, 3, "", 0, head.Compteur);
+            TVTUser moderator = user("moderator", 1, 1, "", 0, head.Compteur);
+            string refused = book(visitor, 34, 35, "Refused " + tag, room: room);
+            string asked = book(visitor, 36, 37, "Asked " + tag, room: room);
+            List<PEvents2> requests = post<bookingDatas2>(moderator, "getConsentList?mode=0&requestId=0").products;
+            Assert.Equal(new[] { refused.Substring(3), asked.Substring(3) }, requests.Select(p => p.id));
+
+            Assert.Single(post<bookingDatas2>(moderator, "getConsentList?mode=4&requestId=" + requests[0].requestId).products);
+            Assert.StartsWith("ID:", book(moderator, 34, 35, "Again " + tag, room: room));
+            Assert.Equal(asked, book(moderator, 36, 37, "Asked " + tag, asked.Substring(3), room: room, consent: true));
+            Assert.Equal(new[] { "acceptée", "refusée" }, mails(visitor.email).Select(m => m.command1.Split(' ').Last()).OrderBy(x => x));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Globalization;
+using System.IO;
 using System.Threading.Tasks;
 using System.Web.Http;
 using DorvoMex.Models;
@@ -243,40 +244,66 @@ namespace DorvoMex.Controllers
         }
 
         /// <summary>
-        /// Removes a booking: in the in-database calendar the event and its occurrences, then the
-        /// room's and site's marks and the room's display file, as the booking service does; an
-        /// outside calendar can't be reached here (myBookingModel), so that answers an error.
+        /// Removes a booking: in the in-database calendar the event and its occurrences, in an
+        /// outside calendar the event (myBookingModel); then the room's and site's marks and, in
+        /// the database, the room's display file, as the booking service does.
         /// </summary>
-        private Task<TVTAwesomiumParams> deleteBookingEvent(myViewBag v, int roomId, string eventId, string reason, bool b1, bool b2)
+        private async Task<TVTAwesomiumParams> deleteBookingEvent(myViewBag v, int roomId, string eventId, string reason, bool b1, bool b2)
         {
             TVTAwesomiumParams p = new TVTAwesomiumParams();
             int id;
-            if (v.tvtBookingElt != null && v.tvtBookingElt.mode == MODE_TVTOOLS_BDD && int.TryParse(eventId, out id))
+            bool inDatabase = v.tvtBookingElt != null && v.tvtBookingElt.mode == MODE_TVTOOLS_BDD;
+            if (inDatabase && int.TryParse(eventId, out id))
             {
                 v.myTVTHelper.TVT.tvtEVW.TVTRoomTVToolsEventRecurDeleteSQL(id, 1);
                 v.myTVTHelper.TVT.tvtEVW.TVTRoomTVToolsEventDeleteSQL(id, "", 0);
+                p.command1 = "OK";
+            }
+            else if (inDatabase || v.tvtBookingElt == null)
+            {
+                p.command1 = "Error: no event " + eventId;
+            }
+            else
+            {
+                if (v.m == null) v.m = new myBookingModel(DateTime.Now, Path.GetFileNameWithoutExtension(v.tvtBookingElt.filename), localDir, 0, 0, 0, v.userEmail);
+                p.command1 = await v.m.deleteEvent(roomId, eventId);
+            }
+            if (p.command1 == "OK")
+            {
                 v.myTVTHelper.TVT.tvtEVW.RoomUpdateLastModifiedEventSQL(roomId);
                 Batiment bat = getBatimentFromRoom(v, roomId);
                 if (bat != null)
                 {
                     v.myTVTHelper.TVT.tvtEVW.BatimentUpdateLastModifiedEventSQL(bat.id);
-                    genereBookingFile(v, v.tvtBookingElt, bat, bat.Rooms.Find(r => r.id == roomId), true);
+                    if (inDatabase) genereBookingFile(v, v.tvtBookingElt, bat, bat.Rooms.Find(r => r.id == roomId), true);
                 }
-                p.command1 = "OK";
-            }
-            else
-            {
-                p.command1 = "Error: the outside calendar can't be reached";
             }
             AjouteDebug("deleteBookingEvent room=" + roomId + " event=" + eventId + ": " + p.command1);
-            return Task.FromResult(p);
+            return p;
         }
 
-        /// <summary>An event of an outside calendar: not reachable here (myBookingModel), so none.</summary>
-        private Task<booking> bookingGetEvent(int mode, int roomId, string eventId, int v1)
+        /// <summary>
+        /// An event of the signed-in user's outside calendar read back (myBookingModel) as a
+        /// booking, its dates as bookingCreateEvent reads them; null when it is not found.
+        /// </summary>
+        private async Task<booking> bookingGetEvent(int mode, int roomId, string eventId, int v1)
         {
-            AjouteDebug("bookingGetEvent room=" + roomId + " event=" + eventId + ": the outside calendar can't be reached");
-            return Task.FromResult<booking>(null);
+            myViewBag v = getViewBag(true);
+            if (v == null || v.tvtUser == null) return null;
+            setUserTELREVEXBookingElt(v);
+            if (v.tvtBookingElt == null) return null;
+            myBookingModel m = new myBookingModel(DateTime.Now, Path.GetFileNameWithoutExtension(v.tvtBookingElt.filename), localDir, 0, 0, 0, v.userEmail);
+            TVTRoomEventBDD e = await m.getEvent(roomId, eventId);
+            AjouteDebug("bookingGetEvent room=" + roomId + " event=" + eventId + (e == null ? ": not found" : ": " + e.title));
+            if (e == null) return null;
+            return new booking
+            {
+                roomId = roomId, eventId = eventId, title = e.title, description = e.description,
+                startDate = e.StartDate.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture),
+                endDate = e.EndDate.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture),
+                attachment1 = e.attachment1, attachment2 = e.attachment2, attachment3 = e.attachment3,
+                author = e.author, authorId = e.authorId, authorEmail = e.authorEmail, status = e.status
+            };
         }
 
         /// <summary>Rebuilds a room's display file, as the booking service does.</summary>

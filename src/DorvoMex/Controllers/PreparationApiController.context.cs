@@ -24,18 +24,18 @@ namespace DorvoMex.Controllers
         private const string logName = "PreparationApi";
         private static readonly object logLock = new object();
 
-        /// <summary>applicationDir and its parent folder, filled on first need (6.cs:505-509).</summary>
+        /// <summary>applicationDir and its parent folder, filled on first need (regardeSiDoitEncoderSurAutreCloud).</summary>
         private string localDir = "";
         private string BraraLinDir = "";
 
         private const int MODE_TVTOOLS_BDD = 6;
-        // status of a booking event (booking.status): 0 accepted, 1 waiting for consent (7.cs:366, 8.cs); the
-        // consent mails (prepareMailForConsent) pass 0 for an approval (8.cs), which 7.cs names ERASED: the
-        // waiting status erased by a moderator; 8.cs passes 2 for a rejection.
+        // status of a booking event (booking.status): 0 accepted, 1 waiting for consent; the consent mails
+        // (prepareMailForConsent) pass 0 for an approval (getConsentList), which bookingCreateEvent names
+        // ERASED: the waiting status erased by a moderator; getConsentList passes 2 for a rejection.
         private const int STATUS_CREATE_EVENT_WAITING = 1;
         private const int STATUS_CREATE_EVENT_ERASED = 0;
         private const int STATUS_CREATE_EVENT_MODIFIED = 3;
-        // passed as the day count of the event readers (TLD.21.cs:106, 611), unused by the modes called with them
+        // passed as the day count of the event readers, unused by the modes called with them
         private const int EVENT_STATUS_SUCCESS = 1;
         private const int TVT_ONLY_SUCCESS_EVENT = 1;
         private const int EVENT_TYPE_RFC5545 = (int)TVT_TVTOOLS_EVENT_TYPE.EVENT_TYPE_RFC5545;
@@ -155,15 +155,7 @@ namespace DorvoMex.Controllers
         /// <summary>Creates every folder of a file's path.</summary>
         private void creeTousDirectory(string filename)
         {
-            try
-            {
-                string dir = Path.GetDirectoryName(filename);
-                if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir)) Directory.CreateDirectory(dir);
-            }
-            catch (Exception e)
-            {
-                AjouteDebug("creeTousDirectory error for " + filename + ": " + e.Message);
-            }
+            debugIO.creeTousDirectory(filename);
         }
 
         /// <summary>Path of a media item (or of file inside the folder dirID) relative to its library root.</summary>

@@ -362,18 +362,7 @@ namespace DorvoMex.Controllers
             List<TVToolsResponseComputersEVW> l = v.myTVTHelper.connectToEveryWhere();
             if (l == null) return null;
             Dictionary<int, ScheduleLevels> sll = level == 0 ? null : v.myTVTHelper.getScheduleLevels(v.tvtUser, false);
-            return l.FindAll(c => (name == "" || string.Equals(c.PCName, name, StringComparison.OrdinalIgnoreCase)) && (level == 0 || estSousNiveau(sll, c.level, level)));
-        }
-
-        private static bool estSousNiveau(Dictionary<int, ScheduleLevels> sll, int id, int level)
-        {
-            for (int max = 0; max < 50 && id != 0; max++)
-            {
-                if (id == level) return true;
-                if (sll == null || !sll.ContainsKey(id) || sll[id].level == id) return false;
-                id = sll[id].level;
-            }
-            return false;
+            return l.FindAll(c => (name == "" || string.Equals(c.PCName, name, StringComparison.OrdinalIgnoreCase)) && (level == 0 || v.myTVTHelper.verifieSiLevelDansStartingLevel(sll, v.tvtUser, c.level, level)));
         }
 
         /// <summary>

@@ -1,13 +1,11 @@
+// Stand-in for the Windows shell thumbnail call, which Mono does not have. A picture that
+// System.Drawing can read is scaled to fit width x height; for any other file (video,
+// document) the shell's frame or icon is not available and an empty bitmap of that size
+// is returned, so the callers still write a thumbnail file.
 using System;
 using System.Drawing;
 
 namespace QuaviZo.Helper {
-    /// <summary>
-    /// Stand-in for the Windows shell thumbnail call, which Mono does not have. A picture that
-    /// System.Drawing can read is scaled to fit width x height; for any other file (video,
-    /// document) the shell's frame or icon is not available and an empty bitmap of that size
-    /// is returned, so the callers still write a thumbnail file.
-    /// </summary>
     public static class WindowsThumbnailProvider {
         public static Bitmap GetThumbnail(string fileName, int width, int height, ThumbnailOptions options) {
             try {

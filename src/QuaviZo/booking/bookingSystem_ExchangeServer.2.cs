@@ -120,6 +120,44 @@ namespace QuaviZo.booking
         }
 
         /// <summary>
+        /// Appointment idEvent of room r read back: subject, body, start, end, the first three file
+        /// attachments ("display name;file") and the Param1 creeEventE tags it with, read by
+        /// putArgument. Null when it can't be bound.
+        /// </summary>
+        public async Task<TVTRoomEventBDD> getEventASync(TVTBookingElt Be, Room r, string idEvent)
+        {
+            try
+            {
+                if (r.myService == null) await GetExchangeService(Be, r);
+                Appointment a = Appointment.Bind(r.myService, new ItemId(idEvent), new PropertySet(BasePropertySet.FirstClassProperties,
+                    ItemSchema.Subject, ItemSchema.Body, AppointmentSchema.Start, AppointmentSchema.End, ItemSchema.Attachments, _extendedPropEventId));
+                if (a == null) return null;
+                TVTRoomEventBDD rev = new TVTRoomEventBDD { roomId = r.id, eventId = idEvent, title = a.Subject, StartDate = a.Start, EndDate = a.End };
+                if (a.Body != null) rev.description = a.Body.Text;
+                List<string> att = new List<string>();
+                for (int i = 0; i < a.Attachments.Count && att.Count < 3; i++)
+                {
+                    if (a.Attachments[i] is FileAttachment) att.Add(downloadFileExchange((FileAttachment)a.Attachments[i]));
+                }
+                att.AddRange(new string[] { "", "", "" });
+                rev.attachment1 = att[0];
+                rev.attachment2 = att[1];
+                rev.attachment3 = att[2];
+                foreach (ExtendedProperty ep in a.ExtendedProperties)
+                {
+                    if (ep.PropertyDefinition.PropertySetId == _extendedPropEventId.PropertySetId) rev.Param1 = ep.Value.ToString();
+                }
+                rev.putArgument();
+                return rev;
+            }
+            catch (Exception e)
+            {
+                AjouteDebug("getEventASync room=" + r.name + " id=" + idEvent + " Exception: " + e.Message);
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Attaches the files of an event: each is "display name;file" (or a bare file name) in
         /// TVToolsDir\misc\booking\files, as the booking actions store them. A name already
         /// attached is not added again.

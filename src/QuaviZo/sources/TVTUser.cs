@@ -20,11 +20,11 @@ namespace QuaviZo.sources
     public class TVTUser : basicParametersClass
     {
         /// <summary>
-        /// Indexes of R.rights. 41 is the administrator right; 460 to 529 hold level ids.
+        /// Indexes of R.rights (41, the administrator right, is userRights.RIGHT_ADMINISTRATOR); 460 to
+        /// 529 hold level ids.
         /// </summary>
         public enum constRightIds
         {
-            ADMINISTRATOR = 41,
             OWN_ROOM = 42
         }
 
