@@ -21,8 +21,8 @@ namespace DorvoMex.Controllers
     public partial class PreparationApiController : ApiController
     {
         // Folder properties are bits of a folder's flags (MediaItems.var1, paramSEI slot 9), seen by
-        // every folder under it: 2 transcodes the videos uploaded there (6.cs), 13 (8192) shows the
-        // folder only to some users (25.cs).
+        // every folder under it: 2 transcodes the videos uploaded there, 13 (8192) shows the folder
+        // only to some users.
         private const int PROPERTY_LEGAL_DOC = 4;
 
         /// <summary>Whether folder level or one of the folders above it has folder property `property`.</summary>
@@ -274,7 +274,7 @@ namespace DorvoMex.Controllers
             v.myTVTHelper.MediaItemsDelete(new List<int> { id }, withFile ? 2 : 0, v.tvtUser);
         }
 
-        /// <summary>Deletes user id (a garage account, 20.cs).</summary>
+        /// <summary>Deletes user id (a garage account).</summary>
         private void deleteUser(int id, bool b)
         {
             myViewBag v = getViewBag(true);

@@ -25,7 +25,7 @@ namespace DorvoMex.Models
         public string tvtslideDir = "";
         public string TVToolsDir = "";
         public string BraraLinDir { get { return TVToolsDir; } set { TVToolsDir = value; } }
-        /// <summary>The outside-calendar client, made on first need (8.cs).</summary>
+        /// <summary>The outside-calendar client, made on first need (bookingCreateEvent, getConsentList, deleteBookingEvent).</summary>
         public myBookingModel m;
         public int databaseEmergencyId;
     }

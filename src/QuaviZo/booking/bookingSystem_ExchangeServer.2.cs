@@ -134,12 +134,12 @@ namespace QuaviZo.booking
                 if (a == null) return null;
                 TVTRoomEventBDD rev = new TVTRoomEventBDD { roomId = r.id, eventId = idEvent, title = a.Subject, StartDate = a.Start, EndDate = a.End };
                 if (a.Body != null) rev.description = a.Body.Text;
-                List<string> att = new List<string>();
-                for (int i = 0; i < a.Attachments.Count && att.Count < 3; i++)
+                string[] att = { "", "", "" };
+                int n = 0;
+                for (int i = 0; i < a.Attachments.Count && n < 3; i++)
                 {
-                    if (a.Attachments[i] is FileAttachment) att.Add(downloadFileExchange((FileAttachment)a.Attachments[i]));
+                    if (a.Attachments[i] is FileAttachment f) att[n++] = downloadFileExchange(f);
                 }
-                att.AddRange(new string[] { "", "", "" });
                 rev.attachment1 = att[0];
                 rev.attachment2 = att[1];
                 rev.attachment3 = att[2];
