@@ -214,7 +214,7 @@ namespace DorvoMex.Controllers
                             // lenX = 5, so l runs from 1 to 5 and stays in range.
                             int lenX = el.employees[i].fields.Count;
 
-                            if (xml.fields.Count < lenX) lenX = xml.fields.Count-1;
+                            if (xml.fields.Count <= lenX) lenX = xml.fields.Count-1;
 
                             if (mXML != null)
                             {
