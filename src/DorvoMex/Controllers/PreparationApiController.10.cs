@@ -105,7 +105,7 @@ namespace DorvoMex.Controllers
                             if (res[0].lics[i].Commentaires != "")
                             {
                                 cl2 = new countLicence();
-                                cl2.type = res[0].lics[i].ScheduleLevelId2;
+                                cl2.type = res[0].lics[i].ScheduleLevelId;
                                 cl2.types = res[0].lics[i].Commentaires;
                                 if (i < (count - 1))
                                 {
