@@ -603,7 +603,8 @@ namespace DorvoMex.Controllers
                                 }
                             }
 
-                            data[0].Type = typeLicId;
+                            if (typeLicId != 0)
+                                data[0].Type = typeLicId;
                             data[0].ScheduleLevel = scheduleLevelName;
                             data[0].ScheduleLevelId = scheduleLevelId;
                             data[0].param2 = creationDate.ToString("dd/MM/yyyy", culture);
