@@ -36,7 +36,7 @@ namespace DorvoMex.Controllers
                 //first check if slHead begin with NORVANIX_ ith the case ignored
                 if (mySlHead.name.ToLower().StartsWith("norvanix_"))
                 {
-                    storeName = mySlHead.name.Substring(5);
+                    storeName = mySlHead.name.Substring(9);
                 }
                 if (mySlHead.name.ToLower().StartsWith("ikeadm_"))
                 {
