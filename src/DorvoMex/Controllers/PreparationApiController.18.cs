@@ -217,7 +217,7 @@ namespace DorvoMex.Controllers
                                         }
                                     }
                                 }
-                                if (ugb == null)
+                                if (ugb == null && dD.refUser != null)
                                 {
                                     // Garage accounts get no levels or folders of their own. They
                                     // keep the ones copied from refUser, and the distributor
