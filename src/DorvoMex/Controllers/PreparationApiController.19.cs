@@ -123,7 +123,7 @@ namespace DorvoMex.Controllers
                             }
 
                             string rootNameHead = getFullMediaItemName1(v, id1, "");
-                            rootNameHead = rootNameHead.TrimEnd('\\');
+                            rootNameHead = rootNameHead?.TrimEnd('\\');
                             AjouteDebug("ADPublish files[fi]=" + files[fi] + " id=" + id1 + " name=" + values[1] + " rootNameHead=" + rootNameHead);
 
                             if (rootNameHead == null || rootNameHead == "")
