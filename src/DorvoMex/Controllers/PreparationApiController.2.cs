@@ -331,6 +331,7 @@ namespace DorvoMex.Controllers
             return name.IndexOf(Path.DirectorySeparatorChar) == -1 && name.IndexOf(Path.AltDirectorySeparatorChar) == -1;
         }
 
+        [System.Web.Http.NonAction]
         public void extractZip(myViewBag v, string source, string dest)
         {
             try
@@ -390,6 +391,7 @@ namespace DorvoMex.Controllers
                 }
             }
         }
+        [System.Web.Http.NonAction]
         public void createZip(myViewBag v, string root, string source, string dest, bool dirMode)
         {
             try
