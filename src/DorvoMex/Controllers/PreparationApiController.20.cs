@@ -515,7 +515,7 @@ namespace DorvoMex.Controllers
                 // order as putArgument/faitArgument on the schedule level below.
                 ug.faitArgument();
                 v.myTVTHelper.TVT.tvtEVW.TVTUserAdd(ug, v.myTVTHelper.TVT.myCompanyID);
-                ull.Add(ug);
+                ull?.Add(ug);
                 List<ScheduleLevels> mysll = v.myTVTHelper.TVT.tvtEVW.getScheduleLevelsListSQL(
                                 v.myTVTHelper.TVT.myCompanyID, v.tvtUser, ug.startingLevel, 0, "");
                 // The schedule, PDF and mail steps run only when the new level is found. Otherwise
