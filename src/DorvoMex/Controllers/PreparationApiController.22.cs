@@ -420,7 +420,7 @@ namespace DorvoMex.Controllers
                                                 test1 = System.Text.Encoding.UTF8.GetString(data1);
 
                                                 // Create a stream from the XML
-                                                MemoryStream stream = new MemoryStream(System.Text.Encoding.Default.GetBytes(test1));
+                                                MemoryStream stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(test1));
 
                                                 // Create an instance of XmlSerializer
                                                 XmlSerializer serializer = new XmlSerializer(typeof(TELREVEXAdditionalMedias));
@@ -540,7 +540,7 @@ namespace DorvoMex.Controllers
                                                 test1 = System.Text.Encoding.UTF8.GetString(data1);
 
                                                 // Create a stream from the XML
-                                                MemoryStream stream = new MemoryStream(System.Text.Encoding.Default.GetBytes(test1));
+                                                MemoryStream stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(test1));
 
                                                 // Create an instance of XmlSerializer
                                                 XmlSerializer serializer = new XmlSerializer(typeof(TELREVEXAdditionalMedias));
@@ -746,8 +746,9 @@ namespace DorvoMex.Controllers
                 myx.var5 = res1.var5;
                 //record here
                 myRecord rec = new myRecord();
-                // posElementMasterDb and numElementReglette are 0-based. The stored ids are
-                // 1-based, so position 0 is written as "1".
+                // posElementMasterDb is 0-based; numElementReglette is the caller's 1-based label
+                // count, which is also the new row's index in the label database (row 0 is the
+                // name row). Stored ids add one.
                 int numEl = posElementMasterDb + 1; //start to one
                 rec.val = numEl.ToString();
                 myx.fields[j++].records.Add(rec);
@@ -880,7 +881,7 @@ namespace DorvoMex.Controllers
                             AjouteDebug("createVisioscreenVitrineReglette base641 = " + test1);
 
                             // Create a stream from the XML
-                            MemoryStream stream = new MemoryStream(System.Text.Encoding.Default.GetBytes(test1));
+                            MemoryStream stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(test1));
 
                             // Create an instance of XmlSerializer
                             XmlSerializer serializer = new XmlSerializer(typeof(TVTXML));
