@@ -337,7 +337,7 @@ namespace DorvoMex.Controllers
 
                                     s10.faitArgument();
                                     v.myTELREVEXHelper.TVT.tvtEVW.ScheduleLevelsUpdate(s10, v.telrevexUser.Compteur);
-                                    screenHead.screen[i].scheduleLevelId = miHead.Compteur;
+                                    screenHead.screen[i].scheduleLevelId = s10.compteur;
                                     AjouteDebug("createVisioscreenPied  A3");
                                     TVTAwesomiumParams t2 = new TVTAwesomiumParams();
                                     if (isPortrait) t2.var2 = 1;
