@@ -601,6 +601,13 @@ namespace DorvoMex.Controllers
                 if (ruser != null)
                 {
                     AjouteDebug("verifieRedmineUser user " + telrevexParams.command1 + " already exists");
+                    if (v.telrevexUser.R.rights[41] == 0
+                        && !string.Equals(telrevexParams.command1, v.telrevexUser.email, StringComparison.OrdinalIgnoreCase)
+                        && v.telrevexUser.redmineUser != telrevexParams.command1)
+                    {
+                        AjouteDebug("creeRedmineUser existing user and not a site admin");
+                        return "Error: not authorized";
+                    }
                 }
                 else
                 {
