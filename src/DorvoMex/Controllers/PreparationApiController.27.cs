@@ -321,11 +321,14 @@ namespace DorvoMex.Controllers
                                     }
                                 }
                                 // When a device is missing from the player state list, null is
-                                // added. If the device matched a computer above, a second entry is
-                                // added for the same slot, so later slots can shift in mycomp.
+                                // added. If the device matched a computer above, that entry is
+                                // replaced by null, so the slot keeps a single entry in mycomp.
                                 if (foundppc == false)
                                 {
-                                    mycomp.Add(null);
+                                    if (mycomp.Count > i2)
+                                        mycomp[i2] = null;
+                                    else
+                                        mycomp.Add(null);
                                     AjouteDebug("handleCommandSpecialType16 device with id=" + deviceId + " name=" + objr.devices[i2].deviceName + "cannot be found for level " + fullName);
                                 }
 
