@@ -934,7 +934,7 @@ namespace DorvoMex.Controllers
 
         /// <summary>
         /// Collects the names from u up through its Admin chain by looking users up one at a time.
-        /// A user whose Admin is itself would recurse without end here.
+        /// A user whose Admin is itself ends the chain.
         /// </summary>
         private List<string> getFullUserName(myViewBag v, QuaviZo.sources.TVTUser u, List<string> source)
         {
@@ -945,7 +945,7 @@ namespace DorvoMex.Controllers
 
             source.Add(u.Name);
 
-            if (u.Admin != 0) {
+            if (u.Admin != 0 && u.Admin != u.Compteur) {
                 QuaviZo.sources.TVTUser tvt2 = v.myTVTHelper.TVT.tvtEVW.getTVTUserFromIdSQL(u.Admin);
                 if (tvt2 != null) {
                     return getFullUserName(v, tvt2, source);
