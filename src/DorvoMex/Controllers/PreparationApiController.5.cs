@@ -205,7 +205,7 @@ namespace DorvoMex.Controllers
 				{
 					DateTime dt = new DateTime(1900, 1, 1);
 					Schedule sLevel = v.myTVTHelper.TVT.tvtEVW.trouveExactScheduleSQL(dt, -2, mySl.compteur);
-					bool doitNew = false;
+					bool doitNew = true;
 					int cpType = 0;
 
 					List<Schedule> sls = new List<Schedule>();
@@ -243,9 +243,9 @@ namespace DorvoMex.Controllers
 							if (s != null)
 							{
 								sls.Add(s);
-								// doitNew is never true in this method: it starts false and is
-								// only set to false again. The rebuild branch below therefore
-								// cannot be reached as written.
+								// doitNew starts true and is cleared once any weekly schedule
+								// exists, so the full rebuild below runs only for a level that
+								// has none.
 								doitNew = false;
 								if (s.SType == 1)
 								{
@@ -771,8 +771,8 @@ namespace DorvoMex.Controllers
 					else
 					{
 						// With an explicit day, it must be between 1 and 28 or the DateTime
-						// constructor throws. That exception is caught, and the method still
-						// returns "OK".
+						// constructor throws. That exception is caught, and the method
+						// returns "error".
 						DateTime dt = new DateTime(1900, 2, day);
 						sc = v.myTVTHelper.TVT.tvtEVW.trouveExactScheduleSQL(dt, -2, scheduleLevelId);
 						if (sc == null)
@@ -790,9 +790,10 @@ namespace DorvoMex.Controllers
 			catch (Exception ex)
 			{
 				AjouteDebug("addSchedule Exception error:" + ex.Message);
+				return "error";
 			}
-			// "OK" is returned even after a caught exception. "error" and null come only from the
-			// checks above.
+			// "OK" is returned only when no exception occurred. "error" and null come from the
+			// checks above, and "error" also from a caught exception.
 			return "OK";
 		}
 	}
