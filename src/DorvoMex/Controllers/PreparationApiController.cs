@@ -63,7 +63,7 @@ namespace DorvoMex.Controllers
                 }
                 r.userManagementUserType = 0;
                 r.scheduleTabVisibility = true;
-                bRv = v.myTELREVEXHelper.getBitFromValue(v.telrevexUser.webAccessRights, 17);
+                bRv = v.myTELREVEXHelper.getBitFromValue(u.webAccessRights, 17);
                 if (bRv)
                 {
                     r.booking15mn = true;
@@ -431,13 +431,13 @@ namespace DorvoMex.Controllers
                 idx = 520;
                 for (i = 0; i < 5; i += 2) // stocker les medias slot (520 to 529)
                 {
-                    if (v.telrevexUser.R.rights[idx + i] != 0)
+                    if (u.R.rights[idx + i] != 0)
                     {
                         int level = 0;
                         string sLevel = "";
                         try
                         {
-                            level = v.telrevexUser.R.rights[idx + i];
+                            level = u.R.rights[idx + i];
                             sLevel = getFullMediaItemName1(v, level, "");
                         }
                         catch (Exception e)
