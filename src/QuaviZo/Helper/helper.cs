@@ -83,7 +83,7 @@ namespace QuaviZo.Helper {
                             if (mySingletonForTVT.myTVTOptions.modeServer != 0) {
                                 mySingletonForTVT.myTVTOptions.modeServer = 0;
                             }
-                            string url = mySingletonForTVT.TVT.tvt.tvto.bufSX[10];
+                            string url = mySingletonForTVT.TVT != null ? mySingletonForTVT.TVT.tvt.tvto.bufSX[10] : "";
                             int end = url.LastIndexOf('/');
                             if (end != -1) {
                                 url = url.Substring(0, end) + "/nvs/TVToolsWebservice.asmx";
@@ -2561,7 +2561,7 @@ namespace QuaviZo.Helper {
 
                 if (mi != null && type == 5) {
                     string name1 = TVT.TVToolsDir + "\\" + getFullName(mil, mi.compteur);
-                    string temp = loadFile(name1, 0, true, 0);
+                    string temp = loadFile(getFullName(mil, mi.compteur), 0, true, 0);
                     AjouteDebug("chercheMediaItemsTraiteFile database:" + name1);
                     if (temp != null && temp != "") {
                         if (temp.Contains("<TVTWayF")) {
@@ -2573,9 +2573,9 @@ namespace QuaviZo.Helper {
                                 AjouteDebug("chercheMediaItemsTraiteFile P2");
                                 if (mx.previewThumbnailID != 0) {
                                     AjouteDebug("chercheMediaItemsTraiteFile P3");
-                                    string tI = TVT.TVToolsDir + "\\" + getFullName(mil, mx.previewThumbnailID);
-                                    string tI1 = "videos\\" + getVideoThumbnailName(tI);
-                                    string dest3 = TVT.TVToolsDir + "\\" + getFullName(mil, mi.compteur);
+                                    string tI = getFullName(mil, mx.previewThumbnailID);
+                                    string tI1 = getVideoThumbnailName(tI);
+                                    string dest3 = getFullName(mil, mi.compteur);
                                     dest3 = getVideoThumbnailName(dest3);
                                     AjouteDebug("chercheMediaItemsTraiteFile thumb=" + tI1 + " dest=" + dest3);
                                     CopyFileOnServer(tI1, dest3, 1);
@@ -3143,6 +3143,7 @@ namespace QuaviZo.Helper {
                     TVT.tvtEVW.finChangementPourMediaItem(0, 2, TVT.IDMachine, mi.compteur, 7, "DorvoMex");
                 }
             } catch (Exception ex) {
+                res = false;
                 if (ex.Message != null) TVT.AjouteDebug("MediaItemsMove error:" + ex.Message);
             }
             return res;
