@@ -1350,6 +1350,10 @@ namespace QuaviZo.booking
                 if (tvtr.endTime != d125 && tvtr.startTime != d125)
                 {
                     DateTime d1 = DateTime.Now;
+                    if (iSTtimeZone != null && LocalTimeZone != null)
+                    {
+                        d1 = TimeZoneInfo.ConvertTimeFromUtc(TimeZoneInfo.ConvertTimeToUtc(d1, LocalTimeZone), iSTtimeZone);
+                    }
                     // Only the booking that is running now, in the tvtr times, is checked for
                     // release. The 2000-01-01 sentinel from a failed time read skips the check.
                     if (d1 >= tvtr.startTime && d1 <= tvtr.endTime)
