@@ -210,6 +210,7 @@ namespace QuaviZo.booking
                             {
                                 case 0:
                                     AjouteDebug("rev.myRecurBooking.dailyEveryMode=" + rev.myRecurBooking.dailyEveryMode);
+                                    if (rev.myRecurBooking.dailyEveryMode == 0) rev.myRecurBooking.dailyEveryMode = 1;
                                     appointment.Recurrence = new Recurrence.DailyPattern(dtr, rev.myRecurBooking.dailyEveryMode);
                                     break;
                                 case 1:
@@ -347,16 +348,16 @@ namespace QuaviZo.booking
                     rev.eventId = appointment.Id.ToString();
                     AjouteDebug("appointment créé:" + appointment.Id.ToString());
                     bool conflitDetected = false;
-                    // rev.StartDate is the booking-zone time when a zone was given, because the
-                    // conversion above only changed appointment.Start and appointment.End. The
-                    // overlap test below therefore compares the found meetings in the booking's
-                    // zone, which is why they are converted back before the comparison.
-                    DateTime dts = rev.StartDate;
+                    // The view searches in server time, the time appointments are stored in, so its
+                    // window is appointment.Start to appointment.End. rev.StartDate stays in the
+                    // booking's zone, so the found meetings are converted back to that zone before
+                    // the overlap test below.
+                    DateTime dts = appointment.Start;
                     // DateTime is immutable and the result of AddMinutes is discarded, so dts
                     // stays at the exact start. Assign the result if the one-minute narrowing is
                     // intended, since that also changes which meetings the view returns.
                     dts.AddMinutes(1);
-                    DateTime dte = rev.EndDate;
+                    DateTime dte = appointment.End;
                     // As above, the result is discarded and dte stays at the exact end.
                     dte.AddMinutes(-1);
                     CalendarView view = new CalendarView(dts,dte,p.maxEvents);
@@ -367,7 +368,9 @@ namespace QuaviZo.booking
                     else
                     {
                         view.PropertySet = new PropertySet(BasePropertySet.IdOnly);
-                        CalendarFolder AK_Calendar = CalendarFolder.Bind(r.myService, fId);
+                        CalendarFolder AK_Calendar = fId != null
+                            ? CalendarFolder.Bind(r.myService, fId)
+                            : CalendarFolder.Bind(r.myService, WellKnownFolderName.Calendar, new PropertySet());
                         if (AK_Calendar != null)
                         {
                             FindItemsResults<Appointment> AK_appointments = AK_Calendar.FindAppointments(view);
