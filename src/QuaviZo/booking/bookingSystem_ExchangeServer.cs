@@ -54,16 +54,17 @@ namespace QuaviZo.booking
                         NameResolutionCollection ncol = service.ResolveName(l[j], ResolveNameSearchLocation.DirectoryOnly, false);
                         if(ncol != null && ncol.Count > 0)
                         {
-                            // r.bp is created only once a group resolves, so a room whose allowed
-                            // groups are all unresolved, or which has none, gets no policy at all.
+                            // r.bp is created on the first resolved group if it does not exist yet.
                             if (r.bp == null)
                                 r.bp = new roomBookinPolicy();
                             r.bp.groups.Add(ncol[0].Mailbox.Address.ToString());
                          }
                     }
                 }
-                // The duration, window, delegate and automatic-processing settings are read only
-                // when at least one allowed group was stored; otherwise they are never read.
+                // The duration, window, delegate and automatic-processing settings are read even
+                // when no allowed group was stored.
+                if (r.bp == null)
+                    r.bp = new roomBookinPolicy();
                 if (r.bp != null)
                 {
                     object ForwardRequestsToDelegates = null;
