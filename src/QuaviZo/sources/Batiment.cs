@@ -546,17 +546,17 @@ namespace QuaviZo.sources
                     Param1 = addArgument(Param1, 8, domoticServerID.ToString());
                 }
 
-                if (domoticServerName != "")
+                if (!string.IsNullOrEmpty(domoticServerName))
                 {
                     Param1 = addArgument(Param1, 9, domoticServerName.ToString());
                 }
 
-                if (heartBeatDelay != "")
+                if (!string.IsNullOrEmpty(heartBeatDelay))
                 {
                     Param1 = addArgument(Param1, 10, heartBeatDelay.ToString());
                 }
 
-                if (occupancyDelay != "")
+                if (!string.IsNullOrEmpty(occupancyDelay))
                 {
                     Param1 = addArgument(Param1, 11, occupancyDelay.ToString());
                 }
