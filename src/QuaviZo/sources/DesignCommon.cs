@@ -60,9 +60,10 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 Console.WriteLine("error:" + e.Message.ToString());
+                return;
             }
-            // This step runs even when serialization failed, in which case the file is created or
-            // truncated and left holding an empty string.
+            // This step runs only when serialization succeeded, so an existing file is left as it
+            // was on failure.
             try
             {
                 StreamWriter SW = System.IO.File.CreateText(filename);
@@ -193,8 +194,7 @@ namespace QuaviZo.sources
 
         /// <summary>
         /// Deep copy: each nested myRecordL is copied recursively, which in turn copies its
-        /// records. The mfl and mvign fields are not carried over, so the copy holds false and an
-        /// empty string there.
+        /// records. The mfl and mvign fields are carried over as well.
         /// </summary>
         public myRecord copie()
         {
@@ -204,6 +204,8 @@ namespace QuaviZo.sources
             mr.vign = vign;
             mr.mval = mval;
             mr.mid = mid;
+            mr.mfl = mfl;
+            mr.mvign = mvign;
 
             if (recordls.Count > 0)
             {
