@@ -43,8 +43,8 @@ namespace QuaviZo.sources
         }
 
         /// <summary>
-        /// Any error is written to the console and swallowed; if serialization fails, the second
-        /// block still creates the file with an empty string, so the previous content is lost.
+        /// Any error is written to the console and swallowed; if serialization fails, the method
+        /// returns without touching the file, so the previous content is kept.
         /// </summary>
         public static void SerializeObject(Object pObject, string filename)
         {
@@ -66,6 +66,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 Console.WriteLine("error:" + e.Message.ToString());
+                return;
             }
 
             try

@@ -75,8 +75,8 @@ namespace QuaviZo.sources
         }
 
         /// <summary>
-        /// Unlike GeneralParams1, writing to the file happens inside the same try, so a failed
-        /// serialization does not overwrite the file.
+        /// Writing to the file happens inside the same try, so a failed serialization does not
+        /// overwrite the file.
         /// </summary>
         public static void SerializeObject(Object pObject, string filename)
         {
