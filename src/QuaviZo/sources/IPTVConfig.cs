@@ -139,14 +139,15 @@ namespace QuaviZo.sources
 
                 // For a UNC path this joins the share before any create. Example:
                 // \\srv\share\d\f.xml first creates \\srv\share\d. For C:\a\b\f.xml the first
-                // create is C:\a\b, and CreateDirectory makes C:\a along the way.
-                if (i != -1)
+                // create is C:\a, then C:\a\b.
+                if (i != -1 && filename.StartsWith(@"\\", StringComparison.OrdinalIgnoreCase))
                 {
                     i = next.IndexOf('\\');
                     s = s + "\\" + next.Substring(0, i);
                     next = next.Substring(i + 1);
                     i = next.IndexOf('\\');
                 }
+                else i = next.IndexOf('\\');
                 while (i != -1)
                 {
                     s = s + "\\" + next.Substring(0, i);
@@ -810,6 +811,15 @@ namespace QuaviZo.sources
                     curConfig1.IPTVTariffs.Add(IPTVTariffs[i].copy());
                 }
             }
+            if (IPTVDRMS.Count > 0)
+            {
+                for (int i = 0; i < IPTVDRMS.Count; i++)
+                {
+                    curConfig1.IPTVDRMS.Add(new IPTVDRM { compteur = IPTVDRMS[i].compteur, name = IPTVDRMS[i].name, type = IPTVDRMS[i].type, url = IPTVDRMS[i].url });
+                }
+            }
+            curConfig1.debutMessageBienvenue = debutMessageBienvenue;
+            curConfig1.finMessageBienvenue = finMessageBienvenue;
             // The counters are carried over so ids issued on the copy continue from where this
             // config stopped.
             curConfig1.uniqueID = uniqueID;
@@ -820,6 +830,7 @@ namespace QuaviZo.sources
             curConfig1.uniqueIDLocation = uniqueIDLocation;
             curConfig1.uniqueIDDevice = uniqueIDDevice;
             curConfig1.uniqueIDTariff = uniqueIDTariff;
+            curConfig1.uniqueIDDrm = uniqueIDDrm;
             return curConfig1;
         }
 
