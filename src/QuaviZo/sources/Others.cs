@@ -520,8 +520,8 @@ namespace QuaviZo.sources
                 commande = TVToolsCode.prendCommande(ref res, ref pos, lenT);
                 if (commande == TVToolsCode.getID("EMIS"))
                 {
-                    // The EMIS length covers only the header tags. Pages follow after that many
-                    // characters, counted from the line after the EMIS header.
+                    // The EMIS length covers the header tags, and in some files the pages too; the
+                    // header loop stops at the first PAGE tag either way.
                     len = TVToolsCode.prendVal(ref res, ref pos, lenT);      // Nbre d'octets de l'émission
                     len += pos;
                     while (pos < len)
@@ -670,9 +670,9 @@ namespace QuaviZo.sources
                         }
                     }
 
-                    // Pages start exactly at the end of the declared header, so any break or
-                    // overrun above is overridden here.
-                    pos = len;
+                    // Pages start at the PAGE tag found above, or else at the end of the declared
+                    // header, so any overrun above is overridden here.
+                    if (pos > len) pos = len;
                     // chargement des 'PAGE'
                     for (int k = 0; k < d.nbrePage; k++)
                     {
