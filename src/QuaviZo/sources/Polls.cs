@@ -492,7 +492,7 @@ namespace QuaviZo.sources
 				    case 2:
                         DateTime dtFrom = dateFrom;
                         DateTime dtTo = dateTo;
-                        int modeS = modeE;
+                        int modeS = mode;
                         int deviceL = deviceID;
                         int modeL = modeS;
                         DateTime now = DateTime.Now;
@@ -540,7 +540,7 @@ namespace QuaviZo.sources
 				    case 3:			// one stat with avg for every day
 			            dtFrom = dateFrom;
 			            dtTo = dateTo;
-			            modeS = modeE;
+			            modeS = mode;
 			            deviceL = deviceID;
 			            modeL = modeS;
                         now = DateTime.Now;
