@@ -229,6 +229,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 string mes = "in EcranCommandParams load: " + ex.Message.ToString();
+                obj = null;
             }
             return obj;
         }
@@ -258,6 +259,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 string mes = "in EcranCommandParams load: " + ex.Message.ToString();
+                obj = null;
             }
             return obj;
         }
