@@ -1380,6 +1380,7 @@ namespace QuaviZo.sources
             t.id = id;
             t.type = type;
             t.snumber = snumber;
+            t.flagAnswer = flagAnswer;
             t.name = name;
             t.answer1 = answer1;
             t.answer2 = answer2;
