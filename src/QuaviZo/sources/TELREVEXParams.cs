@@ -465,11 +465,9 @@ namespace QuaviZo.sources
             if (p.offDays!=offDays) return true;
             if (p.levelID != levelID) return true;
             if (p.fullName != fullName) return true;
-            // These null checks run before the field comparisons below. Their order decides which
-            // combinations of null and non-null platform blocks return true before any field
-            // values are compared.
-            if ((p.androidParams==null) &&(androidParams==null)) return true;
-            if ((p.windowsParams==null) &&(windowsParams==null)) return true;
+            // A platform block present on only one side marks the sets as different.
+            if ((p.androidParams!=null) &&(androidParams==null)) return true;
+            if ((p.windowsParams!=null) &&(windowsParams==null)) return true;
             if ((p.androidParams == null) && (androidParams != null)) return true;
             if ((p.windowsParams == null) && (windowsParams != null)) return true;
             // Per-platform fields are compared only when both sides have that platform block.
@@ -500,6 +498,22 @@ namespace QuaviZo.sources
             p.setVar0 = setVar0;
             p.setVar1 = setVar1;
             p.setVar2 = setVar2;
+            p.var3 = var3;
+            p.var4 = var4;
+            p.var5 = var5;
+            p.var6 = var6;
+            p.var7 = var7;
+            p.var8 = var8;
+            p.var9 = var9;
+            p.setVar3 = setVar3;
+            p.setVar4 = setVar4;
+            p.setVar5 = setVar5;
+            p.setVar6 = setVar6;
+            p.setVar7 = setVar7;
+            p.setVar8 = setVar8;
+            p.setVar9 = setVar9;
+            p.generalSwitchOff = generalSwitchOff;
+            p.offDays = offDays;
             p.levelID = levelID;
             p.fullName = fullName;
             // A null platform block stays null in the copy.
