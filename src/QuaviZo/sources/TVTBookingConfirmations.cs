@@ -130,6 +130,7 @@ namespace QuaviZo.sources
             }
             catch (Exception e)
             {
+                test = null;
                 Console.WriteLine("error: " + e.Message.ToString());
             }
             return test;
@@ -155,6 +156,7 @@ namespace QuaviZo.sources
             }
             catch (Exception e)
             {
+                test = null;
                 Console.WriteLine("error: " + e.Message.ToString());
             }
             return test;
