@@ -20,11 +20,10 @@ namespace QuaviZo.sources
 	[System.Reflection.Obfuscation(Exclude = true)]
 	public class TVTDashboardItemMultiWall : basicParametersClass,IComparable{
 		/// <summary>
-		/// The cast is to TVTDashboardItem, not to this class, so sorting a list of
-		/// TVTDashboardItemMultiWall throws InvalidCastException unless obj is a TVTDashboardItem.
+		/// Multi-wall items sort by name; obj must be a TVTDashboardItemMultiWall.
 		/// </summary>
 		int IComparable.CompareTo(object obj) {
-			TVTDashboardItem p = (TVTDashboardItem)obj;
+			TVTDashboardItemMultiWall p = (TVTDashboardItemMultiWall)obj;
 			return String.Compare(this.name, p.name); 
 		}
 
