@@ -251,7 +251,7 @@ namespace QuaviZo.sources
 		{
 		}
 		/// <summary>
-		/// Copies the serialized fields, but not drm, the display-only categoryC and drmC,
+		/// Copies the serialized fields, but not the display-only categoryC and drmC,
 		/// selected, or the event subscribers.
 		/// </summary>
 		public IPTVChannel copy()
@@ -262,6 +262,7 @@ namespace QuaviZo.sources
 			c.name = this.name;
 			c.logo = this.logo;
 			c.category = this.category;
+			c.drm = this.drm;
 			c.title = this.title;
 			c.description = this.description;
 			c.audioChannel = this.audioChannel;
@@ -287,7 +288,7 @@ namespace QuaviZo.sources
 		}
 
 		/// <summary>
-		/// Field equality over the same set of fields that copy() carries, so drm and the display
+		/// Field equality over the same set of fields that copy() carries, so the display
 		/// fields do not affect the result. ip must not be null.
 		/// </summary>
 		public bool compare(IPTVChannel ip)
@@ -297,6 +298,7 @@ namespace QuaviZo.sources
 			if (ip.name != this.name) return false;
 			if (ip.logo != this.logo) return false;
 			if (ip.category != this.category) return false;
+			if (ip.drm != this.drm) return false;
             if (ip.title != this.title) return false;
 			if (ip.description != this.description) return false;
 			if (ip.audioChannel != this.audioChannel) return false;
