@@ -522,6 +522,9 @@ namespace QuaviZo.sources
             myTempEvent.confCode = this.confCode;
             myTempEvent.confirmed = this.confirmed;
             myTempEvent.batId = this.batId;
+            myTempEvent.consentName = this.consentName;
+            myTempEvent.consentId = this.consentId;
+            myTempEvent.consentDate = this.consentDate;
 
             // A null recurrence on the source leaves the copy's recurrence null as well.
             if (this.myRecurBooking != null)
