@@ -569,7 +569,7 @@ namespace QuaviZo.sources
 
         /// <summary>
         /// Maps a path under the fixed default folder to the real install folder and lower-cases
-        /// it. Substring(10) removes the 10-character prefix and keeps its following backslash, so
+        /// it. Substring(11) removes the 11-character prefix and keeps its following backslash, so
         /// "c:\\braralin\\a.jpg" with the folder "d:\\tvt" gives "d:\\tvt\\a.jpg". Paths outside
         /// the folder are still returned lower-cased.
         /// </summary>
@@ -580,7 +580,7 @@ namespace QuaviZo.sources
 
             if (source.StartsWith("c:\\braralin"))
             {
-                result = braralinDir + source.Substring(10);
+                result = braralinDir + source.Substring(11);
                 return result;
             }
             return source;
@@ -607,8 +607,7 @@ namespace QuaviZo.sources
 
         /// <summary>
         /// Only field types 5, through vars1, and 2, through source and each record's source, carry
-        /// paths. The loop indexes enregs up to the field's nbreEnreg, so that count must not be
-        /// larger than the list.
+        /// paths. The loop walks every record in the field's enregs list.
         /// </summary>
         public void translateHead(string tvtdir)
         {
@@ -631,7 +630,7 @@ namespace QuaviZo.sources
                             {
                                 fields[i].source = translate(fields[i].source);
                             }
-                            for (int j = 0; j < fields[i].nbreEnreg; j++)
+                            for (int j = 0; j < fields[i].enregs.Count; j++)
                             {
                                 TELREVEXTemplateEnreg enreg = fields[i].enregs[j];
                                 if (enreg != null && enreg.source != null && enreg.source != "")
