@@ -104,9 +104,10 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 Console.WriteLine("error:" + e.Message.ToString());
+                return;
             }
 
-            // If serialization failed, ch is still empty and an empty file is still created.
+            // Reached only when serialization succeeded, so an existing file is kept on failure.
             try
             {
                 StreamWriter file = System.IO.File.CreateText(filename);
