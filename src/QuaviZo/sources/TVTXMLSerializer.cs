@@ -477,8 +477,9 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 // Any failure, such as a missing folder or a member the serializer rejects, ends
-                // here. It reaches only the console and the caller is not told.
+                // here. It is written to the console and then passed on to the caller.
                 System.Console.WriteLine("error:" + e.Message.ToString());
+                throw;
             }
         }
 
@@ -535,8 +536,8 @@ namespace QuaviZo.sources
         }
 
         /// <summary>
-        /// SerializeObject catches its own errors, so a failed save shows only on the console and
-        /// this method returns normally.
+        /// SerializeObject logs its errors to the console and passes them on, so a failed save
+        /// reaches the caller of this method.
         /// </summary>
         public void write(string fname)
         {
@@ -547,6 +548,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 System.Console.WriteLine("error: " + e.Message.ToString());
+                throw;
             }
         }
     }
@@ -598,8 +600,7 @@ namespace QuaviZo.sources
             }
             catch (Exception e)
             {
-                // Failures stop here and reach only the console, as with the other save methods in
-                // this file.
+                // Failures stop here and reach only the console.
                 System.Console.WriteLine("error:" + e.Message.ToString());
             }
         }
