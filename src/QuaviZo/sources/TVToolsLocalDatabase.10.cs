@@ -150,7 +150,7 @@ namespace QuaviZo.sources
                                 )
         {
             // Writes every editable column of one level, found by compteur. Fields left null in
-            // user are bound as given.
+            // user are written as NULL.
             SqlCeConnection myConnection = null;
 
             int t0 = Environment.TickCount & Int32.MaxValue;
@@ -186,14 +186,14 @@ namespace QuaviZo.sources
                     // Add calls must follow the order of the ? markers in the SQL text (name,
                     // Bdds, Param1..Param5). Adding a column means inserting its Add call at the
                     // same position.
-                    myCmd.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = user.name;
-                    myCmd.Parameters.Add("@Bdds", SqlDbType.NVarChar, 255).Value = user.Bdds;
+                    myCmd.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = (object)user.name ?? DBNull.Value;
+                    myCmd.Parameters.Add("@Bdds", SqlDbType.NVarChar, 255).Value = (object)user.Bdds ?? DBNull.Value;
                    
-                    myCmd.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = user.Param1;
-                    myCmd.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = user.Param2;
-                    myCmd.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = user.Param3;
-                    myCmd.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = user.Param4;
-                    myCmd.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = user.Param5;
+                    myCmd.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = (object)user.Param1 ?? DBNull.Value;
+                    myCmd.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = (object)user.Param2 ?? DBNull.Value;
+                    myCmd.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = (object)user.Param3 ?? DBNull.Value;
+                    myCmd.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = (object)user.Param4 ?? DBNull.Value;
+                    myCmd.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = (object)user.Param5 ?? DBNull.Value;
 
                     myCmd.Connection = myConnection;
 
@@ -387,14 +387,14 @@ namespace QuaviZo.sources
 
                     // Parameter order must match the ? markers: name, Bdds, then Param1..Param5;
                     // company_ID, level and dirType are written into the text, not bound.
-                    myCmd.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = user.name;
-                    myCmd.Parameters.Add("@Bdds", SqlDbType.NVarChar, 255).Value = user.Bdds;
+                    myCmd.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = (object)user.name ?? DBNull.Value;
+                    myCmd.Parameters.Add("@Bdds", SqlDbType.NVarChar, 255).Value = (object)user.Bdds ?? DBNull.Value;
 
-                    myCmd.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = user.Param1;
-                    myCmd.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = user.Param2;
-                    myCmd.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = user.Param3;
-                    myCmd.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = user.Param4;
-                    myCmd.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = user.Param5;
+                    myCmd.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = (object)user.Param1 ?? DBNull.Value;
+                    myCmd.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = (object)user.Param2 ?? DBNull.Value;
+                    myCmd.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = (object)user.Param3 ?? DBNull.Value;
+                    myCmd.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = (object)user.Param4 ?? DBNull.Value;
+                    myCmd.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = (object)user.Param5 ?? DBNull.Value;
 
                     myCmd.Connection = myConnection;
 
@@ -575,21 +575,21 @@ namespace QuaviZo.sources
                     // Bound in ? order: name, Description, calendarName, calendarID, user,
                     // password, logo, Param1..Param5. The integer fields are written into the text
                     // and take no parameter.
-                    myCmd.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = user.name;
+                    myCmd.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = (object)user.name ?? DBNull.Value;
 
-                    myCmd.Parameters.Add("@Description", SqlDbType.NVarChar, 4000).Value = user.description;
-                    myCmd.Parameters.Add("@calendarName", SqlDbType.NVarChar, 255).Value = user.calendarName;
-                    myCmd.Parameters.Add("@calendarID", SqlDbType.NVarChar, 255).Value = user.calendarId;
-                    myCmd.Parameters.Add("@user", SqlDbType.NVarChar, 255).Value = user.user;
-                    myCmd.Parameters.Add("@password", SqlDbType.NVarChar, 255).Value = user.password;
+                    myCmd.Parameters.Add("@Description", SqlDbType.NVarChar, 4000).Value = (object)user.description ?? DBNull.Value;
+                    myCmd.Parameters.Add("@calendarName", SqlDbType.NVarChar, 255).Value = (object)user.calendarName ?? DBNull.Value;
+                    myCmd.Parameters.Add("@calendarID", SqlDbType.NVarChar, 255).Value = (object)user.calendarId ?? DBNull.Value;
+                    myCmd.Parameters.Add("@user", SqlDbType.NVarChar, 255).Value = (object)user.user ?? DBNull.Value;
+                    myCmd.Parameters.Add("@password", SqlDbType.NVarChar, 255).Value = (object)user.password ?? DBNull.Value;
                     // logo is limited to 255 characters, like the calendar and account fields.
                     // Description and Param fields take up to 4000.
-                    myCmd.Parameters.Add("@logo", SqlDbType.NVarChar, 255).Value = user.logo;
-                    myCmd.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = user.Param1;
-                    myCmd.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = user.Param2;
-                    myCmd.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = user.Param3;
-                    myCmd.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = user.Param4;
-                    myCmd.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = user.Param5;
+                    myCmd.Parameters.Add("@logo", SqlDbType.NVarChar, 255).Value = (object)user.logo ?? DBNull.Value;
+                    myCmd.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = (object)user.Param1 ?? DBNull.Value;
+                    myCmd.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = (object)user.Param2 ?? DBNull.Value;
+                    myCmd.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = (object)user.Param3 ?? DBNull.Value;
+                    myCmd.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = (object)user.Param4 ?? DBNull.Value;
+                    myCmd.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = (object)user.Param5 ?? DBNull.Value;
 
                     myCmd.Connection = myConnection;
 
