@@ -331,6 +331,8 @@ namespace QuaviZo.sources
 				
 						myCommande.Connection = myConnection;
 						myCommande.ExecuteNonQuery();
+						myCommande.CommandText = "Select @@Identity";
+						identity = Convert.ToInt32(myCommande.ExecuteScalar());
 						myCommande.Dispose();
 					}
 				}
