@@ -530,11 +530,11 @@ namespace QuaviZo.sources
 
             try
             {
-                System.Data.Sql.SqlDataSourceEnumerator instance = System.Data.Sql.SqlDataSourceEnumerator.Instance;
-                System.Data.DataTable table = instance.GetDataSources();
-
-                if (table != null)
+                SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(connectionString);
+                builder.InitialCatalog = "";
+                using (var connection = new SqlConnection(builder.ConnectionString))
                 {
+                    connection.Open();
                     doesExist = true;
                 }
             }
