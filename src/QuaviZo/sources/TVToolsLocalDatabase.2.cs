@@ -373,7 +373,7 @@ namespace QuaviZo.sources
           {
             int l1 = vl.str.Length; // on n'est pas sous batch !
             l1++; // et ce satané champs est mal géré au niveau de la chaine de caractère
-            dbCommand.Parameters.Add("@val", SqlDbType.NVarChar, l1 * 2).Value = vl.str;
+            dbCommand.Parameters.Add("@val", SqlDbType.NText, l1 * 2).Value = vl.str;
           }
           dbCommand.Connection = myConnection;
           dbCommand.ExecuteNonQuery();
@@ -389,7 +389,7 @@ namespace QuaviZo.sources
           {
             int l1 = vl.str.Length; // on n'est pas sous batch !
             l1++; // et ce satané champs est mal géré au niveau de la chaine de caractère
-            dbCommand.Parameters.Add("@val", SqlDbType.NVarChar, l1 * 2).Value = vl.str;
+            dbCommand.Parameters.Add("@val", SqlDbType.NText, l1 * 2).Value = vl.str;
           }
           dbCommand.Connection = myConnection;
           dbCommand.ExecuteNonQuery();
