@@ -245,12 +245,12 @@ namespace QuaviZo.sources
                                 command = new SqlCommand(request);
                                 command.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = (Object)user.name;
                                 // These sizes cap what SqlClient sends. On insert, Param1 to
-                                // Param3 go out with at most 255 characters, against 4000 in the
-                                // update branch. A 300-character value is therefore stored whole
-                                // by an update but cut to 255 by an insert.
-                                command.Parameters.Add("@Param1", SqlDbType.NVarChar, 255).Value = (Object)user.Param1;
-                                command.Parameters.Add("@Param2", SqlDbType.NVarChar, 255).Value = (Object)user.Param2;
-                                command.Parameters.Add("@Param3", SqlDbType.NVarChar, 255).Value = (Object)user.Param3;
+                                // Param3 go out with at most 4000 characters, as in the update
+                                // branch. A 300-character value is therefore stored whole by
+                                // either branch.
+                                command.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = (Object)user.Param1;
+                                command.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = (Object)user.Param2;
+                                command.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = (Object)user.Param3;
                                 command.Connection = conn;
                                 command.ExecuteNonQuery();
 
@@ -456,11 +456,11 @@ namespace QuaviZo.sources
 
                     SqlCommand command = new SqlCommand(request);
                     command.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = (Object)user.name;
-                    // Same 255-character cap on Param1 to Param3 as the batch insert; the update
-                    // path allows 4000.
-                    command.Parameters.Add("@Param1", SqlDbType.NVarChar, 255).Value = (Object)user.Param1;
-                    command.Parameters.Add("@Param2", SqlDbType.NVarChar, 255).Value = (Object)user.Param2;
-                    command.Parameters.Add("@Param3", SqlDbType.NVarChar, 255).Value = (Object)user.Param3;
+                    // Same 4000-character cap on Param1 to Param3 as the batch insert and the
+                    // update path.
+                    command.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = (Object)user.Param1;
+                    command.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = (Object)user.Param2;
+                    command.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = (Object)user.Param3;
                     command.Connection = conn;
                     command.ExecuteNonQuery();
 
@@ -515,9 +515,9 @@ namespace QuaviZo.sources
 
                         SqlCommand command = new SqlCommand(request);
                         command.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = (Object)user.name;
-                        command.Parameters.Add("@Param1", SqlDbType.NVarChar, 255).Value = (Object)user.Param1;
-                        command.Parameters.Add("@Param2", SqlDbType.NVarChar, 255).Value = (Object)user.Param2;
-                        command.Parameters.Add("@Param3", SqlDbType.NVarChar, 255).Value = (Object)user.Param3;
+                        command.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = (Object)user.Param1;
+                        command.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = (Object)user.Param2;
+                        command.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = (Object)user.Param3;
                         command.Connection = conn;
                         command.ExecuteNonQuery();
 
@@ -712,13 +712,13 @@ namespace QuaviZo.sources
                                 command = new SqlCommand(request);
                                 command.Parameters.Add("@maDate", System.Data.SqlDbType.DateTime).Value = (Object)user.dt;
                                 command.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = (Object)user.name;
-                                // On insert the text fields are capped at 255 characters, against
-                                // 4000 in the update branch below.
-                                command.Parameters.Add("@Param1", SqlDbType.NVarChar, 255).Value = (Object)user.Param1;
-                                command.Parameters.Add("@Param2", SqlDbType.NVarChar, 255).Value = (Object)user.Param2;
-                                command.Parameters.Add("@Param3", SqlDbType.NVarChar, 255).Value = (Object)user.Param3;
-                                command.Parameters.Add("@Param4", SqlDbType.NVarChar, 255).Value = (Object)user.Param4;
-                                command.Parameters.Add("@Param5", SqlDbType.NVarChar, 255).Value = (Object)user.Param5;
+                                // On insert the Param fields are capped at 4000 characters, as in
+                                // the update branch below.
+                                command.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = (Object)user.Param1;
+                                command.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = (Object)user.Param2;
+                                command.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = (Object)user.Param3;
+                                command.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = (Object)user.Param4;
+                                command.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = (Object)user.Param5;
                                 command.Connection = conn;
                                 command.ExecuteNonQuery();
 
@@ -935,11 +935,11 @@ namespace QuaviZo.sources
                     SqlCommand command = new SqlCommand(request);
                     command.Parameters.Add("@maDate", System.Data.SqlDbType.DateTime).Value = (Object)user.dt;
                     command.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = (Object)user.name;
-                    command.Parameters.Add("@Param1", SqlDbType.NVarChar, 255).Value = (Object)user.Param1;
-                    command.Parameters.Add("@Param2", SqlDbType.NVarChar, 255).Value = (Object)user.Param2;
-                    command.Parameters.Add("@Param3", SqlDbType.NVarChar, 255).Value = (Object)user.Param3;
-                    command.Parameters.Add("@Param4", SqlDbType.NVarChar, 255).Value = (Object)user.Param4;
-                    command.Parameters.Add("@Param5", SqlDbType.NVarChar, 255).Value = (Object)user.Param5;
+                    command.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = (Object)user.Param1;
+                    command.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = (Object)user.Param2;
+                    command.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = (Object)user.Param3;
+                    command.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = (Object)user.Param4;
+                    command.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = (Object)user.Param5;
                     command.Connection = conn;
                     command.ExecuteNonQuery();
 
