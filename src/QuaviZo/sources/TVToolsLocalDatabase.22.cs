@@ -178,6 +178,7 @@ namespace QuaviZo.sources
                                 else
                                 {
                                     RechercheElementRes elt = new RechercheElementRes();
+                                    elt.columns = new RechercheElementResColumn[myQueryL.Count];
                                     elt.id = resId[n];
                                     resRes.Add(elt);
                                 }
@@ -568,8 +569,8 @@ namespace QuaviZo.sources
                     myQuery = myQuery + "((JournalModif.[IDMachine])<>" + IDMachine.ToString() + ") AND ";
                     myQuery = myQuery + "((JournalModif.[type])=" + type.ToString() + ") AND ";
                     myQuery = myQuery + "((JournalModif.[numID])=" + numID.ToString() + ") AND ";
-                    myQuery = myQuery + "(((JournalModif.[done])=0)) OR ";
-                    myQuery = myQuery + "(((JournalModif.[unlockDate])>@maDate) AND ((JournalModif.[done])=1) ));";
+                    myQuery = myQuery + "(((JournalModif.[done])=0) OR ";
+                    myQuery = myQuery + "(((JournalModif.[unlockDate])>@maDate) AND ((JournalModif.[done])=1) )));";
                     SqlCommand myCommand = new SqlCommand(myQuery);
                     myCommand.Connection = myConnection;
                     myCommand.Parameters.Add("@maDate", System.Data.SqlDbType.DateTime).Value = dt;
