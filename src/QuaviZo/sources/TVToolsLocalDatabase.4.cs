@@ -787,8 +787,9 @@ namespace QuaviZo.sources
 
                     // Returns the CompteurS of the first schedule dated date1 at this level, or 0
                     // when none exists.
-                    strSQL = "SELECT TOP 1 Schedules.* FROM Schedules WHERE (((Schedules.SDay)='" + date1 + "') AND ((Schedules.SLevel)=" + levelID.ToString() + ") );";
+                    strSQL = "SELECT TOP 1 Schedules.* FROM Schedules WHERE (((Schedules.SDay)=@SDay) AND ((Schedules.SLevel)=" + levelID.ToString() + ") );";
                     SqlCeCommand myCommand = new SqlCeCommand(strSQL);
+                    myCommand.Parameters.Add("@SDay", SqlDbType.DateTime).Value = date1.Date;
                     myCommand.Connection = myConnection;
                     SqlCeDataReader reader = myCommand.ExecuteReader();
                     if (reader.Read())
