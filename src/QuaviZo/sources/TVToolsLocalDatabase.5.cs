@@ -564,9 +564,10 @@ namespace QuaviZo.sources
                     _ret.encoded = encoded;
                     string mySql;
 
-                    // The format keeps only minutes, so seconds are dropped. This same string is
-                    // written to both the lastModified and created columns.
+                    // The format keeps only minutes, so seconds are dropped. These strings are
+                    // written to the lastModified and created columns.
                     string _dateLocConvert = _ret.lastModified.ToString("yyyy-MM-dd HH:mm");
+                    string _createdConvert = _ret.created.ToString("yyyy-MM-dd HH:mm");
                     mySql = "INSERT INTO MediaItems([type],[level],[name],[dirType],[title],[subtype],[sizex],[sizey],[lastModified],[created],[company_ID],[Duration],[encoded]) VALUES (";
                     mySql += "'" + _ret.type + "',";
                     mySql += "'" + _ret.level + "',";
@@ -577,7 +578,7 @@ namespace QuaviZo.sources
                     mySql += "'" + _ret.sizex + "',";
                     mySql += "'" + _ret.sizey + "',";
                     mySql += "'" + _dateLocConvert + "',";
-                    mySql += "'" + _dateLocConvert + "',";
+                    mySql += "'" + _createdConvert + "',";
                     mySql += "'" + _ret.company_ID + "',";
                     mySql += "'" + _ret.duration + "',";
                     mySql += "'" + _ret.encoded + "');";
