@@ -135,8 +135,8 @@ namespace QuaviZo.sources
                     // Each AddWithValue with ?? "" sends an empty string in place of a null field,
                     // and the parameter type follows the value passed.
                     command.Parameters.AddWithValue("@Groupe", (object)user.Groupe ?? "");
-                    command.Parameters.Add("@email", System.Data.SqlDbType.NVarChar, 50).Value = user.email;
-                    command.Parameters.Add("@info", System.Data.SqlDbType.NVarChar, 512).Value = user.info;
+                    command.Parameters.Add("@email", System.Data.SqlDbType.NVarChar, 50).Value = (object)user.email ?? "";
+                    command.Parameters.Add("@info", System.Data.SqlDbType.NVarChar, 512).Value = (object)user.info ?? "";
                     command.Parameters.AddWithValue("@flag", (object)user.flag ?? "");
                     command.Parameters.AddWithValue("@startingLevel", (object)user.startingLevel ?? "");
                     if ((user.rightString == null) || (user.rightString == ""))
