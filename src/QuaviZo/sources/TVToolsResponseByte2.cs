@@ -98,6 +98,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 System.Console.WriteLine("error: " + ex.Message.ToString());
+                e = null;
             }
             return e;
         }
@@ -118,6 +119,7 @@ namespace QuaviZo.sources
             }
             catch (Exception)
             {
+                e = null;
             }
             return e;
         }
