@@ -133,6 +133,12 @@ namespace QuaviZo.sources
             rc.serviceUser = serviceUser;
             rc.servicePassword = servicePassword;
             rc.theme = theme;
+            rc.encrypted = encrypted;
+            rc.RDPWidth = RDPWidth;
+            rc.RDPHeight = RDPHeight;
+            rc.sqlName = sqlName;
+            rc.sqlOptions = sqlOptions;
+            rc.sqlPrefix = sqlPrefix;
 
             return rc;
         }
