@@ -186,7 +186,7 @@ namespace QuaviZo.sources
 
     /// <summary>
     /// Serializes any object to an indented UTF-8 XML file. Errors are only written to the console;
-    /// if serialization fails, the file is still created, holding an empty string.
+    /// if serialization fails, the file is left untouched.
     /// </summary>
     public static void SerializeObject(object pObject, string filename)
     {
@@ -209,6 +209,7 @@ namespace QuaviZo.sources
       catch (Exception e)
       {
         Console.WriteLine("error:" + e.Message.ToString());
+        return;
       }
 
       // write into File
