@@ -136,6 +136,7 @@ namespace QuaviZo.sources
             }
             catch (Exception g)
             {
+                TVTIcons = null;
                 String strError = "in EcranCommandParams load: " + g.Message.ToString(); ;
             }
 
@@ -168,6 +169,7 @@ namespace QuaviZo.sources
             }
             catch (Exception g)
             {
+                TVTIcons = null;
                 String strError = "in EcranCommandParams load: " + g.Message.ToString(); ;
             }
 
