@@ -667,9 +667,8 @@ namespace QuaviZo.sources
         {
             get
             {
-                // Unlike the num, bool and datas getters, the date getters have no numCols guard.
-                // They need mdate to hold at least ten entries.
-                return mdate[0];
+                // Like the num, bool and datas getters, the date getters are guarded by numCols.
+                if (numCols > 0) return mdate[0]; else return new DateTime(1900, 1, 1);
             }
             set
             {
@@ -680,7 +679,7 @@ namespace QuaviZo.sources
         {
             get
             {
-                return mdate[1] ;
+                if (numCols > 1) return mdate[1]; else return new DateTime(1900, 1, 1);
             }
             set
             {
@@ -691,7 +690,7 @@ namespace QuaviZo.sources
         {
             get
             {
-                return mdate[2];
+                if (numCols > 2) return mdate[2]; else return new DateTime(1900, 1, 1);
             }
             set
             {
@@ -702,7 +701,7 @@ namespace QuaviZo.sources
         {
             get
             {
-                return mdate[3];
+                if (numCols > 3) return mdate[3]; else return new DateTime(1900, 1, 1);
             }
             set
             {
@@ -713,7 +712,7 @@ namespace QuaviZo.sources
         {
             get
             {
-                return mdate[4];
+                if (numCols > 4) return mdate[4]; else return new DateTime(1900, 1, 1);
             }
             set
             {
@@ -724,7 +723,7 @@ namespace QuaviZo.sources
         {
             get
             {
-                return mdate[5];
+                if (numCols > 5) return mdate[5]; else return new DateTime(1900, 1, 1);
             }
             set
             {
@@ -735,7 +734,7 @@ namespace QuaviZo.sources
         {
             get
             {
-                return mdate[6];
+                if (numCols > 6) return mdate[6]; else return new DateTime(1900, 1, 1);
             }
             set
             {
@@ -746,7 +745,7 @@ namespace QuaviZo.sources
         {
             get
             {
-                return mdate[7];
+                if (numCols > 7) return mdate[7]; else return new DateTime(1900, 1, 1);
             }
             set
             {
@@ -757,7 +756,7 @@ namespace QuaviZo.sources
         {
             get
             {
-                return mdate[8];
+                if (numCols > 8) return mdate[8]; else return new DateTime(1900, 1, 1);
             }
             set
             {
@@ -768,7 +767,7 @@ namespace QuaviZo.sources
         {
             get
             {
-                return mdate[9];
+                if (numCols > 9) return mdate[9]; else return new DateTime(1900, 1, 1);
             }
             set
             {
