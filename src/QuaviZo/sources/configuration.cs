@@ -106,8 +106,8 @@ namespace QuaviZo.sources
         }
 
         /// <summary>
-        /// Serializing and writing are caught separately: if serializing fails, the file is still
-        /// created with empty content.
+        /// Serializing and writing are caught separately: if serializing fails, nothing is written
+        /// and any existing file is kept.
         /// </summary>
         public static void SerializeObject(object pObject, string filename)
         {
@@ -130,6 +130,7 @@ namespace QuaviZo.sources
             catch (System.Exception e)
             {
                 Console.WriteLine("error:" + e.Message.ToString());
+                return;
             }
 
             try
@@ -166,6 +167,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 string report = "in EcranCommandParams load: " + e.Message.ToString();
+                result = null;
             }
             return result;
         }
@@ -202,6 +204,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 error = "in EcranCommandParams load: " + e.Message.ToString();
+                result = null;
             }
             return result;
         }
