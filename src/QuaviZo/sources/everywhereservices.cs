@@ -109,7 +109,7 @@ namespace QuaviZo.sources
         public int Type
         {
             get { if (computer != null) return computer.type; else return 0; }
-            set { id = value; }
+            set { }
         }
 
         /// <summary>
