@@ -90,6 +90,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 System.Console.WriteLine("error: " + ex.Message.ToString());
+                e = null;
             }
             return e;
         }
@@ -115,6 +116,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 System.Console.WriteLine("error: " + ex.Message.ToString());
+                e = null;
             }
             return e;
         }
