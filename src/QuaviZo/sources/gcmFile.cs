@@ -145,6 +145,7 @@ namespace QuaviZo.sources
             }
             catch (Exception e)
             {
+                test = null;
                 Console.WriteLine("error: " + e.Message.ToString());
             }
             return test;
