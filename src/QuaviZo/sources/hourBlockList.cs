@@ -39,9 +39,8 @@ namespace QuaviZo.sources
                         break;
                     }
                 }
-                // When i is 0 the new block starts earliest, yet it is appended at the end rather
-                // than inserted at the front.
-                if (i == 0 || i == hbl.Count)
+                // When i is 0 the new block starts earliest and is inserted at the front.
+                if (i == hbl.Count)
                 {
                     hbl.Add(hb);
                 }
