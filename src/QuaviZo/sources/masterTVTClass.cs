@@ -1625,7 +1625,7 @@ namespace QuaviZo.sources
 								{
 									// A list field left at 0 takes the list's default value when
 									// it has one. ric2 is changed in place before it is sent.
-									if (ric2._champs.listeDef._defaultValue != 0 && ric2._rensNum == 0)
+									if (ric2._champs.listeDef != null && ric2._champs.listeDef._defaultValue != 0 && ric2._rensNum == 0)
 									{
 										ric2._rensNum = ric2._champs.listeDef._defaultValue;
 									}
@@ -2766,7 +2766,7 @@ namespace QuaviZo.sources
                                     case "display-name":
                                         string temp = xn1.InnerText;
                                         rt.channels.Add(temp);
-                                        lch.Add(rt);
+                                        if (rt.channels.Count == 1) lch.Add(rt);
                                         break;
                                 }
                             }
