@@ -340,7 +340,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 Console.WriteLine("error:" + ex.Message.ToString());
-
+                return;
             }
             try
             {
@@ -519,7 +519,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 Console.WriteLine("error:" + ex.Message.ToString());
-
+                return;
             }
             try
             {
@@ -717,7 +717,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 Console.WriteLine("error:" + ex.Message.ToString());
-
+                return;
             }
             try
             {
