@@ -183,8 +183,9 @@ namespace QuaviZo.sources
         /// </summary>
         public void SerializeObject(Object pObject, string filename)
         {
-            // A failed serialization gives an empty string, which still overwrites the file below.
+            // A failed serialization gives an empty string, and the file is then left untouched.
             String XmlizedString = saveMyXMLToString();
+            if (XmlizedString.Length == 0) return;
             try
             {
                 StreamWriter SW;
@@ -224,6 +225,7 @@ namespace QuaviZo.sources
             {
                 // The message is built but not written anywhere, so parse errors are silent.
                 string logs = "in EcranCommandParams load: " + e.Message.ToString();
+                test = null;
             }
             return test;
         }
