@@ -688,7 +688,7 @@ namespace everyWhereDatabase
 					// to bufSXn, which must match the parameter order below.
 					var myCommand = new SqlCeCommand(sSQL);
 
-					myCommand.Parameters.Add("@tvtoolsLocalDir", SqlDbType.NVarChar, 50).Value = tvto.tvtoolsLocalDir;
+					myCommand.Parameters.Add("@tvtoolsLocalDir", SqlDbType.NVarChar, 255).Value = tvto.tvtoolsLocalDir;
 
 					for (iii = 0; iii < tvto.optionsNumber; iii++)
 					{
