@@ -574,9 +574,9 @@ namespace everyWhereDatabase
               strSQL = strSQL + "',";
           }
           SqlCommand myCommand = new SqlCommand(strSQL);
-          // A directory longer than 50 characters is cut to fit the parameter size, and any bufSX
-          // string is cut at 255.
-          myCommand.Parameters.Add("@tvtoolsLocalDir", System.Data.SqlDbType.NVarChar, 50).Value = tvto.tvtoolsLocalDir;
+          // A directory longer than 255 characters is cut to fit the column, and any bufSX string
+          // is cut at 255.
+          myCommand.Parameters.Add("@tvtoolsLocalDir", System.Data.SqlDbType.NVarChar, 255).Value = tvto.tvtoolsLocalDir;
           for (int i = 0; i < tvto.optionsNumber; i++)
           {
             string varName = "@bufSX" + (i + 1);

@@ -208,7 +208,7 @@ namespace QuaviZo.sources
                     myCommand = new SqlCeCommand(strSQL);
 
                     // local directory on disk for allowing tvtools to re-read the DB
-                    myCommand.Parameters.Add("@tvtoolsLocalDir", SqlDbType.NVarChar, 50).Value = (tvto.tvtoolsLocalDir);
+                    myCommand.Parameters.Add("@tvtoolsLocalDir", SqlDbType.NVarChar, 255).Value = (tvto.tvtoolsLocalDir);
 
 
                     // put users intern/extern options into optionsArray part
