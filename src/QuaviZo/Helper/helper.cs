@@ -585,12 +585,12 @@ namespace QuaviZo.Helper {
                 }
                 string s1 = s.Substring(0, p);
                 s = s.Substring(p + 1);
-                if (p != -1) {
+                if (p != -1 && filename.StartsWith("\\\\", StringComparison.OrdinalIgnoreCase)) {
                     p = s.IndexOf('\\');
                     s1 = s1 + "\\" + s.Substring(0, p);
                     s = s.Substring(p + 1);
                     p = s.IndexOf('\\');
-                }
+                } else p = s.IndexOf('\\');
                 while (p != -1) {
                     s1 = s1 + "\\" + s.Substring(0, p);
                     s = s.Substring(p + 1);

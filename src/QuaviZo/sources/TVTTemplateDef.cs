@@ -947,9 +947,9 @@ namespace QuaviZo.sources
 
         /// <summary>
         /// Creates each parent folder of a file path, leaving out the final name. With a UNC path
-        /// the server part is skipped when looking for the first separator. The first two parts,
-        /// the drive or server and then the next part, are never passed to TVTCreateDirectory. A
-        /// path with too few separators throws, and the error is swallowed.
+        /// the server part is skipped when looking for the first separator. The drive, or the server
+        /// and its share, is never passed to TVTCreateDirectory. A path with too few separators
+        /// throws, and the error is swallowed.
         /// </summary>
         public void creeTousDirectory(string filename)
         {
@@ -967,13 +967,14 @@ namespace QuaviZo.sources
                 }
                 string final = temp.Substring(0, i);
                 temp = temp.Substring(i + 1);
-                if (i != -1)
+                if (i != -1 && filename.StartsWith(@"\\", StringComparison.OrdinalIgnoreCase))
                 {
                     i = temp.IndexOf('\\');
                     final = final + @"\" + temp.Substring(0, i);
                     temp = temp.Substring(i + 1);
                     i = temp.IndexOf('\\');
                 }
+                else i = temp.IndexOf('\\');
                 while (i != -1)
                 {
                     final = final + @"\" + temp.Substring(0, i);

@@ -219,8 +219,8 @@ namespace QuaviZo.sources
             try
             {
                 // The first directory created is one level below the root or share, so a drive or
-                // share is never passed to CreateDirectory. "C:\a\b\f.txt" creates "C:\a\b", and
-                // "\\srv\share\d\f.txt" creates "\\srv\share\d".
+                // share is never passed to CreateDirectory. "C:\a\b\f.txt" creates "C:\a" then "C:\a\b",
+                // and "\\srv\share\d\f.txt" creates "\\srv\share\d".
                 string pDir = filename;
                 int n;
                 // For a UNC path the server name and share name stay together as the starting
@@ -230,13 +230,14 @@ namespace QuaviZo.sources
                 else n = pDir.IndexOf('\\');
                 string ch1 = pDir.Substring(0, n);
                 pDir = pDir.Substring(n + 1);
-                if (n != -1)
+                if (n != -1 && filename.StartsWith("\\\\", StringComparison.OrdinalIgnoreCase))
                 {
                     n = pDir.IndexOf('\\');
                     ch1 = ch1 + "\\" + pDir.Substring(0, n);
                     pDir = pDir.Substring(n + 1);
                     n = pDir.IndexOf('\\');
                 }
+                else n = pDir.IndexOf('\\');
                 while (n != -1)
                 {
                     ch1 = ch1 + "\\" + pDir.Substring(0, n);
