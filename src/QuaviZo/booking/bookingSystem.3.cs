@@ -1359,7 +1359,7 @@ namespace QuaviZo.booking
                     if (d1 >= tvtr.startTime && d1 <= tvtr.endTime)
                     {
                         bool modeAnonymous = false;
-                        bool sear = regardeSiDoitLibererSalle(r, bat, tvtr.startTime, ref modeAnonymous); //compare name of room with list and perform action
+                        bool sear = regardeSiDoitLibererSalle(r, bat, AK_appoint.Start, ref modeAnonymous); //compare name of room with list and perform action
                         if (sear)
                         {
                             AjouteDebug("must end appointment " + tvtr.name + " sur inactivité\r\n");
