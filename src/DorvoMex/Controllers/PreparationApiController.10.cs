@@ -148,6 +148,7 @@ namespace DorvoMex.Controllers
                             }
                         }
                         cl2 = new countLicence();
+                        cl2.type = res[0].lics[0].ScheduleLevelId;
                         cl2.types = sf;
                         cl2.param1 = param;
                         cll2.Add(cl2);
