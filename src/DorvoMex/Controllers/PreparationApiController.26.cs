@@ -14,6 +14,7 @@ namespace DorvoMex.Controllers
 
     public partial class PreparationApiController : ApiController
     {
+        [System.Web.Http.NonAction]
         public string getArgument(string source,int num)
         {
             try

@@ -1007,6 +1007,7 @@ namespace DorvoMex.Controllers
         /// with config_7_1 and config_7_2 present, ID 7 gives config_7_3.xml. Nothing is created
         /// here, so the name stays free until the caller writes it.
         /// </summary>
+        [System.Web.Http.NonAction]
         public string getJobFilenameV2(myViewBag v, int ID)
         {
             string concatAttPath1;
