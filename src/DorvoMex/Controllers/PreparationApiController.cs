@@ -419,10 +419,10 @@ namespace DorvoMex.Controllers
 
                 }
 
-                if (v.telrevexUser.webAccessS5 != "" && v.telrevexUser.webAccessval2 != 0) // il faut un s5 et un Level
+                if (u.webAccessS5 != "" && u.webAccessval2 != 0) // il faut un s5 et un Level
                 {
                     r.realEstate = true;
-                    r.realEstateDesignLevelId = v.telrevexUser.webAccessval2;
+                    r.realEstateDesignLevelId = u.webAccessval2;
                 }
 
                 // attached directories in database
