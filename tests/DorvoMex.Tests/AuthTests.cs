@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -54,6 +55,14 @@ namespace DorvoMex.Tests
             configuration other = JsonConvert.DeserializeObject<configuration>(JsonConvert.SerializeObject(gates.Config));
             other.secretKey = "another-signing-key-of-at-least-32-bytes!";
             Assert.Equal(HttpStatusCode.Unauthorized, feastOfTheDay(BearerTokenHandler.createToken(other, BehindTheGates.Email)).StatusCode);
+        }
+
+        [Fact]
+        public void TheControllersPublicHelpersAreNoActions()
+        {
+            string dest = Path.Combine(Path.GetTempPath(), "nonaction-" + Guid.NewGuid().ToString("N"));
+            Assert.Equal(HttpStatusCode.NotFound, gates.post(client, "extractZip?source=x.zip&dest=" + Uri.EscapeDataString(dest)).StatusCode);
+            Assert.False(Directory.Exists(dest));
         }
     }
 }

@@ -173,9 +173,9 @@ namespace DorvoMex.Tests
         }
 
         /// <summary>An Exchange booking configuration (mode 1, the in-memory stand-in) with one room, and its head user.</summary>
-        private int outsideRoom(out TVTUser u)
+        private int outsideRoom(out TVTUser u, string zone = "")
         {
-            TVTBookingElt e = new TVTBookingElt { filename = "exchange" + tag + ".xml", mode = 1 };
+            TVTBookingElt e = new TVTBookingElt { filename = "exchange" + tag + ".xml", mode = 1, btimezoneStd = zone };
             e.faitArgument();
             int config = insert("INSERT INTO bookingElt([company_ID],[filename],[mode],[nbreJours],[url],[user],[Param1]) VALUES (1,@a,@b,2,@c,@d,@e);", e.filename, e.mode, "https://exchange" + tag + ".example/EWS/Exchange.asmx", "rooms" + tag + "@example.com", e.Param1);
             int room = insert("INSERT INTO Room([site],[name]) VALUES (@a,@b);", insert("INSERT INTO Site([bookingElt],[name]) VALUES (@a,@b);", config, "Site E" + tag), "Salle E" + tag);
@@ -195,6 +195,15 @@ namespace DorvoMex.Tests
             // The outside calendar's own conflict check finds the first booking again.
             Assert.StartsWith("Error: conflitDetected¤Outside " + tag + "¤rooms" + tag, book(u, 14.5, 15.5, "Overlap " + tag, room: room));
             Assert.Equal(1, new GeneralParams().load(Assert.Single(Directory.GetFiles(jobs, "config_" + room + "_*"))).var1);
+        }
+
+        [Fact]
+        public void AnOutsideCalendarInAnotherZoneThanTheServersStillFindsTheOverlap()
+        {
+            TVTUser u;
+            int room = outsideRoom(out u, "Asia/Tokyo");
+            Assert.StartsWith("ID:", book(u, 14, 15, "Zoned " + tag, room: room));
+            Assert.StartsWith("Error: conflitDetected¤Zoned " + tag, book(u, 14.5, 15.5, "Overlap " + tag, room: room));
         }
 
         [Fact]

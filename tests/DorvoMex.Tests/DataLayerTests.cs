@@ -85,6 +85,20 @@ namespace DorvoMex.Tests
         }
 
         /// <summary>
+        /// A licence item stored as the licence jobs store it keeps a Param longer than 255
+        /// characters whole on insert, as its column and the update take up to 4000.
+        /// </summary>
+        [Fact]
+        public void ALicenceItemsLongParamIsStoredWhole()
+        {
+            int level = new Random().Next(100000, 900000);
+            TVTLicence l = new TVTLicence { level = level };
+            l.ldi.Add(new TVTLicenceItem { level = level, name = "LONGPARAM", Param2 = new string('x', 300) });
+            Assert.True(db.TVTLicenceItemsUpdateAllSQL(l));
+            Assert.Equal(300, Assert.Single(db.getTVTLicenceItemListSQL(level)).Param2.Length);
+        }
+
+        /// <summary>
         /// TVToolsEveryWhereDatabase creates its own tables on a database of its own (its schema
         /// runs only while databaseVersion is below 19, and the local schema stores 202 in the same
         /// row), and a media row it writes there reads back equal.

@@ -72,6 +72,8 @@ namespace DorvoMex.Tests
             Assert.Null(gates.postAs<string>(u.email, "addSchedule?scheduleLevelId=" + other + "&day=0"));
             Assert.Null(db.trouveExactScheduleSQL(new DateTime(1900, 1, 1), -2, other));
             Assert.Equal("error", gates.postAs<string>(u.email, "addSchedule?scheduleLevelId=" + level(root, 0) + "&day=0"));
+            // a day past the weekdays' dates in February 1900 fails inside: that is an error, not "OK"
+            Assert.Equal("error", gates.postAs<string>(u.email, "addSchedule?scheduleLevelId=" + level(root, 2, 8) + "&day=29"));
         }
 
         [Fact]
