@@ -71,18 +71,18 @@ namespace QuaviZo.sources
                                 // Add calls must keep the markers' order: name, Description,
                                 // calendarName, calendarID, user, password, logo, then Param1 to
                                 // Param5.
-                                myCommand.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = user.name;
-                                myCommand.Parameters.Add("@Description", SqlDbType.NVarChar, 4000).Value = user.description;
-                                myCommand.Parameters.Add("@calendarName", SqlDbType.NVarChar, 255).Value = user.calendarName;
-                                myCommand.Parameters.Add("@calendarID", SqlDbType.NVarChar, 255).Value = user.calendarId;
-                                myCommand.Parameters.Add("@user", SqlDbType.NVarChar, 255).Value = user.user;
-                                myCommand.Parameters.Add("@password", SqlDbType.NVarChar, 255).Value = user.password;
-                                myCommand.Parameters.Add("@logo", SqlDbType.NVarChar, 255).Value = user.logo;
-                                myCommand.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = user.Param1;
-                                myCommand.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = user.Param2;
-                                myCommand.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = user.Param3;
-                                myCommand.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = user.Param4;
-                                myCommand.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = user.Param5;
+                                myCommand.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = (object)user.name ?? DBNull.Value;
+                                myCommand.Parameters.Add("@Description", SqlDbType.NVarChar, 4000).Value = (object)user.description ?? DBNull.Value;
+                                myCommand.Parameters.Add("@calendarName", SqlDbType.NVarChar, 255).Value = (object)user.calendarName ?? DBNull.Value;
+                                myCommand.Parameters.Add("@calendarID", SqlDbType.NVarChar, 255).Value = (object)user.calendarId ?? DBNull.Value;
+                                myCommand.Parameters.Add("@user", SqlDbType.NVarChar, 255).Value = (object)user.user ?? DBNull.Value;
+                                myCommand.Parameters.Add("@password", SqlDbType.NVarChar, 255).Value = (object)user.password ?? DBNull.Value;
+                                myCommand.Parameters.Add("@logo", SqlDbType.NVarChar, 255).Value = (object)user.logo ?? DBNull.Value;
+                                myCommand.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = (object)user.Param1 ?? DBNull.Value;
+                                myCommand.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = (object)user.Param2 ?? DBNull.Value;
+                                myCommand.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = (object)user.Param3 ?? DBNull.Value;
+                                myCommand.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = (object)user.Param4 ?? DBNull.Value;
+                                myCommand.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = (object)user.Param5 ?? DBNull.Value;
 
                                 myCommand.Connection = myConnection;
                                 myCommand.ExecuteNonQuery();
@@ -131,18 +131,18 @@ namespace QuaviZo.sources
                                 SqlCeCommand myCommand = new SqlCeCommand(sql);
                                 // Same positional binding as the insert: the Add order must follow
                                 // the ? markers from name through Param5.
-                                myCommand.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = user.name;
-                                myCommand.Parameters.Add("@Description", SqlDbType.NVarChar, 4000).Value = user.description;
-                                myCommand.Parameters.Add("@calendarName", SqlDbType.NVarChar, 255).Value = user.calendarName;
-                                myCommand.Parameters.Add("@calendarID", SqlDbType.NVarChar, 255).Value = user.calendarId;
-                                myCommand.Parameters.Add("@user", SqlDbType.NVarChar, 255).Value = user.user;
-                                myCommand.Parameters.Add("@password", SqlDbType.NVarChar, 255).Value = user.password;
-                                myCommand.Parameters.Add("@logo", SqlDbType.NVarChar, 255).Value = user.logo;
-                                myCommand.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = user.Param1;
-                                myCommand.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = user.Param2;
-                                myCommand.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = user.Param3;
-                                myCommand.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = user.Param4;
-                                myCommand.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = user.Param5;
+                                myCommand.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = (object)user.name ?? DBNull.Value;
+                                myCommand.Parameters.Add("@Description", SqlDbType.NVarChar, 4000).Value = (object)user.description ?? DBNull.Value;
+                                myCommand.Parameters.Add("@calendarName", SqlDbType.NVarChar, 255).Value = (object)user.calendarName ?? DBNull.Value;
+                                myCommand.Parameters.Add("@calendarID", SqlDbType.NVarChar, 255).Value = (object)user.calendarId ?? DBNull.Value;
+                                myCommand.Parameters.Add("@user", SqlDbType.NVarChar, 255).Value = (object)user.user ?? DBNull.Value;
+                                myCommand.Parameters.Add("@password", SqlDbType.NVarChar, 255).Value = (object)user.password ?? DBNull.Value;
+                                myCommand.Parameters.Add("@logo", SqlDbType.NVarChar, 255).Value = (object)user.logo ?? DBNull.Value;
+                                myCommand.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = (object)user.Param1 ?? DBNull.Value;
+                                myCommand.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = (object)user.Param2 ?? DBNull.Value;
+                                myCommand.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = (object)user.Param3 ?? DBNull.Value;
+                                myCommand.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = (object)user.Param4 ?? DBNull.Value;
+                                myCommand.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = (object)user.Param5 ?? DBNull.Value;
 
                                 myCommand.Connection = myConnection;
                                 myCommand.ExecuteNonQuery();
@@ -305,18 +305,18 @@ namespace QuaviZo.sources
                     // The ? markers are bound by position, so this Add order must stay name,
                     // Description, calendarName, calendarID, user, password, logo, Param1 to
                     // Param5.
-                    myCommand.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = user.name;
-                    myCommand.Parameters.Add("@Description", SqlDbType.NVarChar, 4000).Value = user.description;
-                    myCommand.Parameters.Add("@calendarName", SqlDbType.NVarChar, 255).Value = user.calendarName;
-                    myCommand.Parameters.Add("@calendarID", SqlDbType.NVarChar, 255).Value = user.calendarId;
-                    myCommand.Parameters.Add("@user", SqlDbType.NVarChar, 255).Value = user.user;
-                    myCommand.Parameters.Add("@password", SqlDbType.NVarChar, 255).Value = user.password;
-                    myCommand.Parameters.Add("@logo", SqlDbType.NVarChar, 255).Value = user.logo;
-                    myCommand.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = user.Param1;
-                    myCommand.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = user.Param2;
-                    myCommand.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = user.Param3;
-                    myCommand.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = user.Param4;
-                    myCommand.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = user.Param5;
+                    myCommand.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = (object)user.name ?? DBNull.Value;
+                    myCommand.Parameters.Add("@Description", SqlDbType.NVarChar, 4000).Value = (object)user.description ?? DBNull.Value;
+                    myCommand.Parameters.Add("@calendarName", SqlDbType.NVarChar, 255).Value = (object)user.calendarName ?? DBNull.Value;
+                    myCommand.Parameters.Add("@calendarID", SqlDbType.NVarChar, 255).Value = (object)user.calendarId ?? DBNull.Value;
+                    myCommand.Parameters.Add("@user", SqlDbType.NVarChar, 255).Value = (object)user.user ?? DBNull.Value;
+                    myCommand.Parameters.Add("@password", SqlDbType.NVarChar, 255).Value = (object)user.password ?? DBNull.Value;
+                    myCommand.Parameters.Add("@logo", SqlDbType.NVarChar, 255).Value = (object)user.logo ?? DBNull.Value;
+                    myCommand.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = (object)user.Param1 ?? DBNull.Value;
+                    myCommand.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = (object)user.Param2 ?? DBNull.Value;
+                    myCommand.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = (object)user.Param3 ?? DBNull.Value;
+                    myCommand.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = (object)user.Param4 ?? DBNull.Value;
+                    myCommand.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = (object)user.Param5 ?? DBNull.Value;
 
                     myCommand.Connection = myConnection;
                     myCommand.ExecuteNonQuery();
@@ -396,18 +396,18 @@ namespace QuaviZo.sources
                         SqlCeCommand myCommand = new SqlCeCommand(sql);
                         // Positional binding again: the Add order must match the ? markers from
                         // name through Param5.
-                        myCommand.Parameters.Add("@name", SqlDbType.NVarChar,255).Value = user.name;
-                        myCommand.Parameters.Add("@Description", SqlDbType.NVarChar, 4000).Value = user.description;
-                        myCommand.Parameters.Add("@calendarName", SqlDbType.NVarChar, 255).Value = user.calendarName;
-                        myCommand.Parameters.Add("@calendarID", SqlDbType.NVarChar, 255).Value = user.calendarId;
-                        myCommand.Parameters.Add("@user", SqlDbType.NVarChar, 255).Value = user.user;
-                        myCommand.Parameters.Add("@password", SqlDbType.NVarChar, 255).Value = user.password;
-                        myCommand.Parameters.Add("@logo", SqlDbType.NVarChar, 255).Value = user.logo;
-                        myCommand.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = user.Param1;
-                        myCommand.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = user.Param2;
-                        myCommand.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = user.Param3;
-                        myCommand.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = user.Param4;
-                        myCommand.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = user.Param5;
+                        myCommand.Parameters.Add("@name", SqlDbType.NVarChar,255).Value = (object)user.name ?? DBNull.Value;
+                        myCommand.Parameters.Add("@Description", SqlDbType.NVarChar, 4000).Value = (object)user.description ?? DBNull.Value;
+                        myCommand.Parameters.Add("@calendarName", SqlDbType.NVarChar, 255).Value = (object)user.calendarName ?? DBNull.Value;
+                        myCommand.Parameters.Add("@calendarID", SqlDbType.NVarChar, 255).Value = (object)user.calendarId ?? DBNull.Value;
+                        myCommand.Parameters.Add("@user", SqlDbType.NVarChar, 255).Value = (object)user.user ?? DBNull.Value;
+                        myCommand.Parameters.Add("@password", SqlDbType.NVarChar, 255).Value = (object)user.password ?? DBNull.Value;
+                        myCommand.Parameters.Add("@logo", SqlDbType.NVarChar, 255).Value = (object)user.logo ?? DBNull.Value;
+                        myCommand.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = (object)user.Param1 ?? DBNull.Value;
+                        myCommand.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = (object)user.Param2 ?? DBNull.Value;
+                        myCommand.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = (object)user.Param3 ?? DBNull.Value;
+                        myCommand.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = (object)user.Param4 ?? DBNull.Value;
+                        myCommand.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = (object)user.Param5 ?? DBNull.Value;
 
                         myCommand.Connection = myConnection;
                         myCommand.ExecuteNonQuery();

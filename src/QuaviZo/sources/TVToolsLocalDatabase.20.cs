@@ -33,16 +33,14 @@ namespace QuaviZo.sources
                     request += "@Param5);";
 
                     SqlCommand command = new SqlCommand(request);
-                    // A null field is passed as a null Value, which SqlClient treats as a missing
-                    // parameter, so the command fails. Callers must fill name, Bdds and Param1 to
-                    // Param5, using empty strings where needed.
-                    command.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = (Object)user.name;
-                    command.Parameters.Add("@Bdds", SqlDbType.NVarChar, 255).Value = (Object)user.Bdds;
-                    command.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = (Object)user.Param1;
-                    command.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = (Object)user.Param2;
-                    command.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = (Object)user.Param3;
-                    command.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = (Object)user.Param4;
-                    command.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = (Object)user.Param5;
+                    // A null field is stored as NULL.
+                    command.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = (object)user.name ?? DBNull.Value;
+                    command.Parameters.Add("@Bdds", SqlDbType.NVarChar, 255).Value = (object)user.Bdds ?? DBNull.Value;
+                    command.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = (object)user.Param1 ?? DBNull.Value;
+                    command.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = (object)user.Param2 ?? DBNull.Value;
+                    command.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = (object)user.Param3 ?? DBNull.Value;
+                    command.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = (object)user.Param4 ?? DBNull.Value;
+                    command.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = (object)user.Param5 ?? DBNull.Value;
                     command.Connection = conn;
                     command.ExecuteNonQuery();
 
