@@ -312,7 +312,7 @@ namespace QuaviZo.sources
             // string with a fixed size of 255, so a null is never stored through this path.
             int l1 = vl.str.Length; // on n'est pas sous batch !
             l1++; // et ce satané champs est mal géré au niveau de la chaine de caractère
-            dbCommand.Parameters.Add("@datas", SqlDbType.NVarChar, l1 * 2).Value = vl.str;
+            dbCommand.Parameters.Add("@datas", SqlDbType.NVarChar, Math.Min(l1 * 2, 4000)).Value = vl.str;
           }
           dbCommand.Connection = myConnection;
           dbCommand.ExecuteNonQuery();
@@ -330,7 +330,7 @@ namespace QuaviZo.sources
           {
             int l1 = vl.str.Length; // on n'est pas sous batch !
             l1++; // et ce satané champs est mal géré au niveau de la chaine de caractère
-            dbCommand.Parameters.Add("@datas", SqlDbType.NVarChar, l1 * 2).Value = vl.str;
+            dbCommand.Parameters.Add("@datas", SqlDbType.NVarChar, Math.Min(l1 * 2, 4000)).Value = vl.str;
           }
           dbCommand.Connection = myConnection;
           dbCommand.ExecuteNonQuery();

@@ -234,7 +234,7 @@ namespace QuaviZo.sources
                         length++;
                         // The declared size is (length + 1) × 2. A 100-character memo is declared
                         // as 202.
-                        myCommand.Parameters.Add("@bufMemo1", SqlDbType.NVarChar, length * 2).Value = (tvto.bufMemo1);
+                        myCommand.Parameters.Add("@bufMemo1", SqlDbType.NText, length * 2).Value = (tvto.bufMemo1);
                     }
 
                     if (tvto.bufMemo2 == null || tvto.bufMemo2 == "")
@@ -245,7 +245,7 @@ namespace QuaviZo.sources
                     {
                         int length = tvto.bufMemo2.Length;
                         length++;
-                        myCommand.Parameters.Add("@bufMemo2", SqlDbType.NVarChar, length * 2).Value = (tvto.bufMemo2);
+                        myCommand.Parameters.Add("@bufMemo2", SqlDbType.NText, length * 2).Value = (tvto.bufMemo2);
                     }
 
                     myCommand.Connection = myConnection;
@@ -456,7 +456,7 @@ namespace QuaviZo.sources
                     {
                         int length = tvto.bufMemo1.Length;
                         length++;
-                        myCommand.Parameters.Add("@bufMemo1", SqlDbType.NVarChar, length * 2).Value = (tvto.bufMemo1);
+                        myCommand.Parameters.Add("@bufMemo1", SqlDbType.NText, length * 2).Value = (tvto.bufMemo1);
                     }
 
                     if (tvto.bufMemo2 == null || tvto.bufMemo2 == "")
@@ -467,7 +467,7 @@ namespace QuaviZo.sources
                     {
                         int length = tvto.bufMemo2.Length;
                         length++;
-                        myCommand.Parameters.Add("@bufMemo2", SqlDbType.NVarChar, length * 2).Value = (tvto.bufMemo2);
+                        myCommand.Parameters.Add("@bufMemo2", SqlDbType.NText, length * 2).Value = (tvto.bufMemo2);
                     }
                     myCommand.Connection = myConnection;
                     myCommand.ExecuteNonQuery();

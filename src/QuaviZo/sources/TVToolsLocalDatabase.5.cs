@@ -299,7 +299,7 @@ namespace QuaviZo.sources
                     {
                         int len1 = mi.descriptionRTF.Length;
                         len1++;
-                        myCommand.Parameters.Add("@descriptionRTF", System.Data.SqlDbType.NVarChar, len1 * 2).Value = mi.descriptionRTF;
+                        myCommand.Parameters.Add("@descriptionRTF", System.Data.SqlDbType.NText, len1 * 2).Value = mi.descriptionRTF;
                     }
                     if (mi.realName == null || mi.realName == "")
                     {
