@@ -305,9 +305,9 @@ namespace QuaviZo.sources
                                 sequ += "?);";
                                 System.Data.SqlServerCe.SqlCeCommand cmd = new System.Data.SqlServerCe.SqlCeCommand(sequ);
                                 cmd.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = rec.name;
-                                cmd.Parameters.Add("@Param1", SqlDbType.NVarChar, 255).Value = rec.Param1;
-                                cmd.Parameters.Add("@Param2", SqlDbType.NVarChar, 255).Value = rec.Param2;
-                                cmd.Parameters.Add("@Param3", SqlDbType.NVarChar, 255).Value = rec.Param3;
+                                cmd.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = rec.Param1;
+                                cmd.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = rec.Param2;
+                                cmd.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = rec.Param3;
                                 cmd.Connection = cnn;
                                 cmd.ExecuteNonQuery();
                                 sequ = "Select @@Identity";
@@ -526,9 +526,9 @@ namespace QuaviZo.sources
                     sequ += "?);";
                     System.Data.SqlServerCe.SqlCeCommand cmd = new System.Data.SqlServerCe.SqlCeCommand(sequ);
                     cmd.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = user.name;
-                    cmd.Parameters.Add("@Param1", SqlDbType.NVarChar, 255).Value = user.Param1;
-                    cmd.Parameters.Add("@Param2", SqlDbType.NVarChar, 255).Value = user.Param2;
-                    cmd.Parameters.Add("@Param3", SqlDbType.NVarChar, 255).Value = user.Param3;
+                    cmd.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = user.Param1;
+                    cmd.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = user.Param2;
+                    cmd.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = user.Param3;
                     cmd.Connection = cnn;
                     cmd.ExecuteNonQuery();
                     // Must run on the same connection as the insert, before it is closed, so that
@@ -588,9 +588,9 @@ namespace QuaviZo.sources
                         sequ += "?);";
                         System.Data.SqlServerCe.SqlCeCommand cmd = new System.Data.SqlServerCe.SqlCeCommand(sequ);
                         cmd.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = rec.name;
-                        cmd.Parameters.Add("@Param1", SqlDbType.NVarChar, 255).Value = rec.Param1;
-                        cmd.Parameters.Add("@Param2", SqlDbType.NVarChar, 255).Value = rec.Param2;
-                        cmd.Parameters.Add("@Param3", SqlDbType.NVarChar, 255).Value = rec.Param3;
+                        cmd.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = rec.Param1;
+                        cmd.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = rec.Param2;
+                        cmd.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = rec.Param3;
                         cmd.Connection = cnn;
                         cmd.ExecuteNonQuery();
                         sequ = "Select @@Identity";

@@ -59,11 +59,11 @@ namespace QuaviZo.sources {
 
                                     myCommand = new SqlCeCommand(commandstring);
                                     myCommand.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = item.name;
-                                    myCommand.Parameters.Add("@Param1", SqlDbType.NVarChar, 255).Value = item.Param1;
-                                    myCommand.Parameters.Add("@Param2", SqlDbType.NVarChar, 255).Value = item.Param2;
-                                    myCommand.Parameters.Add("@Param3", SqlDbType.NVarChar, 255).Value = item.Param3;
-                                    myCommand.Parameters.Add("@Param4", SqlDbType.NVarChar, 255).Value = item.Param4;
-                                    myCommand.Parameters.Add("@Param5", SqlDbType.NVarChar, 255).Value = item.Param5;
+                                    myCommand.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = item.Param1;
+                                    myCommand.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = item.Param2;
+                                    myCommand.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = item.Param3;
+                                    myCommand.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = item.Param4;
+                                    myCommand.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = item.Param5;
                                     myCommand.Connection = myConnection;
                                     myCommand.ExecuteNonQuery();
 
@@ -99,8 +99,8 @@ namespace QuaviZo.sources {
 
                                     myCommand = new SqlCeCommand(commandstring);
                                     myCommand.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = item.name;
-                                    // The update binds Param1 to Param5 with size 4000, while
-                                    // every insert path binds them with size 255.
+                                    // The update binds Param1 to Param5 with size 4000, as
+                                    // every insert path does.
                                     myCommand.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = item.Param1;
                                     myCommand.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = item.Param2;
                                     myCommand.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = item.Param3;
@@ -281,11 +281,11 @@ namespace QuaviZo.sources {
                     commandstring += "'" + date + "');";
                     myCommand = new SqlCeCommand(commandstring);
                     myCommand.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = user.name;
-                    myCommand.Parameters.Add("@Param1", SqlDbType.NVarChar, 255).Value = user.Param1;
-                    myCommand.Parameters.Add("@Param2", SqlDbType.NVarChar, 255).Value = user.Param2;
-                    myCommand.Parameters.Add("@Param3", SqlDbType.NVarChar, 255).Value = user.Param3;
-                    myCommand.Parameters.Add("@Param4", SqlDbType.NVarChar, 255).Value = user.Param4;
-                    myCommand.Parameters.Add("@Param5", SqlDbType.NVarChar, 255).Value = user.Param5;
+                    myCommand.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = user.Param1;
+                    myCommand.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = user.Param2;
+                    myCommand.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = user.Param3;
+                    myCommand.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = user.Param4;
+                    myCommand.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = user.Param5;
                     myCommand.Connection = myConnection;
                     myCommand.ExecuteNonQuery();
                     commandstring = "Select @@Identity";
@@ -344,11 +344,11 @@ namespace QuaviZo.sources {
                         commandstring += "'" + date + "');";
                         myCommand = new SqlCeCommand(commandstring);
                         myCommand.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = item.name;
-                        myCommand.Parameters.Add("@Param1", SqlDbType.NVarChar, 255).Value = item.Param1;
-                        myCommand.Parameters.Add("@Param2", SqlDbType.NVarChar, 255).Value = item.Param2;
-                        myCommand.Parameters.Add("@Param3", SqlDbType.NVarChar, 255).Value = item.Param3;
-                        myCommand.Parameters.Add("@Param4", SqlDbType.NVarChar, 255).Value = item.Param4;
-                        myCommand.Parameters.Add("@Param5", SqlDbType.NVarChar, 255).Value = item.Param5;
+                        myCommand.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = item.Param1;
+                        myCommand.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = item.Param2;
+                        myCommand.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = item.Param3;
+                        myCommand.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = item.Param4;
+                        myCommand.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = item.Param5;
                         myCommand.Connection = myConnection;
                         myCommand.ExecuteNonQuery();
                         commandstring = "Select @@Identity";
@@ -656,11 +656,11 @@ namespace QuaviZo.sources {
                     myCommand = new SqlCeCommand(commandstring);
                     myCommand.Parameters.Add("@name", SqlDbType.NVarChar, 255).Value = user.name;
                     myCommand.Parameters.Add("@Bdds", SqlDbType.NVarChar, 255).Value = user.Bdds;
-                    myCommand.Parameters.Add("@Param1", SqlDbType.NVarChar, 255).Value = user.Param1;
-                    myCommand.Parameters.Add("@Param2", SqlDbType.NVarChar, 255).Value = user.Param2;
-                    myCommand.Parameters.Add("@Param3", SqlDbType.NVarChar, 255).Value = user.Param3;
-                    myCommand.Parameters.Add("@Param4", SqlDbType.NVarChar, 255).Value = user.Param4;
-                    myCommand.Parameters.Add("@Param5", SqlDbType.NVarChar, 255).Value = user.Param5;
+                    myCommand.Parameters.Add("@Param1", SqlDbType.NVarChar, 4000).Value = user.Param1;
+                    myCommand.Parameters.Add("@Param2", SqlDbType.NVarChar, 4000).Value = user.Param2;
+                    myCommand.Parameters.Add("@Param3", SqlDbType.NVarChar, 4000).Value = user.Param3;
+                    myCommand.Parameters.Add("@Param4", SqlDbType.NVarChar, 4000).Value = user.Param4;
+                    myCommand.Parameters.Add("@Param5", SqlDbType.NVarChar, 4000).Value = user.Param5;
                     myCommand.Connection = myConnection;
                     myCommand.ExecuteNonQuery();
                     commandstring = "Select @@Identity";
