@@ -179,13 +179,14 @@ namespace QuaviZo.sources
                         for (int i = 0; i < listID.Count; i++)
                         {
                             // Ids that never produced a sort column, because every matching query
-                            // had sort == 0, come back with only id set and columns null.
+                            // had sort == 0, come back with only id set and an empty columns array.
                             if (resultList.ContainsKey(listID[i]))
                                 retVal.Add(resultList[listID[i]]);
                             else
                             {
                                 RechercheElementRes newRes = new RechercheElementRes();
                                 newRes.id = listID[i];
+                                newRes.columns = new RechercheElementResColumn[myQueryL.Count];
                                 retVal.Add(newRes);
                             }
                         }
