@@ -636,8 +636,8 @@ namespace QuaviZo.sources
                     cmd.Parameters.Add("@param3", System.Data.SqlDbType.NVarChar, 4000).Value = user.param3;
                     cmd.Parameters.Add("@param4", System.Data.SqlDbType.NVarChar, 4000).Value = user.param4;
                     cmd.Parameters.Add("@param5", System.Data.SqlDbType.NVarChar, 4000).Value = user.param5;
-                    cmd.Parameters.Add("@email", System.Data.SqlDbType.NVarChar, 50).Value = user.email;
-                    cmd.Parameters.Add("@info", System.Data.SqlDbType.NVarChar, 512).Value = user.info;
+                    cmd.Parameters.Add("@email", System.Data.SqlDbType.NVarChar, 50).Value = (object)user.email ?? "";
+                    cmd.Parameters.Add("@info", System.Data.SqlDbType.NVarChar, 512).Value = (object)user.info ?? "";
                     if (user.rightString == null || user.rightString == "")
                     {
                         cmd.Parameters.Add("@rightString", System.Data.SqlDbType.NVarChar, 50).Value = "";
@@ -649,7 +649,7 @@ namespace QuaviZo.sources
                         cmd.Parameters.Add("@rightString", System.Data.SqlDbType.NVarChar, len * 2).Value = user.rightString;
                     }
 
-                    cmd.Parameters.Add("@startingLevelTemplates1", System.Data.SqlDbType.NVarChar, 255).Value = user.startingLevelTemplates1;
+                    cmd.Parameters.Add("@startingLevelTemplates1", System.Data.SqlDbType.NVarChar, 255).Value = (object)user.startingLevelTemplates1 ?? "";
 
                     cmd.Connection = myConnection;
                     int rows = cmd.ExecuteNonQuery();

@@ -159,7 +159,7 @@ namespace QuaviZo.sources
                     command.Parameters.AddWithValue("@startingLevelTemplates", (object)user.startingLevelTemplates ?? "");
                     command.Parameters.AddWithValue("@startingLevelDatabase", (object)user.startingLevelDatabase ?? "");
                     command.Parameters.AddWithValue("@startingLevelMD", (object)user.startingLevelMD ?? "");
-                    command.Parameters.Add("@startingLevelTemplates1", System.Data.SqlDbType.NVarChar, 255).Value = user.startingLevelTemplates1;
+                    command.Parameters.Add("@startingLevelTemplates1", System.Data.SqlDbType.NVarChar, 255).Value = (object)user.startingLevelTemplates1 ?? "";
                     command.Parameters.AddWithValue("@startingLevelTemplates1b", (object)user.startingLevelTemplates1b ?? "");
                     command.Parameters.AddWithValue("@Admin", (object)user.Admin ?? "");
                     command.Parameters.AddWithValue("@dashboardNum", (object)user.dashboardNum ?? "");
