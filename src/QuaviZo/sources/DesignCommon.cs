@@ -111,6 +111,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 string myerr = "in EcranCommandParams load: " + e.Message.ToString();
+                result = null;
             }
 
 

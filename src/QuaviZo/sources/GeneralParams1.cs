@@ -84,8 +84,7 @@ namespace QuaviZo.sources
 
 
         /// <summary>
-        /// Returns null when the file is missing or unreadable, and also when deserialization
-        /// fails, because test is only replaced by the deserialized object.
+        /// Returns null when the file is missing, unreadable or does not deserialize.
         /// </summary>
         public GeneralParams1 load(string fname)
         {
@@ -113,6 +112,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 Console.WriteLine("error: " + e.Message.ToString());
+                test = null;
             }
             return test;
         }

@@ -149,6 +149,7 @@ namespace QuaviZo.sources
             }
             catch (Exception g)
             {
+                TVTwayF = null;
                 String strError = "in EcranCommandParams load: " + g.Message.ToString();            }
 
             return TVTwayF;
@@ -182,6 +183,7 @@ namespace QuaviZo.sources
             catch (Exception g)
             {
                 String strError = "in EcranCommandParams load: " + g.Message.ToString();
+                TVTwayF = null;
             }
 
             return TVTwayF;

@@ -268,6 +268,7 @@ namespace QuaviZo.sources
       catch (Exception exc)
       {
         string titi = "in EcranCommandParams load: " + exc.Message.ToString();
+        tvtpdfvset = null;
       }
 
       return tvtpdfvset;

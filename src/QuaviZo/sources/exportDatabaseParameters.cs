@@ -110,6 +110,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 System.Console.WriteLine("error: " + ex.Message.ToString());
+                e = null;
             }
             return e;
         }

@@ -133,6 +133,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 Console.WriteLine("error: " + ex.Message.ToString());
+                theParams = null;
             }
             // renvoyer le résultat
             return theParams;
@@ -379,6 +380,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 string error = "in EcranCommandParams load: " + ex.Message.ToString();
+                theParams = null;
             }
             // renvoyer le résultat
             return theParams;
@@ -410,6 +412,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 string error = "in EcranCommandParams load: " + ex.Message.ToString();
+                theParams = null;
             }
             // renvoyer le résultat
             return theParams;
@@ -558,6 +561,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 string error = "in EcranCommandParams load: " + ex.Message.ToString();
+                theParams = null;
             }
             // renvoyer le résultat
             return theParams;
@@ -589,6 +593,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 string error = "in EcranCommandParams load: " + ex.Message.ToString();
+                theParams = null;
             }
             // renvoyer le résultat
             return theParams;
@@ -755,6 +760,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 string error = "in EcranCommandParams load: " + ex.Message.ToString();
+                theParams = null;
             }
             // renvoyer le résultat
             return theParams;
@@ -785,6 +791,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 string error = "in EcranCommandParams load: " + ex.Message.ToString();
+                theParams = null;
             }
             // renvoyer le résultat
             return theParams;
