@@ -52,6 +52,7 @@ namespace QuaviZo.sources
             catch (Exception g)
             {
                 String strError = "in EcranCommandParams load: " + g.Message.ToString(); ;
+                TVTparams = null;
             }
 
             return TVTparams;

@@ -130,6 +130,7 @@ namespace QuaviZo.sources
             catch (Exception g)
             {
                 String strError = "in EcranCommandParams load: " + g.Message.ToString(); ;
+                headerDorreraCredential = null;
             }
 
             return headerDorreraCredential;
@@ -163,6 +164,7 @@ namespace QuaviZo.sources
             catch (Exception g)
             {
                 String strError = "in EcranCommandParams load: " + g.Message.ToString(); ;
+                headerDorreraCredential = null;
             }
 
             return headerDorreraCredential;

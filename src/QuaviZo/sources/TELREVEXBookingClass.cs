@@ -103,6 +103,7 @@ namespace QuaviZo.sources  {
 
             } catch (Exception e) {
                 System.Console.WriteLine("error: " + e.Message.ToString());
+                t = null;
             }
             return (t);
         }

@@ -180,6 +180,7 @@ namespace QuaviZo.sources  {
                 // Errors go to Debug output only, so they are silent in release builds. The method
                 // then returns null.
                 System.Diagnostics.Debug.WriteLine("in EcranCommandParams load: " + e.Message.ToString());
+                c = null;
             }
             return (c);
         }
@@ -282,6 +283,7 @@ namespace QuaviZo.sources  {
 
             } catch (Exception e) {
                 System.Console.WriteLine("error: " + e.Message.ToString());
+                t = null;
             }
             return (t);
         }

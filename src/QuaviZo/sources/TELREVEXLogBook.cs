@@ -230,6 +230,7 @@ namespace QuaviZo.sources {
 
             } catch (Exception e) {
                 System.Console.WriteLine("error: " + e.Message.ToString());
+                t = null;
             }
             return (t);
         }
@@ -246,6 +247,7 @@ namespace QuaviZo.sources {
 
             } catch (Exception e) {
                 System.Console.WriteLine("error: " + e.Message.ToString());
+                t = null;
             }
             return (t);
         }

@@ -162,6 +162,7 @@ namespace QuaviZo.sources
             catch (Exception e)  
             {
                 System.Console.WriteLine("error: " + e.Message.ToString()); 
+                myObject = null;
             }
             return myObject;
         }
@@ -359,6 +360,7 @@ namespace QuaviZo.sources
             catch (Exception e)  
             {
                 System.Console.WriteLine("error: " + e.Message.ToString()); 
+                myObject = null;
             }
             return myObject;
         }
@@ -650,6 +652,7 @@ namespace QuaviZo.sources
             catch (Exception e)  
             {
                 System.Console.WriteLine("error: " + e.Message.ToString()); 
+                myObject = null;
             }
             return myObject;
         }
@@ -793,6 +796,7 @@ namespace QuaviZo.sources
             catch (Exception e)  
             {
                 System.Console.WriteLine("error: " + e.Message.ToString()); 
+                myObject = null;
             }
             return myObject;
         }
@@ -940,6 +944,7 @@ namespace QuaviZo.sources
             catch (Exception e)  
             {
                 System.Console.WriteLine("error: " + e.Message.ToString()); 
+                myObject = null;
             }
             return myObject;
         }
@@ -1045,6 +1050,7 @@ namespace QuaviZo.sources
             }
             catch (Exception e)  {
                 System.Console.WriteLine("error: " + e.Message.ToString()); 
+                myObject = null;
             }
             return myObject;
         }

@@ -754,6 +754,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 Console.WriteLine("error: " + e.Message.ToString());
+                rc = null;
             }
             return rc;
         }
@@ -774,6 +775,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 Console.WriteLine("error: " + e.Message.ToString());
+                rc = null;
             }
             return rc;
         }
@@ -893,6 +895,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 Console.WriteLine("error: " + e.Message.ToString());
+                rc = null;
             }
             return rc;
         }
@@ -1026,6 +1029,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 string err = "in EcranCommandParams load: " + e.Message.ToString();
+                rc = null;
             }
             return rc;
         }
@@ -1059,6 +1063,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 error = "in EcranCommandParams load: " + e.Message.ToString();
+                rc = null;
             }
             return rc;
         }

@@ -546,6 +546,7 @@ namespace QuaviZo.sources
                 catch (Exception e)
                 {
                     Console.WriteLine("error: " + e.Message.ToString());
+                    gp = null;
                 }
                 return gp;
             }
@@ -718,6 +719,7 @@ namespace QuaviZo.sources
                 catch (Exception e)
                 {
                     Console.WriteLine("error: " + e.Message.ToString());
+                    vt = null;
                 }
                 // Returns null when reading or deserialization fails.
                 return vt;

@@ -103,6 +103,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 Console.WriteLine("error: " + e.Message.ToString());
+                test = null;
             }
             return test;
         }

@@ -496,6 +496,7 @@ namespace QuaviZo.sources
             catch (System.Exception e)
             {
                 System.Console.WriteLine("error: " + e.Message.ToString());
+                xmlParams = null;
             }
 
             return xmlParams;
@@ -822,6 +823,7 @@ namespace QuaviZo.sources
             catch (System.Exception e)
             {
                 String toLog = "in EcranCommandParams load: " + e.Message.ToString();
+                xmlParams = null;
 
             }
 
@@ -856,6 +858,7 @@ namespace QuaviZo.sources
             catch (System.Exception e)
             {
                 String toLog = "in EcranCommandParams load: " + e.Message.ToString();
+                xmlParams = null;
 
             }
 
@@ -1016,6 +1019,7 @@ namespace QuaviZo.sources
             catch (System.Exception e)
             {
                 String toLog = "in EcranCommandParams load: " + e.Message.ToString();
+                xmlParams = null;
 
             }
 
@@ -1050,6 +1054,7 @@ namespace QuaviZo.sources
             catch (System.Exception e)
             {
                 String toLog = "in EcranCommandParams load: " + e.Message.ToString();
+                xmlParams = null;
 
             }
 
@@ -1182,6 +1187,7 @@ namespace QuaviZo.sources
             catch (System.Exception e)
             {
                 System.Console.WriteLine("error: " + e.Message.ToString());
+                xmlParams = null;
             }
 
             return xmlParams;

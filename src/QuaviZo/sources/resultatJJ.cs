@@ -146,6 +146,7 @@ namespace QuaviZo.sources
                 // The message is assigned but never logged, so failures here are silent to the
                 // caller.
                 string mes = "in EcranCommandParams load: " + ex.Message.ToString();
+                obj = null;
             }
             return obj;
         }
