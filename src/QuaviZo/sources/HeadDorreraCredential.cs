@@ -89,9 +89,9 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 Console.WriteLine("error:" + e.Message.ToString());
+                return;
             }
 
-            // Runs even when serialization failed, leaving an empty file behind.
             try
             {
                 StreamWriter file = System.IO.File.CreateText(filename);

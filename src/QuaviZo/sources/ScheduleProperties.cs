@@ -192,6 +192,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 Console.WriteLine("error:" + ex.Message.ToString());
+                return;
             }
 
             try

@@ -124,7 +124,7 @@ namespace QuaviZo.sources  {
 
         /// <summary>
         /// Serialization and the file write are caught separately. If serialization fails, the file
-        /// is still created and overwritten with an empty string.
+        /// is left as it was.
         /// </summary>
         public static void SerializeObject(object pObject, string filename) {
 
@@ -140,6 +140,7 @@ namespace QuaviZo.sources  {
 
             } catch (Exception e) {
                 System.Console.WriteLine("error:" + e.Message.ToString());
+                return;
             }
 
             try {
@@ -250,6 +251,7 @@ namespace QuaviZo.sources  {
 
             } catch (Exception e) {
                 System.Console.WriteLine("error:" + e.Message.ToString());
+                return;
             }
 
             try {

@@ -98,9 +98,9 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 Console.WriteLine("error:" + e.Message.ToString());
+                return;
             }
 
-            // An empty file is still written if serialization failed above.
             try
             {
                 StreamWriter file = System.IO.File.CreateText(filename);

@@ -415,8 +415,8 @@ namespace QuaviZo.sources
             }
 
             /// <summary>
-            /// The two steps fail independently. If serialization throws, XmlizedString stays empty
-            /// and the second step still creates or overwrites the file with empty content.
+            /// The two steps fail independently. If serialization throws, the method returns before
+            /// the second step, so the file is left as it was.
             /// </summary>
             public static void SerializeObject(Object pObject, String filename)
             {
@@ -436,6 +436,7 @@ namespace QuaviZo.sources
                 catch (Exception e)
                 {
                     System.Console.WriteLine("error:" + e.Message.ToString());
+                    return;
                 }
 
                 try
@@ -677,6 +678,7 @@ namespace QuaviZo.sources
                 catch (Exception e)
                 {
                     System.Console.WriteLine("error:" + e.Message.ToString());
+                    return;
                 }
 
                 try

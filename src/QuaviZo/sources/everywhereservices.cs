@@ -758,7 +758,7 @@ namespace QuaviZo.sources
         }
         /// <summary>
         /// Serialization and the file write are guarded separately. If serialization fails, the
-        /// file is still created, with empty content, overwriting whatever was there.
+        /// file is not written and keeps whatever was there.
         /// </summary>
         public static void SerializeObject(Object pObject, string filename)
         {
@@ -780,6 +780,7 @@ namespace QuaviZo.sources
             catch (System.Exception e)
             {
                 System.Console.WriteLine("error:" + e.Message.ToString());
+                return;
             }
 
             try
@@ -955,8 +956,7 @@ namespace QuaviZo.sources
             return (XmlizedString);
         }
         /// <summary>
-        /// If serialization fails, an empty file is still written to filename, replacing any
-        /// previous content.
+        /// If serialization fails, nothing is written and filename keeps its previous content.
         /// </summary>
         public static void SerializeObject(Object pObject, string filename)
         {
@@ -978,6 +978,7 @@ namespace QuaviZo.sources
             catch (System.Exception e)
             {
                 System.Console.WriteLine("error:" + e.Message.ToString());
+                return;
             }
 
             try
@@ -1120,8 +1121,7 @@ namespace QuaviZo.sources
             return byteArray;
         }
         /// <summary>
-        /// An empty file is still written if serialization fails, because the write step runs
-        /// regardless.
+        /// If serialization fails, the write step is skipped and the file is left as it was.
         /// </summary>
         public static void SerializeObject(Object pObject, string filename)
         {
@@ -1143,6 +1143,7 @@ namespace QuaviZo.sources
             catch (System.Exception e)
             {
                 System.Console.WriteLine("error:" + e.Message.ToString());
+                return;
             }
 
             try

@@ -596,7 +596,7 @@ namespace QuaviZo.sources
         }
 
         /// <summary>
-        /// If serialization fails, an empty file is still written. Errors here go to the console,
+        /// If serialization fails, the file is left untouched. Errors here go to the console,
         /// not the debug log.
         /// </summary>
         public void SerializeObject(Object pObject, string filename)
@@ -615,6 +615,7 @@ namespace QuaviZo.sources
             catch(Exception e) 
             { 
                 Console.WriteLine("error:" + e.Message.ToString()); 
+                return;
             }
             try
             {

@@ -95,6 +95,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 Console.WriteLine("error:" + ex.Message.ToString());
+                return;
             }
 
             try
@@ -286,6 +287,7 @@ namespace QuaviZo.sources
             catch (Exception ex)
             {
                 Console.WriteLine("error:" + ex.Message.ToString());
+                return;
             }
 
             try
