@@ -600,8 +600,9 @@ namespace QuaviZo.sources
             }
             catch (Exception e)
             {
-                // Failures stop here and reach only the console.
+                // Failures are written to the console and then passed on to the caller.
                 System.Console.WriteLine("error:" + e.Message.ToString());
+                throw;
             }
         }
 
@@ -662,6 +663,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 System.Console.WriteLine("error: " + e.Message.ToString());
+                throw;
             }
         }
     }
@@ -793,6 +795,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 System.Console.WriteLine("error:" + e.Message.ToString());
+                throw;
             }
         }
 
@@ -845,7 +848,8 @@ namespace QuaviZo.sources
         }
 
         /// <summary>
-        /// Save errors are caught inside SerializeObject, so this handler does not see them.
+        /// SerializeObject logs its errors to the console and passes them on, so a failed save
+        /// reaches the caller of this method.
         /// </summary>
         public void write(string fname)
         {
@@ -856,6 +860,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 System.Console.WriteLine("error: " + e.Message.ToString());
+                throw;
             }
 
         }
@@ -934,6 +939,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 System.Console.WriteLine("error:" + e.Message.ToString());
+                throw;
             }
         }
 
@@ -993,6 +999,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 System.Console.WriteLine("error: " + e.Message.ToString());
+                throw;
             }
         }
     }
