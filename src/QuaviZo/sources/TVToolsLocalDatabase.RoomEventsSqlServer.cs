@@ -315,7 +315,6 @@ namespace QuaviZo.sources
                 myQuery += ",RoomTVToolsEvents.[authorId]='" + user.authorId + "'";
                 myQuery += ",RoomTVToolsEvents.[StartDate]=@StartDate";
                 myQuery += ",RoomTVToolsEvents.[EndDate]=@EndDate";
-                myQuery += ",RoomTVToolsEvents.[CreatedDate]=RoomTVToolsEvents.[CreatedDate]";
                 myQuery += ",RoomTVToolsEvents.[lastModifiedDate]=@lastModifiedDate";
                 myQuery += ",RoomTVToolsEvents.[lastModifiedBy]=@lastModifiedBy";
                 myQuery += ",RoomTVToolsEvents.[lastModifiedId]='" + user.lastModifiedId + "'";
@@ -358,9 +357,7 @@ namespace QuaviZo.sources
                     myCommand.Parameters.Add("@author", System.Data.SqlDbType.NVarChar, 512).Value = user.author;
                     myCommand.Parameters.Add("@StartDate", System.Data.SqlDbType.DateTime).Value = user.StartDate;
                     myCommand.Parameters.Add("@EndDate", System.Data.SqlDbType.DateTime).Value = user.EndDate;
-                    // CreatedDate is kept from the stored row on update. The @CreatedDate value
-                    // bound here is not used by the statement.
-                    myCommand.Parameters.Add("@CreatedDate", System.Data.SqlDbType.DateTime).Value = DateTime.Now;
+                    // CreatedDate is not in the update, so the stored row keeps its own.
                     myCommand.Parameters.Add("@lastModifiedDate", System.Data.SqlDbType.DateTime).Value = user.lastModifiedDate;
                     myCommand.Parameters.Add("@lastModifiedBy", System.Data.SqlDbType.NVarChar, 512).Value = user.lastModifiedBy;
 
