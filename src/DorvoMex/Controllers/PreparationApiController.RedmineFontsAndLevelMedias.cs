@@ -686,6 +686,13 @@ namespace DorvoMex.Controllers
                         return "Error: invalid email";
                     }
                     AjouteDebug("redmineReport P3");
+                    if (v.telrevexUser.R.rights[41] == 0
+                        && !string.Equals(telrevexParams.command9, v.telrevexUser.email, StringComparison.OrdinalIgnoreCase)
+                        && v.telrevexUser.redmineUser != telrevexParams.command9)
+                    {
+                        AjouteDebug("redmineReport " + telrevexParams.command9 + " is not the caller's and not a site admin");
+                        return "Error: not authorized";
+                    }
                     user = telrevexParams.command9;
                 }
                 if(user == "")
