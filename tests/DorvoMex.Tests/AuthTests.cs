@@ -44,6 +44,11 @@ namespace DorvoMex.Tests
             Assert.Equal(BehindTheGates.Email, BearerTokenHandler.validateToken(gates.Config, token).FindFirst(System.Security.Claims.ClaimTypes.Email).Value);
 
             Assert.Equal(HttpStatusCode.OK, feastOfTheDay(token).StatusCode);
+
+            // As getFacebookDatas signs in: the e-mail and password in the body, none in the address.
+            r = gates.post(client, "LoginS", new { command1 = BehindTheGates.Email, command2 = BehindTheGates.Password });
+            Assert.Equal(HttpStatusCode.OK, r.StatusCode);
+            Assert.Equal(HttpStatusCode.OK, feastOfTheDay(JsonConvert.DeserializeObject<webApiToken>(r.Content.ReadAsStringAsync().Result).Token).StatusCode);
         }
 
         [Fact]

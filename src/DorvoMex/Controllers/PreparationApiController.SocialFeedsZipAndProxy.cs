@@ -97,7 +97,8 @@ namespace DorvoMex.Controllers
                 else
                 {
                     AjouteDebug("getFacebookDatas P1");
-                    string xmlUrl = "https://cloud.example/webaccessapi/api/PreparationApi/LoginS?username=service@cloud.example&password=YOUR_SERVICE_PASSWORD";
+                    QuaviZo.sources.configuration myConfiguration = System.Web.HttpContext.Current.Application["Configuration"] as QuaviZo.sources.configuration;
+                    string xmlUrl = "https://cloud.example/webaccessapi/api/PreparationApi/LoginS";
                     WebRequest request = WebRequest.Create(xmlUrl);
                     request.ContentType = "application/json";
                     request.Headers[HttpRequestHeader.AcceptEncoding] = "UTF-8";
@@ -105,7 +106,8 @@ namespace DorvoMex.Controllers
                     request.Headers["x-li-format"] = "json";
                     request.Method = "POST";
                     // make the Http web request to location
-                    string postParametres = "{command1: 'service@cloud.example', command2: 'YOUR_SERVICE_PASSWORD'}";
+                    // The service account comes from the settings and goes in the body only.
+                    string postParametres = JsonConvert.SerializeObject(new { command1 = myConfiguration.serviceUser, command2 = myConfiguration.servicePassword });
 
                     using (var stream = new StreamWriter(request.GetRequestStream()))
                     {

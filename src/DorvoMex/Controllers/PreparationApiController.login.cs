@@ -9,12 +9,18 @@ namespace DorvoMex.Controllers
     {
         /// <summary>
         /// Sign-in: the user found by e-mail whose password matches its hash gets a bearer token
-        /// ({"Token": ...}); anybody else gets 401. Needs the helper like every action.
+        /// ({"Token": ...}); anybody else gets 401. Needs the helper like every action. The e-mail
+        /// and password come in the query, or in the body as command1 and command2.
         /// </summary>
         [HttpPost]
         [AllowAnonymous]
-        public IHttpActionResult LoginS(string username, string password)
+        public IHttpActionResult LoginS([FromBody] TVTAwesomiumParams credentials, string username = null, string password = null)
         {
+            if (username == null && password == null && credentials != null)
+            {
+                username = credentials.command1;
+                password = credentials.command2;
+            }
             myViewBag v = getViewBag(false);
             if (v == null || username == null || password == null) return Unauthorized();
             TVTUser u = v.myTVTHelper.TVT.tvtEVW.getTELREVEXUserSQL(username, 0, 0);

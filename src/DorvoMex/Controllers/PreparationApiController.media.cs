@@ -96,7 +96,7 @@ namespace DorvoMex.Controllers
                 using (WebClient client = new WebClient())
                 {
                     client.Headers.Add("Content-Type", "application/json");
-                    string answer = client.UploadString(c.url + "/LoginS?username=" + Uri.EscapeDataString(c.user) + "&password=" + Uri.EscapeDataString(c.password), "");
+                    string answer = client.UploadString(c.url + "/LoginS", JsonConvert.SerializeObject(new { command1 = c.user, command2 = c.password }));
                     c.token = JsonConvert.DeserializeObject<webApiToken>(answer).Token;
                 }
                 return c;

@@ -34,6 +34,13 @@ namespace QuaviZo.sources
         public string office365RedirectUri { get; set; }
 
         /// <summary>
+        /// The service account with which getFacebookDatas signs in on the installation that
+        /// fetches the social feeds.
+        /// </summary>
+        public string serviceUser { get; set; }
+        public string servicePassword { get; set; }
+
+        /// <summary>
         /// Excluded from XML so a load failure message is never written back into the settings
         /// file.
         /// </summary>
@@ -59,6 +66,8 @@ namespace QuaviZo.sources
             office365Tenant = "";
             office365Authority = "";
             office365RedirectUri = "";
+            serviceUser = "";
+            servicePassword = "";
 
         }
         public static string UTF8ByteArrayToString(byte[] characters)
