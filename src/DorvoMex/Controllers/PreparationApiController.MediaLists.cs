@@ -703,14 +703,14 @@ namespace DorvoMex.Controllers
                                         int im1 = v.telrevexUser.R.rights[dstart + i];
                                         if (im1 != 0)
                                         {
-                                            MediaItems mi1 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, id);
+                                            MediaItems mi1 = v.myTELREVEXHelper.TVT.tvtEVW.getMediaItemFromIdSQL(v.myTELREVEXHelper.TVT.myCompanyID, im1);
                                             if (mi1 != null)
                                             {
                                                 idcompare = mi1.compteur;
                                                 mi1.level = 0;
                                                 if (mil == null) mil = new List<TvtAngMediaItem>();
 
-                                                addMediaItem(v, mi1, mil, rootname1, type, notBase64, false, specialParameter);
+                                                addMediaItem(v, mi1, mil, getFullMediaItemName1(v, im1, ""), type, notBase64, false, specialParameter);
                                             }
                                             break;
                                         }
