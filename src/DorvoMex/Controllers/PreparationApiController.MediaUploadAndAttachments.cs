@@ -324,11 +324,9 @@ namespace DorvoMex.Controllers
                                             {
                                                 File.Delete(finalName);
                                             }
-                                            catch
-                                            {
-                                                AjouteDebug("!!!!! must transcode ici2");
-                                                mustTranscode = false;
-                                            }
+                                            catch { };
+                                            AjouteDebug("!!!!! must transcode ici2");
+                                            mustTranscode = false;
 
                                         }
 
