@@ -25,7 +25,7 @@ namespace QuaviZo.sources
         public int company_ID;
         /// <summary>
         /// Packed settings: paramSL holds the display, publishing and player slots numbered 1 to
-        /// 50. paramSL1 holds the customer, contact and licensing slots numbered 1 to 26. Both are
+        /// 50. paramSL1 holds the customer, contact and licensing slots numbered 1 to 27. Both are
         /// built by faitArgument and read by putArgument.
         /// </summary>
         public string paramSL;
@@ -837,7 +837,7 @@ namespace QuaviZo.sources
                     }
                     catch { }
                 }
-                a = getArgument(paramSL1, 23);
+                a = getArgument(paramSL1, 27);
                 if (a != "")
                 {
                     try
@@ -1199,7 +1199,7 @@ namespace QuaviZo.sources
             }
             if (databaseLevelForEverwhereSite != 0)
             {
-                paramSL1 = addArgument(paramSL1, 23, databaseLevelForEverwhereSite.ToString());
+                paramSL1 = addArgument(paramSL1, 27, databaseLevelForEverwhereSite.ToString());
             }
             if (databaseLevelForEmergency != 0)
             {
