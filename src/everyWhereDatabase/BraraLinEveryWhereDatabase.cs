@@ -14,6 +14,8 @@ namespace everyWhereDatabase
             int myDefinitionCode = 8;
             int databaseVersion = 0;
             int change = 0;
+            // The version row's UPDATE or INSERT, run once every step of the block below ran.
+            string versionSql = "";
             System.Data.SqlServerCe.SqlCeDataReader reader = myCommand.ExecuteReader();
             if (reader.Read())
             {
@@ -22,10 +24,7 @@ namespace everyWhereDatabase
                 if (databaseVersion < myDefinitionCode)
                 {
                     mySql = "UPDATE databaseVersion SET databaseVersion.[version]=" + myDefinitionCode + ";";
-                    myCommand = new System.Data.SqlServerCe.SqlCeCommand(mySql);
-                    myCommand.Connection = myConnection;
-                    myCommand.ExecuteNonQuery();
-                    myCommand.Dispose();
+                    versionSql = mySql;
                     change = 1;
                 }
             }
@@ -33,10 +32,7 @@ namespace everyWhereDatabase
             {
                 mySql = "INSERT INTO databaseVersion([version]) VALUES (";
                 mySql = mySql + "'" + myDefinitionCode + "');";
-                myCommand = new System.Data.SqlServerCe.SqlCeCommand(mySql);
-                myCommand.Connection = myConnection;
-                myCommand.ExecuteNonQuery();
-                myCommand.Dispose();
+                versionSql = mySql;
                 change = 1;
             }
             if (change == 1)
@@ -102,6 +98,11 @@ namespace everyWhereDatabase
                 createFieldCE(ref myConnection, "BesatLogs", "idSEI", "INT");
                 createFieldCE(ref myConnection, "BesatLogs", "dateDiff", "DATETIME");
                 createFieldCE(ref myConnection, "BesatLogs", "mode", "INT");
+
+                myCommand = new System.Data.SqlServerCe.SqlCeCommand(versionSql);
+                myCommand.Connection = myConnection;
+                myCommand.ExecuteNonQuery();
+                myCommand.Dispose();
             }
         }
 

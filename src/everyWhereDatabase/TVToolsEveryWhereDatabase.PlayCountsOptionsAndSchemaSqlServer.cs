@@ -705,6 +705,8 @@ namespace everyWhereDatabase
         int candidateVersion = 19;
         int foundVersion = 0;
         int booN = 0;
+        // The version row's UPDATE or INSERT, run once every step of the block below ran.
+        string versionSQL = "";
 
         SqlDataReader myReader = myCommand.ExecuteReader();
         if (myReader.Read())
@@ -719,13 +721,10 @@ namespace everyWhereDatabase
           // all.
           if (foundVersion < candidateVersion)
           {
-            // The version is written before the tables are created. If a later step fails, the
-            // higher version is already stored, and the next start will not retry the block.
+            // The version is written after the tables are created. If a step throws, the lower
+            // version stays stored, and the next start retries the block.
             strSQL = "UPDATE databaseVersion SET databaseVersion.[version]=" + candidateVersion + ";";
-            myCommand = new SqlCommand(strSQL);
-            myCommand.Connection = myConnection;
-            myCommand.ExecuteNonQuery();
-            myCommand.Dispose();
+            versionSQL = strSQL;
             booN = 1;
           }
         }
@@ -735,10 +734,7 @@ namespace everyWhereDatabase
           myReader.Dispose();          
           strSQL = "INSERT INTO databaseVersion([version]) VALUES (";
           strSQL = strSQL + "'" + candidateVersion + "');";
-          myCommand = new SqlCommand(strSQL);
-          myCommand.Connection = myConnection;
-          myCommand.ExecuteNonQuery();
-          myCommand.Dispose();
+          versionSQL = strSQL;
           booN = 1;
         }
 
@@ -864,6 +860,11 @@ namespace everyWhereDatabase
           createFieldSQL(ref myConnection, "statsDiffs", "mdbId", "INT", ref errorT);
           createFieldSQL(ref myConnection, "statsDiffs", "mdbType", "INT", ref errorT);
           createFieldSQL(ref myConnection, "statsDiffs", "lastModified", "DATETIME", ref errorT);
+
+          myCommand = new SqlCommand(versionSQL);
+          myCommand.Connection = myConnection;
+          myCommand.ExecuteNonQuery();
+          myCommand.Dispose();
         }
 
       }

@@ -103,35 +103,48 @@ namespace DorvoMex.Tests
         /// runs only while databaseVersion is below 19, and the local schema stores 202 in the same
         /// row), and a media row it writes there reads back equal.
         /// </summary>
-        [Fact]
-        public void TheEveryWhereDatabaseCreatesItsSchemaAndAMediaRowRoundTrips()
+        /// <summary>A SQL Server stand-in of its own on a free port, with the base schema run on it.</summary>
+        private static Process startSqlServer(out string conn, out string data)
         {
             TcpListener l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
             string root = Path.GetDirectoryName(Path.GetDirectoryName(StartTests.SiteRoot()));
-            string data = Path.Combine(Path.GetTempPath(), "backend-evw-" + port + ".db");
+            data = Path.Combine(Path.GetTempPath(), "backend-evw-" + port + ".db");
             Process server = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(root, "stubs", "SqlServer", "bin", "SqlServer.exe") + "\" " + port + " \"" + data + "\"") { UseShellExecute = false });
+            conn = "Data Source=127.0.0.1," + port + ";Initial Catalog=EveryWhere;User ID=sa;Password=sa";
+            for (int i = 0; i < 50; i++)
+            {
+                try
+                {
+                    sql(conn, File.ReadAllText(Path.Combine(StartTests.SiteRoot(), "App_Data", "schema.sql")));
+                    break;
+                }
+                catch (SqlException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+            return server;
+        }
+
+        private static void sql(string conn, string text)
+        {
+            using (SqlConnection c = new SqlConnection(conn))
+            {
+                c.Open();
+                new SqlCommand(text, c).ExecuteNonQuery();
+            }
+        }
+
+        [Fact]
+        public void TheEveryWhereDatabaseCreatesItsSchemaAndAMediaRowRoundTrips()
+        {
+            string conn, data;
+            Process server = startSqlServer(out conn, out data);
             try
             {
-                string conn = "Data Source=127.0.0.1," + port + ";Initial Catalog=EveryWhere;User ID=sa;Password=sa";
-                for (int i = 0; i < 50; i++)
-                {
-                    try
-                    {
-                        using (SqlConnection c = new SqlConnection(conn))
-                        {
-                            c.Open();
-                            new SqlCommand(File.ReadAllText(Path.Combine(StartTests.SiteRoot(), "App_Data", "schema.sql")), c).ExecuteNonQuery();
-                        }
-                        break;
-                    }
-                    catch (SqlException)
-                    {
-                        Thread.Sleep(100);
-                    }
-                }
                 string error = "";
                 TVToolsEveryWhereDatabase evw = new TVToolsEveryWhereDatabase(conn, 2, "", "", ref error);
                 evw.ok = 1;
@@ -143,6 +156,62 @@ namespace DorvoMex.Tests
                 m.compteur = evw.insertMediasISQL(m, ref error);
                 Assert.NotEqual(0, m.compteur);
                 Assert.Equal(JsonConvert.SerializeObject(new[] { m }), JsonConvert.SerializeObject(evw.getMediasIListSQL(0, ref error)));
+            }
+            finally
+            {
+                if (!server.HasExited) server.Kill();
+                File.Delete(data);
+            }
+        }
+
+        /// <summary>
+        /// A level's packed settings keep a slot each: the stats job and the everywhere site's
+        /// database level read back apart.
+        /// </summary>
+        [Fact]
+        public void ALevelsStatsJobAndSiteDatabaseLevelReadBackApart()
+        {
+            ScheduleLevels sl = new ScheduleLevels { jobStats = 5, databaseLevelForEverwhereSite = 7 };
+            sl.faitArgument();
+            ScheduleLevels back = new ScheduleLevels { paramSL = sl.paramSL, paramSL1 = sl.paramSL1 };
+            back.putArgument();
+            Assert.Equal(5, back.jobStats);
+            Assert.Equal(7, back.databaseLevelForEverwhereSite);
+        }
+
+        /// <summary>
+        /// A schema update whose table step fails (a view stands where the table goes) keeps the
+        /// stored version, so the next start runs it again and creates the table: for the shared
+        /// database's tables, then for the local database's.
+        /// </summary>
+        [Fact]
+        public void ASchemaUpdateThatFailsMidwayRunsAgainAtTheNextStart()
+        {
+            string conn, data;
+            Process server = startSqlServer(out conn, out data);
+            try
+            {
+                sql(conn, "CREATE VIEW statsDiffs AS SELECT 1 AS x;");
+                sql(conn, "CREATE VIEW SendState3 AS SELECT 1 AS x;");
+                string error = "";
+                TVToolsEveryWhereDatabase evw = new TVToolsEveryWhereDatabase(conn, 2, "", "", ref error);
+                evw.ok = 1;
+                evw.updateDatabaseDefinitionSQL(ref error);
+                Assert.NotEqual("", error);
+                sql(conn, "DROP VIEW statsDiffs;");
+                error = "";
+                evw.updateDatabaseDefinitionSQL(ref error);
+                Assert.Equal("", error);
+
+                TVToolsLocalDatabase local = new TVToolsLocalDatabase(singletonForTVT.Instance.TVT, conn, "SCAN");
+                Assert.NotNull(local.updateDatabaseDefinition());
+                sql(conn, "DROP VIEW SendState3;");
+                Assert.Null(local.updateDatabaseDefinition());
+                SqlConnection c = new SqlConnection(conn);
+                c.Open();
+                Assert.True(evw.DoesTableExistSQL(ref c, "statsDiffs"));
+                Assert.True(local.DoesTableExistSQL(ref c, "SendState3"));
+                c.Close();
             }
             finally
             {

@@ -118,6 +118,8 @@ namespace QuaviZo.sources
             int maVersion = 110;
             int highVersion = 0;
             int write = 0;
+            // The version row's UPDATE or INSERT, run once every step of the block below ran.
+            string versionSQL = "";
             SqlCeDataReader reader1 = c1.ExecuteReader();
 
             if (reader1.Read())
@@ -130,10 +132,7 @@ namespace QuaviZo.sources
                 if (highVersion < maVersion)
                 {
                     r1 = "UPDATE databaseVersion SET databaseVersion.[version]=" + maVersion + ";";
-                    c1 = new SqlCeCommand(r1);
-                    c1.Connection = myConnection;
-                    c1.ExecuteNonQuery();
-                    c1.Dispose();
+                    versionSQL = r1;
                     write = 1;
                 }
             }
@@ -141,10 +140,7 @@ namespace QuaviZo.sources
             {
                 r1 = "INSERT INTO databaseVersion([version]) VALUES (";
                 r1 = r1 + "'" + maVersion + "');";
-                c1 = new SqlCeCommand(r1);
-                c1.Connection = myConnection;
-                c1.ExecuteNonQuery();
-                c1.Dispose();
+                versionSQL = r1;
                 write = 1;
             }
 
@@ -418,7 +414,10 @@ namespace QuaviZo.sources
 
                 createFieldCE(ref myConnection, "users", "bookingConfigurationNum", "INT");
 
-
+                c1 = new SqlCeCommand(versionSQL);
+                c1.Connection = myConnection;
+                c1.ExecuteNonQuery();
+                c1.Dispose();
             }
         }
 

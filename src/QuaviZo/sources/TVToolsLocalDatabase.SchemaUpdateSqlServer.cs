@@ -10,7 +10,8 @@ namespace QuaviZo.sources
         /// <summary>
         /// Works on an already open connection and never reassigns myConnection itself. The steps
         /// run in a fixed order. First the two MediaItems resets run on every call. Then the
-        /// version row is read and written. Last, the schema block runs, but only when doit is 1.
+        /// version row is read. Last, the schema block runs, but only when doit is 1, and writes
+        /// the version once all its steps ran.
         /// With force false and a stored version of 202 or more, only the two resets and the read
         /// happen. Nothing is rethrown, so callers learn of a failure only through error.
         /// </summary>
@@ -61,6 +62,8 @@ namespace QuaviZo.sources
                 // that case.
                 Int32 databaseVersion = 0;
                 Int32 doit = 0;
+                // The version row's UPDATE or INSERT, run at the end of the schema block.
+                string versionSQL = "";
 
                 // Without MARS a connection allows only one open SqlDataReader. That is why the
                 // reader is closed on both branches before the next command runs on myConnection.
@@ -82,16 +85,12 @@ namespace QuaviZo.sources
                     // version above QuaviZoVersion, say 205, is overwritten with 202.
                     if (databaseVersion < QuaviZoVersion || force)
                     {
-                        // The version is written here, before any table or column step below runs.
-                        // If a later step throws, the catch swallows it and the stored version
-                        // already equals QuaviZoVersion, so the next call skips the schema block
-                        // unless force is true. There is no WHERE clause, so every row of
+                        // The version is written only after every table and column step below
+                        // ran, so a step that throws leaves the old version and the next call
+                        // runs the block again. There is no WHERE clause, so every row of
                         // databaseVersion receives the value.
                         mySQL = "UPDATE databaseVersion SET databaseVersion.[version]=" + QuaviZoVersion + ";";
-                        myCommand = new SqlCommand(mySQL);
-                        myCommand.Connection = myConnection;
-                        myCommand.ExecuteNonQuery();
-                        myCommand.Dispose();
+                        versionSQL = mySQL;
                         // doit is set on both the upgrade branch and the insert branch. It is the
                         // only gate for the schema block.
                         doit = 1;
@@ -100,8 +99,8 @@ namespace QuaviZo.sources
                 }
                 else
                 {
-                    // An empty databaseVersion table counts as a fresh database: one row is
-                    // inserted and the schema block always runs.
+                    // An empty databaseVersion table counts as a fresh database: the schema
+                    // block always runs and then inserts one row.
                     reader.Close();
                     reader.Dispose();
                     // Only [version] is listed, so every other column of the new row takes its
@@ -111,10 +110,7 @@ namespace QuaviZo.sources
                     // converts it to the type of the version column. The concatenated value comes
                     // from an Int32, so it holds only digits.
                     mySQL += "'" + QuaviZoVersion + "');";
-                    myCommand = new SqlCommand(mySQL);
-                    myCommand.Connection = myConnection;
-                    myCommand.ExecuteNonQuery();
-                    myCommand.Dispose();
+                    versionSQL = mySQL;
                     doit = 1;
                 }
 
@@ -140,8 +136,8 @@ namespace QuaviZo.sources
                     myCommand.Dispose();
 
                     // Same reset for every usersOptions row. Both option tables must exist.
-                    // Otherwise the exception skips every table and column step below, while the
-                    // version has already been written.
+                    // Otherwise the exception skips every table and column step below, and the
+                    // version is not written.
                     mySQL = "UPDATE usersOptions SET usersOptions.[bufMemo1]=@bufMemo1;";
                     myCommand = new SqlCommand(mySQL);
                     myCommand.Parameters.Add("@bufMemo1", SqlDbType.NVarChar, 255).Value = "";
@@ -745,6 +741,10 @@ namespace QuaviZo.sources
                     createFieldSQL(ref myConnection, "SendState3", "eltName", "NVARCHAR(512)");
                     createFieldSQL(ref myConnection, "SendState3", "eltSince", "INT");
 
+                    myCommand = new SqlCommand(versionSQL);
+                    myCommand.Connection = myConnection;
+                    myCommand.ExecuteNonQuery();
+                    myCommand.Dispose();
                 }// doit
             }// fin du try
             catch (Exception errsql)
