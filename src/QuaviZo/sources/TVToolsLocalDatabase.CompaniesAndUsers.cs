@@ -221,31 +221,37 @@ namespace QuaviZo.sources
 
             if (mode < 2)
             {
+                // The Rens rows of this company's media items (numId is the item's id) go first,
+                // while the items still name them.
+                query = "DELETE FROM RensDate WHERE numId IN (SELECT compteur FROM MediaItems WHERE company_ID=@id);";
+                cmd = new SqlCeCommand(query);
+                cmd.Parameters.AddWithValue("@id", id);
+                cmd.Connection = myConnection;
+                cmd.ExecuteNonQuery();
+                cmd.Dispose();
+
+                query = "DELETE FROM RensNum WHERE numId IN (SELECT compteur FROM MediaItems WHERE company_ID=@id);";
+                cmd = new SqlCeCommand(query);
+                cmd.Parameters.AddWithValue("@id", id);
+                cmd.Connection = myConnection;
+                cmd.ExecuteNonQuery();
+                cmd.Dispose();
+
+                query = "DELETE FROM RensString WHERE numId IN (SELECT compteur FROM MediaItems WHERE company_ID=@id);";
+                cmd = new SqlCeCommand(query);
+                cmd.Parameters.AddWithValue("@id", id);
+                cmd.Connection = myConnection;
+                cmd.ExecuteNonQuery();
+                cmd.Dispose();
+
+                query = "DELETE FROM RensMemo WHERE numId IN (SELECT compteur FROM MediaItems WHERE company_ID=@id);";
+                cmd = new SqlCeCommand(query);
+                cmd.Parameters.AddWithValue("@id", id);
+                cmd.Connection = myConnection;
+                cmd.ExecuteNonQuery();
+                cmd.Dispose();
+
                 query = "DELETE FROM MediaItems WHERE (((MediaItems.company_ID)=" + id + "));";
-                cmd = new SqlCeCommand(query);
-                cmd.Connection = myConnection;
-                cmd.ExecuteNonQuery();
-                cmd.Dispose();
-
-                query = "DELETE FROM RensDate;";
-                cmd = new SqlCeCommand(query);
-                cmd.Connection = myConnection;
-                cmd.ExecuteNonQuery();
-                cmd.Dispose();
-
-                query = "DELETE FROM RensNum;";
-                cmd = new SqlCeCommand(query);
-                cmd.Connection = myConnection;
-                cmd.ExecuteNonQuery();
-                cmd.Dispose();
-
-                query = "DELETE FROM RensString;";
-                cmd = new SqlCeCommand(query);
-                cmd.Connection = myConnection;
-                cmd.ExecuteNonQuery();
-                cmd.Dispose();
-
-                query = "DELETE FROM RensMemo;";
                 cmd = new SqlCeCommand(query);
                 cmd.Connection = myConnection;
                 cmd.ExecuteNonQuery();
