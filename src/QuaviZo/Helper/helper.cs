@@ -317,7 +317,7 @@ namespace QuaviZo.Helper {
                 return xmlSerializer.Deserialize(memoryStream);
             } catch (Exception ex) {
                 error = "DeserializeObject " + ex.Message.ToString();
-                return pObject;
+                return null;
             }
         }
 
