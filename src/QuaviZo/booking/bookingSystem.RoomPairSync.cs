@@ -580,18 +580,15 @@ namespace QuaviZo.booking
                                                 if (mail2.StartsWith("mail:")) mail2 = mail2.Replace("mail:", "");
                                                 string evmailOBRELIA = "";
                                                 string evmailVALMEZA = "";
-                                                // The mapping is crossed compared with the first
-                                                // direction: the room-2 author's address is kept
-                                                // when the conflicting author is outside both
-                                                // calendars, and the reverse. Both test the same
-                                                // calendars, so the same people can be named.
+                                                // As in the first direction, each author is named
+                                                // only when that author is neither room calendar.
                                                 if (rev.authorEmail.ToLower() != mail1.ToLower() && rev.authorEmail.ToLower() != mail2.ToLower())
                                                 {
-                                                    evmailVALMEZA = VALMEZAEventAuthorMail;
+                                                    evmailOBRELIA = rev.authorEmail;
                                                 }
                                                 if (VALMEZAEventAuthorMail.ToLower() != mail1.ToLower() && VALMEZAEventAuthorMail.ToLower() != mail2.ToLower())
                                                 {
-                                                    evmailOBRELIA = rev.authorEmail;
+                                                    evmailVALMEZA = VALMEZAEventAuthorMail;
                                                 }
                                                 TELREVEXBookingSynchroErrorsElt t = new TELREVEXBookingSynchroErrorsElt();
                                                 t.id = bt.id;
