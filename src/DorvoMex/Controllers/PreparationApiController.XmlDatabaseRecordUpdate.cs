@@ -31,13 +31,15 @@ namespace DorvoMex.Controllers
         /// id in field 0. It returns false only when the file can't be used, the user is a reader,
         /// or a rights check fails. Those returns happen before anything is saved, so the file and
         /// the action log stay untouched. Any other exception is caught and logged, the action log
-        /// is still written, and the method returns true.
+        /// is still written, and the method returns whether the file was saved.
         /// </summary>
         bool updateDatasFromTable3(myViewBag v, string name, EmployeeList el,string origName, int databaseID = 0)
 
         {
 
             string titre = "";
+
+            bool saved = false;
 
             try
 
@@ -1560,6 +1562,7 @@ namespace DorvoMex.Controllers
                 creeTousDirectory(name);
 
                 xml.saveMyXML(name,false,false);
+                saved = true;
                 saveLogForMDB(v, xml, name, origName, "updateDatasFromTable3 count=" + xml.fields[0].records.Count +" id=" +idEmp,v.telrevexUser, "");
 
                 // saveMyXML reports failure through xml.error, which is only logged; processing
@@ -1828,7 +1831,7 @@ namespace DorvoMex.Controllers
 
             }
 
-            return true;
+            return saved;
 
         }
 
