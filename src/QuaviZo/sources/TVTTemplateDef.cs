@@ -992,7 +992,7 @@ namespace QuaviZo.sources
         /// <summary>
         /// Paths are turned back to the default folder for writing and then mapped to tvtdir again,
         /// so the object in memory keeps the real paths. The catch maps them again even if tvtdir
-        /// was empty.
+        /// was empty, then passes the error on to the caller.
         /// </summary>
         public void save(string filename, string tvtdir)
         {
@@ -1026,6 +1026,7 @@ namespace QuaviZo.sources
             {
                 string S = "fail to save " + filename + " error:" + ex.Message;
                 translateHead(tvtdir);
+                throw;
             }
         }
 

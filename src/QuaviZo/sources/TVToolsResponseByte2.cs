@@ -50,8 +50,8 @@ namespace QuaviZo.sources
         }
 
         /// <summary>
-        /// If writing fails the error is only printed and the target file may be missing or left as
-        /// is.
+        /// If writing fails the error is printed and passed on to the caller; the target file may
+        /// be missing or left as is.
         /// </summary>
         public static void SerializeObject(object pObject, string filename)
         {
@@ -73,6 +73,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 System.Console.WriteLine("error:" + e.Message.ToString());
+                throw;
             }
         }
         /// <summary>
@@ -125,8 +126,8 @@ namespace QuaviZo.sources
         }
 
         /// <summary>
-        /// Errors from writing are already caught inside SerializeObject, so this catch sees almost
-        /// nothing, and it reports nothing either.
+        /// SerializeObject prints its errors and passes them on, so a failed save reaches the
+        /// caller of this method.
         /// </summary>
         public void write(string fname)
         {
@@ -136,6 +137,7 @@ namespace QuaviZo.sources
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }

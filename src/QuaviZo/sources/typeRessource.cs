@@ -197,6 +197,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 Console.WriteLine("error:" + e.Message.ToString());
+                throw;
             }
         }
         /// <summary>
@@ -263,6 +264,7 @@ namespace QuaviZo.sources
             catch (Exception e)
             {
                 string logs = "error in EcranCommandParams write: " + e.Message.ToString();
+                throw;
             }
         }
     };
