@@ -395,6 +395,7 @@ namespace DorvoMex.Controllers
 				else
 				{
 					AjouteDebug("configureDeviceFromDatabase cannot connect to everyWhere");
+					return null;
 				}
 				tvtParams.command1 = "OK";
 				return tvtParams;
