@@ -98,11 +98,6 @@ namespace DorvoMex.Tests
             Assert.Equal(300, Assert.Single(db.getTVTLicenceItemListSQL(level)).Param2.Length);
         }
 
-        /// <summary>
-        /// TVToolsEveryWhereDatabase creates its own tables on a database of its own (its schema
-        /// runs only while databaseVersion is below 19, and the local schema stores 202 in the same
-        /// row), and a media row it writes there reads back equal.
-        /// </summary>
         /// <summary>A SQL Server stand-in of its own on a free port, with the base schema run on it.</summary>
         private static Process startSqlServer(out string conn, out string data)
         {
@@ -138,6 +133,11 @@ namespace DorvoMex.Tests
             }
         }
 
+        /// <summary>
+        /// TVToolsEveryWhereDatabase creates its own tables on a database of its own (its schema
+        /// runs only while databaseVersion is below 19, and the local schema stores 202 in the same
+        /// row), and a media row it writes there reads back equal.
+        /// </summary>
         [Fact]
         public void TheEveryWhereDatabaseCreatesItsSchemaAndAMediaRowRoundTrips()
         {

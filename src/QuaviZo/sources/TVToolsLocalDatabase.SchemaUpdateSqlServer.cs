@@ -741,10 +741,7 @@ namespace QuaviZo.sources
                     createFieldSQL(ref myConnection, "SendState3", "eltName", "NVARCHAR(512)");
                     createFieldSQL(ref myConnection, "SendState3", "eltSince", "INT");
 
-                    myCommand = new SqlCommand(versionSQL);
-                    myCommand.Connection = myConnection;
-                    myCommand.ExecuteNonQuery();
-                    myCommand.Dispose();
+                    execSQL(myConnection, versionSQL, false);
                 }// doit
             }// fin du try
             catch (Exception errsql)
